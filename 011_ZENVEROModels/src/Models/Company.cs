@@ -1,0 +1,10 @@
+namespace ZENVERO.Models.Models
+{
+    /// <summary>
+    /// A company; adds a string Id to the shared Name and Enabled.
+    /// </summary>
+    public class Company : CommonEntity
+    {
+        public string Id { get; set; }
+    }
+}
