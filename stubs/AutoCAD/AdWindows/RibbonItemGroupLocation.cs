@@ -1,0 +1,11 @@
+// Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
+namespace Autodesk.Windows
+{
+    public enum RibbonItemGroupLocation
+    {
+        None,
+        First,
+        Middle,
+        Last,
+    }
+}

@@ -1,0 +1,8 @@
+// Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
+namespace Autodesk.Windows
+{
+    public class RibbonSeparator : RibbonItem
+    {
+        public RibbonSeparatorStyle SeparatorStyle { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+// Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public delegate void ExecuteInApplicationContextCallback(object userData);
+}

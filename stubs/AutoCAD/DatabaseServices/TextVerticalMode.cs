@@ -1,0 +1,11 @@
+// Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public enum TextVerticalMode
+    {
+        TextBase = 0,
+        TextBottom = 1,
+        TextVerticalMid = 2,
+        TextTop = 3,
+    }
+}

@@ -1,0 +1,13 @@
+// Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
+namespace Autodesk.AutoCAD.Windows
+{
+    [Flags]
+    public enum DockSides
+    {
+        None = 0,
+        Left = 4096,
+        Right = 8192,
+        Top = 16384,
+        Bottom = 32768,
+    }
+}
