@@ -19,6 +19,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id;
         }
 
-        public IEnumerator GetEnumerator() => owner.attributeIds.Where(id => !id.IsErased).ToList().GetEnumerator();
+        public IEnumerator<ObjectId> GetEnumerator() => owner.attributeIds.Where(id => !id.IsErased).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

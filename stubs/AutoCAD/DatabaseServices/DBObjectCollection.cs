@@ -15,8 +15,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Remove(DBObject value) => items.Remove(value);
         public void RemoveAt(int index) => items.RemoveAt(index);
         public void Clear() => items.Clear();
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
-        IEnumerator<DBObject> IEnumerable<DBObject>.GetEnumerator() => items.GetEnumerator();
+        public IEnumerator<DBObject> GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
         public void Dispose() { }
 
         object IList.this[int index] { get => items[index]; set => items[index] = (DBObject)value; }

@@ -19,8 +19,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void RemoveAt(int index) => ids.RemoveAt(index);
         public void Clear() => ids.Clear();
         public void CopyTo(ObjectId[] array, int index) => ids.CopyTo(array, index);
-        public IEnumerator GetEnumerator() => ids.GetEnumerator();
-        IEnumerator<ObjectId> IEnumerable<ObjectId>.GetEnumerator() => ids.GetEnumerator();
+        public IEnumerator<ObjectId> GetEnumerator() => ids.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => ids.GetEnumerator();
         public void Dispose() { }
 
         object IList.this[int index] { get => ids[index]; set => ids[index] = (ObjectId)value; }

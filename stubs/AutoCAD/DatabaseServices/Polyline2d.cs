@@ -34,6 +34,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (var v in vertexIds.Select(id => database?.Find(id.Handle.Value) as Vertex2d).Where(v => v != null)) v.Position = v.Position.TransformBy(m);
         }
 
-        public IEnumerator GetEnumerator() => vertexIds.Where(id => !id.IsErased).ToList().GetEnumerator();
+        public IEnumerator<ObjectId> GetEnumerator() => vertexIds.Where(id => !id.IsErased).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -28,7 +28,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return id;
         }
 
-        public IEnumerator GetEnumerator() =>
+        public IEnumerator<ObjectId> GetEnumerator() =>
             records.Where(id => database?.Find(id.Handle.Value) is { erased: false }).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }
