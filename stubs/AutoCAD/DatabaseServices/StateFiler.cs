@@ -17,14 +17,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static readonly ConcurrentDictionary<Type, FieldInfo[]> FieldCache = new();
         private static readonly Assembly Own = typeof(StateFiler).Assembly;
 
+#pragma warning disable SYSLIB0050 // [NonSerialized] marks the fields that are not state
         internal static FieldInfo[] Fields(Type type) => FieldCache.GetOrAdd(type, t =>
         {
             var list = new List<FieldInfo>();
             for (var c = t; c != null && c != typeof(object) && c != typeof(ValueType); c = c.BaseType)
                 list.AddRange(c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
+                    .Where(f => !f.Attributes.HasFlag(FieldAttributes.NotSerialized) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
             return list.ToArray();
         });
+#pragma warning restore SYSLIB0050
 
         internal static byte[] Save(object obj)
         {
