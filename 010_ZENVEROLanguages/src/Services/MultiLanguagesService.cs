@@ -29,6 +29,7 @@ namespace ZENVERO.Languages.Services
             { Language.German.ToString(), localisation_de_DE.ResourceManager },
             { Language.Japanese.ToString(), localisation_ja_JP.ResourceManager },
             { Language.Italian.ToString(), localisation_it.ResourceManager },
+            { Language.Korean.ToString(), localisation_ko_KR.ResourceManager },
             { Language.Spanish.ToString(), localisation_es.ResourceManager }
         };
         private Language _activeLanguage = Language.English;
@@ -55,7 +56,7 @@ namespace ZENVERO.Languages.Services
 
         public string GetString(string key)
         {
-            return GetString(_resourceManager, key);
+            return GetString(_resourceManager ?? _defaultResourceManager, key);
         }
 
 
