@@ -51,7 +51,7 @@ namespace ZENVERO.BusinessLogic.Utils.Helpers
 			  .PreserveReferences()
 			  .IncludeAllDerived();
 
-			 CreateMap<ProjectDto, Project>()
+			 CreateMap<ZENVERO.Models.Dtos.ProjectDto, Project>()
 			     .PreserveReferences()
 			     .IncludeAllDerived();
 

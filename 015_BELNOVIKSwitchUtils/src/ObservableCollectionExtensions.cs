@@ -1,0 +1,15 @@
+using System.Collections.ObjectModel;
+
+namespace BELNOVIK.Switch.Utils
+{
+    public static class ObservableCollectionExtensions
+    {
+        public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
+    }
+}
