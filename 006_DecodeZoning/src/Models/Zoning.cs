@@ -47,10 +47,11 @@ namespace DecodeZoning.Models
         public void BeforeExport()
         {
             DrawingFilePath = DrawingFile.FullName;
-            foreach (var blueprint in MasterLayer.blueprints)
-            {
-                blueprint.BeforeExport();
-            }
+            if (MasterLayer != null)
+                foreach (var blueprint in MasterLayer.blueprints)
+                {
+                    blueprint.BeforeExport();
+                }
             foreach (var secondaryLayer in this.SecondaryLayers)
             {
                 foreach (var blueprint in secondaryLayer.blueprints)

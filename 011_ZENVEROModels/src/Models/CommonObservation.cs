@@ -6,6 +6,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A reusable observation entry belonging to the trade given by TradeId.
     /// </summary>
+    [Serializable]
     public class CommonObservation : ILocalizable
     {
         public Guid Id { get; set; }

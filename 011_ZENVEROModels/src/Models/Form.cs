@@ -6,6 +6,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A form definition with its allowed statuses and a version number.
     /// </summary>
+    [Serializable]
     public class Form
     {
         public Guid Id { get; set; }

@@ -6,6 +6,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A module with display settings that enable or disable observation fields.
     /// </summary>
+    [Serializable]
     public class Module : ILocalizable
     {
         public Guid Id { get; set; }
@@ -24,6 +25,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// Flags for which observation features the module shows.
     /// </summary>
+    [Serializable]
     public class ModuleSettings
     {
         public bool IsObservationLibraryEnabled { get; set; }

@@ -5,6 +5,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// Links a media file to an observation with a position used for ordering.
     /// </summary>
+    [Serializable]
     public class ObservationMediaResource
     {
         public Guid Id { get; set; }

@@ -6,6 +6,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A project phase with a name, enabled flag and order.
     /// </summary>
+    [Serializable]
     public class Phase : CommonEntity, ILocalizable
     {
         public Guid Id { get; set; }

@@ -8,6 +8,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A drawing plan with revision, building-model conversion and source details.
     /// </summary>
+    [Serializable]
     public class Plan : Localisation
     {
         public Plan PlanParent { get; set; }

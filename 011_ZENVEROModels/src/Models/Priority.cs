@@ -6,6 +6,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A priority level with display colour, icon and position.
     /// </summary>
+    [Serializable]
     public class Priority : ILocalizable
     {
         public Guid Id { get; set; }

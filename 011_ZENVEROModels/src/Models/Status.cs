@@ -7,6 +7,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A status with the statuses it may move to next.
     /// </summary>
+    [Serializable]
     public class Status : ILocalizable
     {
         public Guid Id { get; set; }

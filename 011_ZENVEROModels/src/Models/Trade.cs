@@ -7,6 +7,7 @@ namespace ZENVERO.Models.Models
     /// <summary>
     /// A trade with its library of common observations.
     /// </summary>
+    [Serializable]
     public class Trade : ILocalizable
     {
         public Guid Id { get; set; }
