@@ -260,7 +260,7 @@ namespace ZENVERO.BusinessLogic.Services
                         {
                             var url = _pluginContextService.GetAPiEndPoint("apiSendLogs");
                             string lastElem = lines.Last();
-                            var copyAll = lines.Reverse().Skip(1).Reverse();
+                            var copyAll = lines.AsEnumerable().Reverse().Skip(1).Reverse();
 
                             var myJson = "[";
 

@@ -65,22 +65,22 @@ namespace ZENVERO.BusinessLogic.Services
             switch (ssoName)
             {
                 case "google":
-                    CurrentUser.UserConnexionMode = UserConnexionMode.Google;
+                    CurrentUser.UserConnexionMode = UserConnexionMode.SSOGoogle;
                     break;
                 case "apple":
-                    CurrentUser.UserConnexionMode = UserConnexionMode.Apple;
+                    CurrentUser.UserConnexionMode = UserConnexionMode.SSOApple;
                     break;
                 case "microsoft":
-                    CurrentUser.UserConnexionMode = UserConnexionMode.Microsoft;
+                    CurrentUser.UserConnexionMode = UserConnexionMode.SSOMicrosoft;
                     break;
                 case "":
                 case null:
-                    CurrentUser.UserConnexionMode = UserConnexionMode.Fc;
+                    CurrentUser.UserConnexionMode = UserConnexionMode.LoginPassword;
                     break;
                 // Any name other than the three listed and empty/null is treated as
-                // GoogleEnterprise, including ids passed through LoginWithSSoClient.
+                // SSOClient, including ids passed through LoginWithSSoClient.
                 default:
-                    CurrentUser.UserConnexionMode = UserConnexionMode.GoogleEnterprise;
+                    CurrentUser.UserConnexionMode = UserConnexionMode.SSOClient;
                     break;
             }
         }

@@ -306,7 +306,7 @@ namespace ZENVERO.BusinessLogic.Services
                     segment++;
                     var bytes = new byte[maxSize];
                     var bytesRead = await stream.ReadAsync(bytes, 0, maxSize);
-                    isLast = (bytesRead != maxSize);
+                    isLast = (bytesRead != maxSize) || stream.Position == stream.Length;
                     if (bytesRead > 0)
                     {
                         md5 = GetMd5(bytes, bytesRead);

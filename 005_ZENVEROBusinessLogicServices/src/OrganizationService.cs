@@ -127,7 +127,7 @@ namespace ZENVERO.BusinessLogic.Services
 
         /// <summary>
         /// Delivery users can always open. Anyone else needs a subscription whose OfferType equals
-        /// "Enterprise", compared without regard to case. A missing subscription returns false.
+        /// "Enterprise", compared without regard to case. A missing subscription or offer type returns false.
         /// </summary>
         public async Task<bool> HasRightToOpen(string organizationId)
         {
@@ -136,7 +136,7 @@ namespace ZENVERO.BusinessLogic.Services
                 return true;
             }
             Subscription subscription = await GetOrganizationSubscription(_loginService.CurrentUser, organizationId);
-            return subscription != null && subscription.OfferType.Equals("Enterprise", StringComparison.InvariantCultureIgnoreCase);
+            return subscription != null && subscription.OfferType != null && subscription.OfferType.Equals("Enterprise", StringComparison.InvariantCultureIgnoreCase);
         }
         private string GetSavedIdsFileName()
         {

@@ -2,7 +2,6 @@ using AutoMapper;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.Models.Dtos;
 using ZENVERO.Models.Dtos.Requests;
-using ZENVERO.Models.Enums;
 using ZENVERO.Models.Models;
 using Newtonsoft.Json;
 using System;
@@ -233,6 +232,11 @@ namespace ZENVERO.BusinessLogic.Services
             }
         }
 
+        public void AttachImagePlanSave(string projectId, Plan plan, string fileName, string imageMime, string imageFileName, string token)
+        {
+            throw new NotSupportedException();
+        }
+
         public void DetachImagePlanSave(string projectId, Plan plan, string token)
         {
             if (plan.MediaResource == null)
@@ -243,7 +247,7 @@ namespace ZENVERO.BusinessLogic.Services
             mediasIds.MediaIds.Add(plan.MediaResource.Id);
 
             var apiDetachImagePlanEndPoint = _pluginContextService.GetAPiEndPoint("apiDetachImagePlanEndPoint");
-            var urlPostFolderApiGetLocalisation = string.Format(apiDetachImagePlanEndPoint, projectId);
+            var urlPostFolderApiGetLocalisation = string.Format(apiDetachImagePlanEndPoint, projectId, plan.Id);
 
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(urlPostFolderApiGetLocalisation, "POST", token, mediasIds);
 
@@ -347,7 +351,7 @@ namespace ZENVERO.BusinessLogic.Services
         /// </summary>
         private bool isMimeTypeJpg(string mimeType) => mimeType.Split('/').Last() is "jpg" or "jpeg";
 
-        public async Task<Plan> CreatePlanSaveAsync(string projectId, Plan plan, string token, FileInfo file, string mimeType, bool atRoot)
+        public async Task<Plan> CreatePlanSaveAsync(string projectId, Plan plan, string token, FileInfo file, string mimeType, bool atRoot = false)
         {
             _fc1logger.Information(FC1LoggerForWhat.Elastic, $"PlanService/CreatePlanSaveAsync for {plan.Name} in {plan.Parent?.Id}");
             // The file is uploaded before the plan record exists, because the record must carry

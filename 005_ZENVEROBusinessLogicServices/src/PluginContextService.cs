@@ -1,3 +1,4 @@
+using ZENVERO.BusinessLogic.Utils.Helpers;
 using ZENVERO.BusinessLogic.Utils.Services.Belnovik.Interfaces;
 using ZENVERO.Models.Models.Enums;
 using ZENVERO.BusinessLogic.Services.Interfaces;
@@ -12,10 +13,12 @@ namespace ZENVERO.BusinessLogic.Services
         public ZENVERO.Models.Models.Enums.Environment Environment { get; set; }
         private string dataCenterUrl = "";
         private string dataCenterUrlWeb = ".eu.";
+        private readonly ISettingsService _settingsService;
 
         public PluginContextService(ISettingsService settingsService)
         {
-            Environment = settingsService.Debug ? ZENVERO.Models.Models.Enums.Environment.staging : ZENVERO.Models.Models.Enums.Environment.production;
+            _settingsService = settingsService;
+            Environment = settingsService.Debug ? ZENVERO.Models.Models.Enums.Environment.Staging : ZENVERO.Models.Models.Enums.Environment.Production;
             SetDataCenter(Environment);
         }
 
@@ -76,9 +79,9 @@ namespace ZENVERO.BusinessLogic.Services
         {
             switch (Environment)
             {
-                case ZENVERO.Models.Models.Enums.Environment.dev: return "https://preview-tenant.auth0.example";
-                case ZENVERO.Models.Models.Enums.Environment.staging: return "https://staging-tenant.auth0.example";
-                case ZENVERO.Models.Models.Enums.Environment.production: return "https://production-tenant.auth0.example";
+                case ZENVERO.Models.Models.Enums.Environment.Sandbox: return UrlUtils.ReplaceHost("https://preview-tenant.auth0.example", _settingsService.BackendUrl);
+                case ZENVERO.Models.Models.Enums.Environment.Staging: return UrlUtils.ReplaceHost("https://staging-tenant.auth0.example", _settingsService.BackendUrl);
+                case ZENVERO.Models.Models.Enums.Environment.Production: return UrlUtils.ReplaceHost("https://production-tenant.auth0.example", _settingsService.BackendUrl);
             }
             return null;
         }
@@ -87,9 +90,9 @@ namespace ZENVERO.BusinessLogic.Services
         {
             switch (Environment)
             {
-                case ZENVERO.Models.Models.Enums.Environment.dev: return "YOUR_AUTH0_CLIENT_ID_DEV";
-                case ZENVERO.Models.Models.Enums.Environment.staging: return "YOUR_AUTH0_CLIENT_ID_STAGING";
-                case ZENVERO.Models.Models.Enums.Environment.production: return "YOUR_AUTH0_CLIENT_ID_PRODUCTION";
+                case ZENVERO.Models.Models.Enums.Environment.Sandbox: return "YOUR_AUTH0_CLIENT_ID_DEV";
+                case ZENVERO.Models.Models.Enums.Environment.Staging: return "YOUR_AUTH0_CLIENT_ID_STAGING";
+                case ZENVERO.Models.Models.Enums.Environment.Production: return "YOUR_AUTH0_CLIENT_ID_PRODUCTION";
             }
             return null;
         }
@@ -98,9 +101,9 @@ namespace ZENVERO.BusinessLogic.Services
         {
             switch (Environment)
             {
-                case ZENVERO.Models.Models.Enums.Environment.dev: return "https://auth0.api.preview.vendor-site.example";
-                case ZENVERO.Models.Models.Enums.Environment.staging: return "https://auth0.api.staging.vendor-site.example";
-                case ZENVERO.Models.Models.Enums.Environment.production: return "https://auth0.api.vendor-site.example";
+                case ZENVERO.Models.Models.Enums.Environment.Sandbox: return "https://auth0.api.preview.vendor-site.example";
+                case ZENVERO.Models.Models.Enums.Environment.Staging: return "https://auth0.api.staging.vendor-site.example";
+                case ZENVERO.Models.Models.Enums.Environment.Production: return "https://auth0.api.vendor-site.example";
             }
             return null;
         }
@@ -125,9 +128,9 @@ namespace ZENVERO.BusinessLogic.Services
         {
             switch (Environment)
             {
-                case ZENVERO.Models.Models.Enums.Environment.dev:
-                case ZENVERO.Models.Models.Enums.Environment.staging: return "YOUR_API_TOKEN_STAGING";
-                case ZENVERO.Models.Models.Enums.Environment.production: return "YOUR_API_TOKEN_PRODUCTION";
+                case ZENVERO.Models.Models.Enums.Environment.Sandbox:
+                case ZENVERO.Models.Models.Enums.Environment.Staging: return "YOUR_API_TOKEN_STAGING";
+                case ZENVERO.Models.Models.Enums.Environment.Production: return "YOUR_API_TOKEN_PRODUCTION";
             }
             return null;
         }
@@ -136,9 +139,9 @@ namespace ZENVERO.BusinessLogic.Services
         {
             switch (Environment)
             {
-                case ZENVERO.Models.Models.Enums.Environment.dev:
-                case ZENVERO.Models.Models.Enums.Environment.staging: return "https://api.global.staging.cloudapi.example/api/v1.1/user/user-authentication-info/" + loginName + "/";
-                case ZENVERO.Models.Models.Enums.Environment.production: return "https://api.global.cloudapi.example/api/v1.1/user/user-authentication-info/" + loginName + "/";
+                case ZENVERO.Models.Models.Enums.Environment.Sandbox:
+                case ZENVERO.Models.Models.Enums.Environment.Staging: return UrlUtils.ReplaceHost("https://api.global.staging.cloudapi.example/api/v1.1/user/user-authentication-info/" + loginName + "/", _settingsService.BackendUrl);
+                case ZENVERO.Models.Models.Enums.Environment.Production: return UrlUtils.ReplaceHost("https://api.global.cloudapi.example/api/v1.1/user/user-authentication-info/" + loginName + "/", _settingsService.BackendUrl);
             }
             return null;
         }
@@ -148,15 +151,15 @@ namespace ZENVERO.BusinessLogic.Services
             Environment = environment;
             switch (environment)
             {
-                case ZENVERO.Models.Models.Enums.Environment.dev:
+                case ZENVERO.Models.Models.Enums.Environment.Sandbox:
                     dataCenterUrl = ".sandbox.";
                     dataCenterUrlWeb = ".eu.sandbox.";
                     break;
-                case ZENVERO.Models.Models.Enums.Environment.staging:
+                case ZENVERO.Models.Models.Enums.Environment.Staging:
                     dataCenterUrl = ".staging.";
                     dataCenterUrlWeb = ".eu.staging.";
                     break;
-                case ZENVERO.Models.Models.Enums.Environment.production:
+                case ZENVERO.Models.Models.Enums.Environment.Production:
                     dataCenterUrl = ".";
                     dataCenterUrlWeb = ".eu.";
                     break;
@@ -250,7 +253,7 @@ namespace ZENVERO.BusinessLogic.Services
 
                 default: throw new Exception("Erreur de endpoint");
             }
-            return GetUrlByDataCenter(url);
+            return UrlUtils.ReplaceHost(GetUrlByDataCenter(url), _settingsService.BackendUrl);
         }
 
         public string GetOrganizationUrl(string organizationId)

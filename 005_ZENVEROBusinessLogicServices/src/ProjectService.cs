@@ -794,9 +794,9 @@ namespace ZENVERO.BusinessLogic.Services
             List<Trade> trades = await _tradeService.GetTrades(project, token);
             List<CommonObservation> commonObs = await _commonObsService.GetCommonObservations(project, token);
             _tradeService.AddCommonObs(trades, commonObs);
-            // Trades and common observations are appended without being cleared first, so repeated
-            // loads add them again.
+            project.Trades.Clear();
             project.Trades.AddRange(trades);
+            project.CommonObs.Clear();
             project.CommonObs.AddRange(commonObs);
 
             project.ObservationStatus.Clear();
@@ -849,7 +849,7 @@ namespace ZENVERO.BusinessLogic.Services
                         {
                             string folderErrorMessage = string.Format(IoC.Get<IMultiLanguagesService>().GetString("project.download.error.folder"), folder.Name);
 
-                            downLoadErrors += $"{folderErrorMessage}{Environment.NewLine}{e.Message}{Environment.NewLine}{Environment.NewLine}";
+                            downLoadErrors += $"{folderErrorMessage}{System.Environment.NewLine}{e.Message}{System.Environment.NewLine}{System.Environment.NewLine}";
                             _fc1Logger.Error(FC1LoggerForWhat.Elastic, e, "ProjectService/loading plan media");
                         }
                     }

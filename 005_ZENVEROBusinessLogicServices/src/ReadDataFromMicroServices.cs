@@ -35,7 +35,7 @@ public class ReadDataFromMicroServices : IReadDataFromMicroServices
         return jObjectDatas;
     }
 
-    public HttpWebRequest CreateWebRequest(string url, string method, string token, object? dto)
+    public HttpWebRequest CreateWebRequest(string url, string method, string token, object? dto = null)
     {
         _fc1Logger.Information(FC1LoggerForWhat.Elastic, "ReadDataFromMicroServices/CreateWebRequest " + method);
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -162,7 +162,6 @@ public class ReadDataFromMicroServices : IReadDataFromMicroServices
             // rebuilt message.
             if (e.Response is HttpWebResponse httpResponse && httpResponse.StatusCode == HttpStatusCode.Conflict) { throw; }
 
-            _ = request.GetRequestStream();
             string result = new StreamReader(e.Response.GetResponseStream() ?? throw e).ReadToEnd();
             if (string.IsNullOrEmpty(result)) { throw; }
             SendDownloadError(result, e);
@@ -251,7 +250,7 @@ public class ReadDataFromMicroServices : IReadDataFromMicroServices
         }
     }
 
-    public async Task<string> UseHttpClient(HttpClient httpClient, string url, HttpStatusCode caseOk)
+    public async Task<string> UseHttpClient(HttpClient httpClient, string url, HttpStatusCode caseOk = HttpStatusCode.OK)
     {
         _fc1Logger.Information(FC1LoggerForWhat.Elastic, "ReadDataFromMicroServices/UseHttpClient");
         try
@@ -328,7 +327,7 @@ public class ReadDataFromMicroServices : IReadDataFromMicroServices
     /// The default name is used unless a translation matches the locale exactly; if several match,
     /// the last one wins.
     /// </summary>
-    public T Localize<T>(ILocalizableDto dto, ILocalizable obj, string locale)
+    public T Localize<T>(ILocalizableDto dto, T obj, string locale) where T : ILocalizable
     {
         obj.LocalizedName = dto.Names.Default;
         foreach (TranslationDto element in dto.Names.Transations)
@@ -336,7 +335,6 @@ public class ReadDataFromMicroServices : IReadDataFromMicroServices
             if (element.Locale == locale)
                 obj.LocalizedName = element.Name;
         }
-        // The cast assumes obj is a T; otherwise an InvalidCastException is thrown.
-        return (T)obj;
+        return obj;
     }
 }

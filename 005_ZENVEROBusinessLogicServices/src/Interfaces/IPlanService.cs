@@ -34,7 +34,7 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
         /// <summary>
         /// atRoot chooses whether the plan is created at the project root rather than in a folder.
         /// </summary>
-        Task<Plan> CreatePlanSaveAsync(string projectId, Plan plan, string token, FileInfo file, string mimeType, bool atRoot);
+        Task<Plan> CreatePlanSaveAsync(string projectId, Plan plan, string token, FileInfo file, string mimeType, bool atRoot = false);
 
         Plan GetPlanFromId(Folder folder, Guid id);
 

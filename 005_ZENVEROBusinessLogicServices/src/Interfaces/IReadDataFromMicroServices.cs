@@ -18,7 +18,7 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
         /// key selects the part of the response to return.
         /// </summary>
         Task<string> GetDatas(string url, string token, string key);
-        HttpWebRequest CreateWebRequest(string url, string method, string token, object dto);
+        HttpWebRequest CreateWebRequest(string url, string method, string token, object dto = null);
         /// <summary>
         /// caseOk is the status code treated as success.
         /// </summary>
@@ -27,14 +27,14 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
         /// Reports a failed download; the exception and url are optional.
         /// </summary>
         void SendDownloadError(string errorMessage, Exception exceptionBase = null, string url = null);
-        Task<string> UseHttpClient(HttpClient httpClient, string url, HttpStatusCode caseOk);
+        Task<string> UseHttpClient(HttpClient httpClient, string url, HttpStatusCode caseOk = HttpStatusCode.OK);
         HttpClient CreateHttpClient(string url, string token);
         Task<Stream> ReadHttpClientStream(HttpClient httpClient, string url, HttpStatusCode caseOk);
 
         /// <summary>
         /// Copies the translations from the dto into the object for the given locale.
         /// </summary>
-        T Localize<T>(ILocalizableDto dto, ILocalizable obj, string locale);
+        T Localize<T>(ILocalizableDto dto, T obj, string locale) where T : ILocalizable;
 
         /// <summary>
         /// Loads a list page by page using an offset and gathers every page into one list.

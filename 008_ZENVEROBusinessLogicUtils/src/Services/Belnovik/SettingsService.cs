@@ -35,6 +35,13 @@ namespace ZENVERO.BusinessLogic.Utils.Services.Belnovik
 
         public bool Debug { get; private set; }
 
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string BackendUrl
+        {
+            get { return (string) this[nameof(BackendUrl)]; }
+            private set { this[nameof(BackendUrl)] = value; }
+        }
+
         public void SetAllowInfoToBeSent(bool allowInfoToBeSent)
         {
             AllowInfoToBeSent = allowInfoToBeSent;
@@ -59,6 +66,11 @@ namespace ZENVERO.BusinessLogic.Utils.Services.Belnovik
         public void SetDebug(bool isDebug = false)
         {
             this.Debug = isDebug;
+        }
+
+        public void SetBackendUrl(string backendUrl)
+        {
+            BackendUrl = backendUrl;
         }
     }
 }

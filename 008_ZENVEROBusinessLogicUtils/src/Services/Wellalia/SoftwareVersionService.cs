@@ -3,7 +3,9 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using AutoMapper;
+using ZENVERO.BusinessLogic.Utils.Helpers;
 using ZENVERO.BusinessLogic.Utils.Models.Wellalia;
+using ZENVERO.BusinessLogic.Utils.Services.Belnovik.Interfaces;
 using ZENVERO.BusinessLogic.Utils.Services.Wellalia.Interfaces;
 using BELNOVIK.Switch.Dto.Wellalia;
 using Newtonsoft.Json;
@@ -13,10 +15,12 @@ namespace ZENVERO.BusinessLogic.Utils.Services.Wellalia
 	public class SoftwareVersionService : ISoftwareVersionService
 	{
 		private readonly IMapper _mapper;
+		private readonly ISettingsService _settingsService;
 
-		public SoftwareVersionService(IMapper mapper)
+		public SoftwareVersionService(IMapper mapper, ISettingsService settingsService)
 		{
 			_mapper = mapper;
+			_settingsService = settingsService;
 		}
 
 		/// <summary>
@@ -25,7 +29,7 @@ namespace ZENVERO.BusinessLogic.Utils.Services.Wellalia
 		/// </summary>
 		public async Task<SoftwareVersion> GetSoftwareVersion(string softwareName)
 		{
-			string                      apiBaseUrl           = @"https://versions.example/api/v1/";
+			string                      apiBaseUrl           = UrlUtils.ReplaceHost(@"https://versions.example/api/v1/", _settingsService.BackendUrl);
 			string                      softwareVersionRoute = @"softwares/versions/{0}.json";
 			SoftwareVersion softwareVersion      = null;
 

@@ -17,5 +17,10 @@ namespace ZENVERO.Models.Models.Enums
 		Open3dPlan = 64,
 		AddCurrentFile = 128,
 		ErrorCanExportFolder = 256,
+		Clouds = 512,
+		Cloud4Archi = 1024,
+		AbacusPositionning = 2048,
+		ControlAbacus = 4096,
+		Others = 8192,
 	}
 }

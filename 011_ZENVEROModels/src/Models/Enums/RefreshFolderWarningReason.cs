@@ -8,6 +8,9 @@ namespace ZENVERO.Models.Models.Enums
 		FolderMissing,
 		PlanMissing,
 		PlanRenamed,
-		PlanMoved
+		PlanMoved,
+		FolderRemoved,
+		LayerRemoved,
+		LayerRenamed
 	}
 }

@@ -7,6 +7,9 @@ namespace ZENVERO.Models.Models.Enums
 	{
 		NewInWeb,
 		ZoningFileLocalyUpdated,
-		FolderMissing
+		FolderMissing,
+		FileZipModified,
+		ZoningSettingsModified,
+		FolderDeletedOnWebApp
 	}
 }

@@ -13,6 +13,12 @@ namespace ZENVERO.BusinessLogic.Utils.Services.Belnovik.Interfaces
 
         bool Debug { get; }
 
+        /// <summary>
+        /// When set, every back-end host takes this URL's scheme, host and port; null or empty keeps
+        /// the hosts named in the code.
+        /// </summary>
+        string BackendUrl { get; }
+
         void SetAllowInfoToBeSent(bool allowInfoToBeSent);
 
         void SetSoftware(Software software);
@@ -20,6 +26,8 @@ namespace ZENVERO.BusinessLogic.Utils.Services.Belnovik.Interfaces
         void SetVersion(Version version);
 
         void SetDebug(bool isDebug = false);
+
+        void SetBackendUrl(string backendUrl);
 
         void Save();
     }
