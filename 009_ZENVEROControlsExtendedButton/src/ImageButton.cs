@@ -235,11 +235,9 @@ namespace ZENVERO.Controls.ExtendedButton
         }
 
         /// <summary>
-        /// The property is registered under the name "FcImageAtLeft", not "FcImageSide". Code that
-        /// looks the property up by its registered name must use "FcImageAtLeft". The default is
-        /// "L", and the description lists only "L" and "R" as values.
+        /// The default is "L", and the description lists only "L" and "R" as values.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty FcImageSideProperty = DependencyProperty.Register("FcImageAtLeft", typeof(string),
+        public static readonly System.Windows.DependencyProperty FcImageSideProperty = DependencyProperty.Register("FcImageSide", typeof(string),
                   typeof(ImageButton), new FrameworkPropertyMetadata("L"));
         /// <summary>
         /// Changing the normal image calls Thenchanged. That makes the hover and disabled fallbacks
