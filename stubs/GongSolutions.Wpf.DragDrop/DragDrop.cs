@@ -161,11 +161,9 @@ namespace GongSolutions.Wpf.DragDrop
             var dropInfo = CreateDropInfo(sender, e);
             handler.DragOver(dropInfo);
             ShowAdorner(target, dropInfo.NotHandled ? null : dropInfo);
-            if (!dropInfo.NotHandled)
-            {
-                e.Effects = dropInfo.Effects;
-                e.Handled = true;
-            }
+            // Left unhandled, the drag is refused unless an inner target takes it.
+            e.Effects = dropInfo.Effects;
+            e.Handled = !dropInfo.NotHandled;
         }
 
         private static void TargetDragLeave(object sender, DragEventArgs e)
@@ -190,11 +188,8 @@ namespace GongSolutions.Wpf.DragDrop
 
             var dropInfo = CreateDropInfo(sender, e);
             handler.Drop(dropInfo);
-            if (!dropInfo.NotHandled)
-            {
-                e.Effects = dropInfo.Effects;
-                e.Handled = true;
-            }
+            e.Effects = dropInfo.Effects;
+            e.Handled = !dropInfo.NotHandled;
         }
 
         /// <summary>
