@@ -46,7 +46,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var name = layerId.Database?.Find(layerId.Handle.Value) is LayerTableRecord r ? r.Name : layerName;
                 var table = db.Raw<LayerTable>(db.LayerTableId);
-                if (name != null && !table.Has(name)) table.Add(new LayerTableRecord { Name = name });
+                // A layer of another drawing comes along (as a clone does); a name set by hand must exist.
+                if (name != null && !table.Has(name))
+                {
+                    if (layerName != null) throw new Runtime.Exception(ErrorStatus.KeyNotFound, "No layer " + name);
+                    table.Add(new LayerTableRecord { Name = name });
+                }
                 layerId = name != null ? table[name] : db.Clayer;
                 layerName = null;
             }

@@ -13,13 +13,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Normal => Vector3d.ZAxis;
         public double Area => Math.Abs(loops.Sum(l => Clipper.Area(ToPath(l))));
 
-        /// <summary>One region per closed curve of the collection.</summary>
+        /// <summary>One region per closed curve of the collection (open curves make none).</summary>
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curveSegments)
         {
             var result = new DBObjectCollection();
             foreach (DBObject o in curveSegments)
             {
-                if (o is not Curve c || !c.Closed) throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Regions need closed curves.");
+                if (o is not Curve c || c.Pieces().Count == 0 || !(c.Closed || c.StartPoint.IsEqualTo(c.EndPoint))) continue;
                 var pts = c.Pieces().SelectMany(p => p.Sample()).Select(p => new Point2d(p.X, p.Y)).ToList();
                 var r = new Region { elevation = c.Pieces().FirstOrDefault()?.Start.Z ?? 0 };
                 r.loops.Add(pts);

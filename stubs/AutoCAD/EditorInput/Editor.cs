@@ -38,11 +38,12 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 var a = Next(options.Message);
                 if (a is PromptStatus s) return new PromptEntityResult(s, null, ObjectId.Null, default);
-                if (a is string t && t.Length == 0) return new PromptEntityResult(options.AllowNone ? PromptStatus.None : PromptStatus.Cancel, "", ObjectId.Null, default);
+                if (a is string t && t.Length == 0) { if (options.AllowNone) return new PromptEntityResult(PromptStatus.None, "", ObjectId.Null, default); continue; }
                 var (id, pt) = a is ValueTuple<ObjectId, Point3d> pair ? pair : a is ObjectId i ? (i, default(Point3d)) : (ObjectId.Null, default);
                 if (id.IsNull) { Messages.Add(options.RejectMessage ?? "Invalid selection."); continue; }
                 var type = id.Database.Find(id.Handle.Value)?.GetType();
-                if (options.allowed.Count > 0 && !options.allowed.Any(c => c.exactMatch ? c.type == type : c.type.IsAssignableFrom(type)))
+                var locked = id.Database.Find(id.Handle.Value) is Entity ent && id.Database.Find(ent.LayerId.Handle.Value) is LayerTableRecord { IsLocked: true };
+                if ((options.allowed.Count > 0 && !options.allowed.Any(c => c.exactMatch ? c.type == type : c.type.IsAssignableFrom(type))) || (locked && !options.AllowObjectOnLockedLayer))
                 {
                     Messages.Add(options.RejectMessage);
                     continue;
@@ -76,7 +77,9 @@ namespace Autodesk.AutoCAD.EditorInput
                 {
                     case PromptStatus s: return new PromptPointResult(s, null, default);
                     case Point3d p: return new PromptPointResult(PromptStatus.OK, null, p);
-                    case string t when t.Length == 0: return new PromptPointResult(options.AllowNone ? PromptStatus.None : PromptStatus.Cancel, "", default);
+                    case string t when t.Length == 0:
+                        if (options.AllowNone) return new PromptPointResult(PromptStatus.None, "", default);
+                        continue;
                     case string t:
                         var parts = t.Split(',');
                         if (parts.Length >= 2 && parts.All(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
@@ -112,7 +115,11 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (a is PromptStatus s) return new PromptIntegerResult(s, null, 0);
                 var t = Convert.ToString(a, CultureInfo.InvariantCulture) ?? "";
                 if (t.Length == 0)
-                    return options.UseDefaultValue ? new PromptIntegerResult(PromptStatus.OK, t, options.DefaultValue) : new PromptIntegerResult(options.AllowNone ? PromptStatus.None : PromptStatus.Cancel, t, options.DefaultValue);
+                {
+                    if (options.UseDefaultValue) return new PromptIntegerResult(PromptStatus.OK, t, options.DefaultValue);
+                    if (options.AllowNone) return new PromptIntegerResult(PromptStatus.None, t, options.DefaultValue);
+                    continue;
+                }
                 if (int.TryParse(t, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) && (options.AllowZero || v != 0) && (options.AllowNegative || v >= 0) && v >= options.LowerLimit && v <= options.UpperLimit)
                     return new PromptIntegerResult(PromptStatus.OK, t, v);
                 Messages.Add("Requires an integer value.");
@@ -128,7 +135,11 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (a is PromptStatus s) return new PromptDoubleResult(s, null, 0);
                 var t = Convert.ToString(a, CultureInfo.InvariantCulture) ?? "";
                 if (t.Length == 0)
-                    return options.UseDefaultValue ? new PromptDoubleResult(PromptStatus.OK, t, options.DefaultValue) : new PromptDoubleResult(options.AllowNone ? PromptStatus.None : PromptStatus.Cancel, t, options.DefaultValue);
+                {
+                    if (options.UseDefaultValue) return new PromptDoubleResult(PromptStatus.OK, t, options.DefaultValue);
+                    if (options.AllowNone) return new PromptDoubleResult(PromptStatus.None, t, options.DefaultValue);
+                    continue;
+                }
                 if (double.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out var v) && (options.AllowZero || v != 0) && (options.AllowNegative || v >= 0))
                     return new PromptDoubleResult(PromptStatus.OK, t, v);
                 Messages.Add("Requires a number.");
@@ -186,7 +197,80 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public void WriteMessage(string message) => Messages.Add(message);
         public void WriteMessage(string message, params object[] parameter) => Messages.Add(string.Format(CultureInfo.InvariantCulture, message, parameter));
-        public void Command(params object[] parameter) => Commands.Add(parameter);
+        /// <summary>
+        /// Runs a command as typed: QSAVE saves the drawing to its file; PLINE and RECTANGLE draw a polyline in the current
+        /// space from points taken from Input (PLINE until Enter, "C" closes). Other commands are only recorded.
+        /// </summary>
+        public void Command(params object[] parameter)
+        {
+            Commands.Add(parameter);
+            if (parameter == null || parameter.Length == 0) return;
+            var name = Convert.ToString(parameter[0], CultureInfo.InvariantCulture).Trim().TrimStart('_', '.', '-').ToUpperInvariant();
+            var rest = new Queue<object>(parameter.Skip(1));
+            Document.RaiseCommandWillStart(name);
+            try
+            {
+                switch (name)
+                {
+                    case "QSAVE":
+                        if (!string.IsNullOrEmpty(Document.Database.Filename)) Document.Database.SaveAs(Document.Database.Filename, DwgVersion.Current);
+                        break;
+                    case "PLINE":
+                        var pts = new List<Point3d>();
+                        var closed = false;
+                        while (true)
+                        {
+                            var a = rest.Count > 0 ? rest.Dequeue() : Next(pts.Count == 0 ? "Specify start point:" : "Specify next point or [Close]:");
+                            if (a is string c && c.Trim().Equals("C", StringComparison.OrdinalIgnoreCase) && pts.Count > 2) { closed = true; break; }
+                            var p = ToPoint(a);
+                            if (p == null) break;
+                            pts.Add(p.Value);
+                        }
+                        if (pts.Count > 1) AddPolyline(pts, closed);
+                        break;
+                    case "RECTANGLE":
+                    case "RECTANG":
+                        var p1 = ToPoint(rest.Count > 0 ? rest.Dequeue() : Next("Specify first corner point:"));
+                        var p2 = p1 == null ? null : ToPoint(rest.Count > 0 ? rest.Dequeue() : Next("Specify other corner point:"));
+                        if (p2 != null)
+                            AddPolyline(new List<Point3d> { p1.Value, new Point3d(p2.Value.X, p1.Value.Y, p1.Value.Z), p2.Value, new Point3d(p1.Value.X, p2.Value.Y, p1.Value.Z) }, true);
+                        break;
+                }
+            }
+            finally { Document.RaiseCommandEnded(name); }
+        }
+
+        private static Point3d? ToPoint(object a)
+        {
+            if (a is Point3d p) return p;
+            if (a is not string t) return null;
+            var parts = t.Split(',');
+            if (parts.Length < 2 || !parts.All(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out _))) return null;
+            var v = parts.Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            return new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
+        }
+
+        /// <summary>A polyline through UCS points, in the UCS plane, appended to the current space.</summary>
+        private void AddPolyline(List<Point3d> ucsPoints, bool closed)
+        {
+            var db = Document.Database;
+            var ucs = CurrentUserCoordinateSystem;
+            var normal = ucs.CoordinateSystem3d.Zaxis;
+            var toPlane = Matrix3d.WorldToPlane(normal);
+            var pl = new Polyline { Normal = normal, Closed = closed };
+            for (int i = 0; i < ucsPoints.Count; i++)
+            {
+                var q = ucsPoints[i].TransformBy(ucs).TransformBy(toPlane);
+                pl.AddVertexAt(i, new Point2d(q.X, q.Y), 0, 0, 0);
+                pl.Elevation = q.Z;
+            }
+            using var tr = db.TransactionManager.StartTransaction();
+            var space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
+            pl.SetDatabaseDefaults(db);
+            space.AppendEntity(pl);
+            tr.AddNewlyCreatedDBObject(pl, true);
+            tr.Commit();
+        }
         public void UpdateScreen() { }
         public void Regen() { }
     }

@@ -17,6 +17,7 @@ namespace Autodesk.AutoCAD.PlottingServices
         {
             this.fileName = plotToFile ? fileName : null;
             pages.Clear();
+            Write();
         }
 
         public void BeginPage(PlotPageInfo pageInfo, PlotInfo plotInfo, bool lastPage, object parameters) => pages.Add(plotInfo.Layout.ToString());
@@ -24,7 +25,9 @@ namespace Autodesk.AutoCAD.PlottingServices
         public void EndGenerateGraphics(object parameters) { }
         public void EndPage(object parameters) { }
 
-        public void EndDocument(object parameters)
+        public void EndDocument(object parameters) => Write();
+
+        private void Write()
         {
             if (string.IsNullOrEmpty(fileName)) return;
             var dir = Path.GetDirectoryName(Path.GetFullPath(fileName));
