@@ -121,9 +121,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var n = direction.IsZeroLength() ? Vector3d.ZAxis : direction.GetNormal();
             Point3d best = default; double bestD = double.MaxValue;
-            foreach (var p in NonEmpty())
+            var pieces = NonEmpty();
+            for (int i = 0; i < pieces.Length; i++)
             {
-                var q = p.At(p.ClosestT(givenPoint, n));
+                var p = pieces[i];
+                bool ext = extend && !p.IsArc && !Closed && (i == 0 || i == pieces.Length - 1);
+                var t = p.ClosestT(givenPoint, n, ext);
+                if (ext && pieces.Length > 1) t = i == 0 ? Math.Min(t, 1) : Math.Max(t, 0);
+                var q = p.At(t);
                 var v = q - givenPoint;
                 var d = (v - n * v.DotProduct(n)).Length;
                 if (d < bestD) { bestD = d; best = q; }

@@ -71,16 +71,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>Closest point along a projection direction (the piece is looked at along dir).</summary>
-        public double ClosestT(Point3d p, Vector3d dir)
+        public double ClosestT(Point3d p, Vector3d dir, bool extend = false)
         {
-            if (dir.IsZeroLength()) return ClosestT(p);
+            if (dir.IsZeroLength()) return ClosestT(p, extend);
             var n = dir.GetNormal();
             Point3d Flat(Point3d q) => q - n * (q - p).DotProduct(n);
             if (!IsArc)
             {
                 var a = Flat(Start); var b = Flat(End);
                 var d = b - a; var l2 = d.DotProduct(d);
-                return l2 == 0 ? 0 : Math.Max(0, Math.Min(1, (p - a).DotProduct(d) / l2));
+                if (l2 == 0) return 0;
+                var t = (p - a).DotProduct(d) / l2;
+                return extend ? t : Math.Max(0, Math.Min(1, t));
             }
             double best = 0, bestD = double.MaxValue;
             for (int i = 0; i <= 720; i++) { var t = i / 720.0; var dd = Flat(At(t)).DistanceTo(p); if (dd < bestD) { bestD = dd; best = t; } }
