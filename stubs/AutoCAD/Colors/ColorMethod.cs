@@ -3,14 +3,10 @@ namespace Autodesk.AutoCAD.Colors
 {
     public enum ColorMethod : byte
     {
-        ByLayer = 192,
-        ByBlock = 193,
-        ByColor = 194,
-        ByAci = 195,
-        ByPen = 196,
-        Foreground = 197,
-        LayerOff = 198,
-        LayerFrozen = 199,
-        None = 200,
+        ByLayer = 0,
+        ByBlock = 1,
+        ByColor = 2,
+        ByAci = 3,
+        None = 8,
     }
 }

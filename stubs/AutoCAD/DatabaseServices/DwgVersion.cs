@@ -3,10 +3,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum DwgVersion
     {
-        Current = 33,
-        Newest = 33,
-        AC1032 = 33,
-        AC1027 = 31,
-        AC1024 = 29,
+        Current = 3,
+        Newest = 3,
+        AC1032 = 3,
+        AC1027 = 2,
+        AC1024 = 1,
     }
 }

@@ -3,9 +3,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum FileOpenMode
     {
-        OpenForReadAndReadShare = 1,
-        OpenForReadAndWriteNoShare = 2,
-        OpenForReadAndAllShare = 3,
-        OpenTryForReadShare = 4,
+        OpenForReadAndReadShare = 0,
+        OpenForReadAndWriteNoShare = 1,
+        OpenForReadAndAllShare = 2,
+        OpenTryForReadShare = 3,
     }
 }

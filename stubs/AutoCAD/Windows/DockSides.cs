@@ -5,9 +5,9 @@ namespace Autodesk.AutoCAD.Windows
     public enum DockSides
     {
         None = 0,
-        Left = 4096,
-        Right = 8192,
-        Top = 16384,
-        Bottom = 32768,
+        Left = 1,
+        Right = 2,
+        Top = 4,
+        Bottom = 8,
     }
 }

@@ -4,12 +4,8 @@ namespace Autodesk.AutoCAD.Windows
     [Flags]
     public enum PaletteSetStyles
     {
-        ShowPropertiesMenu = 16,
-        ShowAutoHideButton = 32,
-        ShowCloseButton = 8,
-        NameEditable = 64,
-        ShowTabForSingle = 128,
-        UsePaletteNameAsTitleForSingle = 256,
-        Snappable = 512,
+        ShowPropertiesMenu = 1,
+        ShowAutoHideButton = 2,
+        ShowCloseButton = 4,
     }
 }
