@@ -29,16 +29,34 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool HasAttributeDefinitions => Entities().Any(e => e is AttributeDefinition);
         public bool IsDynamicBlock => false;
 
-        /// <summary>Loads the referenced drawing when its file can be read (relative paths against the host drawing's folder).</summary>
+        [ThreadStatic] private static int resolveDepth;
+
+        /// <summary>
+        /// Loads the referenced drawing when its file can be read (relative paths against the host drawing's folder)
+        /// and makes its model space this block's content, its layers named "BLOCK|LAYER".
+        /// </summary>
         internal void ResolveXref()
         {
             xrefDatabase = null;
-            if (!isXref || IsUnloaded || string.IsNullOrEmpty(PathName)) return;
+            if (!isXref || database == null) return;
+            var tr = database.TransactionManager.TopTransaction;
+            foreach (var e in Entities().ToList()) { tr?.Track(e, true); e.erased = true; }
+            if (IsUnloaded || string.IsNullOrEmpty(PathName) || resolveDepth > 8) return;
             var path = PathName;
-            if (!Path.IsPathRooted(path) && !string.IsNullOrEmpty(database?.Filename)) path = Path.Combine(Path.GetDirectoryName(database.Filename), path);
+            if (!Path.IsPathRooted(path) && !string.IsNullOrEmpty(database.Filename)) path = Path.Combine(Path.GetDirectoryName(database.Filename), path);
             if (!File.Exists(path)) return;
-            try { var db = new Database(false, true); db.ReadDwgFile(path, FileShare.Read, false, ""); xrefDatabase = db; }
+            resolveDepth++;
+            try
+            {
+                var db = new Database(false, true);
+                db.ReadDwgFile(path, FileShare.Read, false, "");
+                var ids = new ObjectIdCollection();
+                foreach (ObjectId id in db.Raw<BlockTableRecord>(SymbolUtilityServices.GetBlockModelSpaceId(db))) ids.Add(id);
+                new Cloner(db, database, new IdMapping(), DuplicateRecordCloning.Ignore, Name + "|").Clone(ids, ObjectId);
+                xrefDatabase = db;
+            }
             catch (Runtime.Exception) { }
+            finally { resolveDepth--; }
         }
 
         internal IEnumerable<Entity> Entities() => entities.Select(id => database?.Find(id.Handle.Value) as Entity).Where(e => e is { erased: false });

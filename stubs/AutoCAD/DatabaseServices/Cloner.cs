@@ -13,10 +13,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly Database source, target;
         private readonly IdMapping mapping;
         private readonly DuplicateRecordCloning cloning;
+        private readonly string symbolPrefix;
 
-        internal Cloner(Database source, Database target, IdMapping mapping, DuplicateRecordCloning cloning)
+        /// <param name="symbolPrefix">Prefix of the symbol records copied along (as "XREF|" for an external reference's layers).</param>
+        internal Cloner(Database source, Database target, IdMapping mapping, DuplicateRecordCloning cloning, string symbolPrefix = null)
         {
-            this.source = source; this.target = target; this.mapping = mapping; this.cloning = cloning;
+            this.source = source; this.target = target; this.mapping = mapping; this.cloning = cloning; this.symbolPrefix = symbolPrefix;
             mapping.OriginalDatabase = source;
             mapping.DestinationDatabase = target;
         }
@@ -29,9 +31,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (mapping.Contains(id)) continue;
                 var src = source.Find(id.Handle.Value);
                 if (src == null || src.erased) continue;
-                if (src is SymbolTableRecord rec && owner is SymbolTable table && table.Has(rec.Name))
+                if (src is SymbolTableRecord rec && owner is SymbolTable table && table.Has(TargetName(rec)))
                 {
-                    var existing = table[rec.Name];
+                    var existing = table[TargetName(rec)];
                     if (cloning == DuplicateRecordCloning.Replace && rec is BlockTableRecord && existing.Database == target)
                     {
                         var btr = target.OpenTracked<BlockTableRecord>(existing, true);
@@ -73,6 +75,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 copy.erased = false;
                 newIds.Add(ObjectId.Null);
             }
+            if (copies[0] is SymbolTableRecord named) named.Name = TargetName((SymbolTableRecord)src);
             newIds[0] = owner switch
             {
                 BlockTableRecord btr when copies[0] is Entity e => btr.AppendEntity(e),
@@ -93,6 +96,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 StateFiler.Load(copies[i], states[i], Resolve);
                 copies[i].erased = false;
                 if (i == 0) copies[i].ownerId = keepOwner;
+                if (i == 0 && copies[0] is SymbolTableRecord renamed) renamed.Name = TargetName((SymbolTableRecord)src);
                 if (copies[i] is Entity ce && ce.layerId.IsNull && keepLayer.HasValue) ce.layerId = keepLayer.Value;
             }
             return newIds[0];
@@ -110,7 +114,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var tableId = TableOf(source.Find(rec.ownerId.Handle.Value).GetType());
                 var table = target.Raw<SymbolTable>(tableId);
-                if (table.Has(rec.Name)) return table[rec.Name];
+                if (table.Has(TargetName(rec))) return table[TargetName(rec)];
                 Clone(new ObjectIdCollection(new[] { srcId }), tableId);
                 return mapping[srcId].Value;
             }
@@ -125,6 +129,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return ObjectId.Null;
         }
+
+        private string TargetName(SymbolTableRecord rec) =>
+            symbolPrefix == null || rec.Name == "0" || rec.Name.StartsWith("*", StringComparison.Ordinal) ? rec.Name : symbolPrefix + rec.Name;
 
         private ObjectId TableOf(Type t) =>
             t == typeof(BlockTable) ? target.BlockTableId : t == typeof(LayerTable) ? target.LayerTableId :

@@ -244,6 +244,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             filename = full;
             originalFileName = full;
+            foreach (var b in objects.Values.OfType<BlockTableRecord>().Where(b => b.IsFromExternalReference && !b.erased).ToList()) b.ResolveXref();
         }
 
         /// <summary>Makes a block named blockName from the source database's model space.</summary>
