@@ -9,6 +9,7 @@ using ZENVERO.BusinessLogic.Utils.Helpers;
 using ZENVERO.BusinessLogic.Utils.Models.Belnovik;
 using ZENVERO.BusinessLogic.Utils.Services.Belnovik.Interfaces;
 using ZENVERO.Languages.Extensions;
+using ZENVERO.Languages.Services.Interfaces;
 
 namespace ElneRio.Tests.BusinessLogic;
 
@@ -32,6 +33,7 @@ internal static class BusinessLogicProvider
         settings.SetVersion(new Version(1, 0, 0));
         settings.SetSoftware(Software.Belnovik);
         provider.GetRequiredService<IFC1Logger>().Initialize("tests");
+        provider.GetRequiredService<IMultiLanguagesService>().SetLanguage("en-US");
         return provider;
     }
 }

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using ElneRio.Tests.Backend;
 using Microsoft.Extensions.DependencyInjection;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Utils.Services.Belnovik.Interfaces;
@@ -8,6 +9,7 @@ using ZENVERO.Models.Models;
 
 namespace ElneRio.Tests.BusinessLogic;
 
+[Collection(BackendCollection.Name)]
 public class LoginServiceTests
 {
     [Fact]
