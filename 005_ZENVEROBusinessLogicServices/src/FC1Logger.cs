@@ -201,7 +201,7 @@ namespace ZENVERO.BusinessLogic.Services
         }
 
 
-        public void Error(FC1LoggerForWhat forWhat, Exception exception, string message, params string[] properties)
+        public void Error(FC1LoggerForWhat forWhat, Exception exception, string message = "", params string[] properties)
         {
             if (forWhat == FC1LoggerForWhat.Elastic || forWhat == FC1LoggerForWhat.All)
             {

@@ -23,7 +23,7 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
 
     void Warning(FC1LoggerForWhat forWhat, string message, params string[] properties);
 
-    void Error(FC1LoggerForWhat forWhat, Exception ex, string message, params string[] properties);
+    void Error(FC1LoggerForWhat forWhat, Exception ex, string message = "", params string[] properties);
 
     /// <summary>
     /// Pushes buffered log entries to the remote sink.
