@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using ZENVERO.BusinessLogic.Services;
 using ZENVERO.CommonViews.ViewModels.Generic;
 using ZENVERO.Languages.Services.Interfaces;
-using ZENVERO.Utils.Helpers;
 using BELNOVIK.Switch.Airbrake.Services.Interfaces;
 using BELNOVIK.Switch.Utils;
 using Serilog;

@@ -241,9 +241,9 @@ namespace ZENVERO.BusinessLogic.Services
             if (!response.Result.IsSuccessStatusCode)
             {
                 _fc1Logger.Error(FC1LoggerForWhat.Elastic, null, "Auth0 login failed: " + json);
-                // The thrown message includes the raw response body, so callers display or log the
-                // server's error text.
-                throw new Exception("Auth0 login failed: " + json);
+                // The thrown message is the status code, which the sign-in screen compares; the
+                // server's error text is in the log above.
+                throw new HttpRequestException(((int)response.Result.StatusCode).ToString(), null, response.Result.StatusCode);
             }
 
             var token = JsonConvert.DeserializeObject<TokenReturn>(json);

@@ -1,4 +1,5 @@
 using ZENVERO.Models.Models;
+using ZENVERO.Models.Models.Enums;
 using BELNOVIK.Switch.Utils;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,7 +56,7 @@ namespace ZENVERO.CommonViews.ViewModels
         {
             ListErrors = new ObservableCollection<RefreshFolderWarning>();
             // Only folders whose status is not Ok are listed.
-            ListErrors.AddRange(list.Where(e => e.Reason != RefreshFolderWarning.FolderStatus.Ok));
+            ListErrors.AddRange(list.Where(e => e.Reason != RefreshFolderWarningReason.Ok));
             Option = 0;
         }
 

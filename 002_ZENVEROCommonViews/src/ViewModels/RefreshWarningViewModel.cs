@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net.Http;
 using Caliburn.Micro;
 using ZENVERO.Models.Models;
-using ZENVERO.Utils.Commands;
 using ZENVERO.Utils.ViewModels;
 using BELNOVIK.Switch.Utils;
 using System.Collections.ObjectModel;

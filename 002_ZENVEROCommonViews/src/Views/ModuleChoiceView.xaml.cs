@@ -1,5 +1,4 @@
 using ZENVERO.CommonViews.ViewModels;
-using BELNOVIK.Switch.Utils.UISkin;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,10 +1,7 @@
-using ZENVERO.BusinessLogic.Constants;
 using ZENVERO.BusinessLogic.Services;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.CommonViews.ViewModels;
 using ZENVERO.Languages.Services.Interfaces;
-using ZENVERO.Models.Constants;
-using BELNOVIK.Switch.Utils.UISkin;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

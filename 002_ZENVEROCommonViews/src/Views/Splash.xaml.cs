@@ -1,4 +1,3 @@
-using BELNOVIK.Switch.Utils.UISkin;
 using System.Windows;
 using System.Windows.Media.Animation;
 

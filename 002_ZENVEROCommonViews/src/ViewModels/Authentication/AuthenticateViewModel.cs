@@ -447,8 +447,9 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                 _loginService.SetUserConnectionMode("");
                 try
                 {
-                    // When the request fails with a 401 message, the dialog stays on the password
-                    // panel with an error. Other failures show the result screen.
+                    // When the request fails with a 401 or 403 message (a refused password), the
+                    // dialog stays on the password panel with an error. Other failures show the
+                    // result screen.
                     _loginService.Login(_email, _password);
                     DialogState9Error = 0;
                     DialogState = 9;
@@ -457,7 +458,7 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                 catch (HttpRequestException e)
                 {
                     DialogState9Error = 1;
-                    if (e.Message == "401")
+                    if (e.Message == "401" || e.Message == "403")
                     {
                         _fc1Logger.Error(FC1LoggerForWhat.SendToServer, e, "login - wrong password");
                         ErrorPasswordConnexion = _multiLanguagesService.GetString(@"authentication.sign_in_password.wrong_password");
@@ -486,11 +487,10 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                 if (string.IsNullOrEmpty(_loginService.CurrentUser.FcUserId))
                 {
                     _fc1Logger.Information(FC1LoggerForWhat.SendToServer, "login - error - no fcuserid");
-                    DialogState = 9;
-                    // The state is set to 9 before the error code, so InitPanel9 runs with code 0.
-                    // It then fetches user info, and the error code 4 set afterwards only
-                    // re-raises notifications without rebuilding the texts.
+                    // The error code is set before the state, so InitPanel9 shows the
+                    // no-authorization texts.
                     DialogState9Error = 4;
+                    DialogState = 9;
                     return;
                 }
                 else

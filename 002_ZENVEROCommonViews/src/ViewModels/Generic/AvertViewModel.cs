@@ -1,5 +1,4 @@
 using ZENVERO.CommonViews.Views.Generic;
-using ZENVERO.Utils.Helpers;
 using ZENVERO.Utils.ViewModels;
 using Caliburn.Micro;
 using SystemWindows = System.Windows;

@@ -71,7 +71,7 @@ namespace ZENVERO.CommonViews.ViewModels.Generic
         /// The folder-files option is offered only when the feature flag is on and both a project
         /// and a current folder exist, because GetFilesToZip needs both to locate the cache folder.
         /// </summary>
-        public bool WithFolderFilesPossible => _contextService.IsFeatureEnabled(FeatureFlagsEnum.AttacheFolderContentToInvoice) && _contextService.Project!=null && _contextService.CurrentFolder!=null;
+        public bool WithFolderFilesPossible => _contextService.IsFeatureEnabled(FeatureFlagsEnum.ErrorCanExportFolder) && _contextService.Project!=null && _contextService.CurrentFolder!=null;
 
         public string Soft => _settingsService.Software.ToString();
 
@@ -216,7 +216,7 @@ namespace ZENVERO.CommonViews.ViewModels.Generic
         /// Resets every report field, then fills project and user details. Title and Error are not
         /// reset here, so the caller sets them after Init.
         /// </summary>
-        public void Init(bool withProjectInfos)
+        public void Init(bool withProjectInfos = true)
         {
             Url = null;
             Stack = null;

@@ -99,7 +99,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 
 	public FeatureFlagsEnum CurrentFlags => _contextService.FeatureFlags;
 
-	public bool CanPartitioning => _contextService.IsFeatureEnabled(FeatureFlagsEnum.RacpPartitioning);
+	public bool CanPartitioning => _contextService.IsFeatureEnabled(FeatureFlagsEnum.Partitioning);
 
 	public bool CanPartitioningCurrentPlan
 	{
@@ -366,6 +366,41 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 	public bool IsOneOnlyChecked => _isOneOnlyChecked;
 
 	/// <summary>
+	/// Recomputes the check state from CurrentFolder.Locations, then notifies the bindings. Each
+	/// check-all box is true when all its visible entries (zones, or the other items) are
+	/// selected, false when none is, and null (partly checked) otherwise.
+	/// </summary>
+	public void TestAllChecked()
+	{
+		_isAllChecked = TestAllChecked(forZones: false);
+		_isAllZonesChecked = TestAllChecked(forZones: true);
+		TestOneChecked();
+		TestOnlyZoneChecked();
+		TestOnlyPlanChecked();
+		TestOnlyFolderChecked();
+		TestZoneChecked();
+		ThenCheckChanged();
+	}
+
+	/// <summary>
+	/// Visible entries are those CheckUncheckAll would check: in search mode, the names holding
+	/// TextSearch.
+	/// </summary>
+	private bool? TestAllChecked(bool forZones)
+	{
+		if (CurrentFolder == null)
+		{
+			return false;
+		}
+		var locations = CurrentFolder.Locations.Where((Localisation e) => e is Zone == forZones && (!SearchMode || e.Name.IndexOf(TextSearch, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();
+		if (!locations.Any((Localisation e) => e.Selected))
+		{
+			return false;
+		}
+		return locations.All((Localisation e) => e.Selected) ? true : null;
+	}
+
+	/// <summary>
 	/// Recomputes three flags from CurrentFolder.Locations. It must run after selection changes,
 	/// before ThenCheckChanged notifies the bindings.
 	/// </summary>
@@ -625,12 +660,12 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			{
 				Waiting = true;
 				OnPropertyChanged("Waiting");
-				await _projectService.GetLocations(CurrentProject, true, refreshZone: true);
+				await _projectService.GetLocations(CurrentProject, true, noZip: false);
 			}
 			catch (Exception ex2)
 			{
 				Exception exception = ex2;
-				ExceptionManager.HandleException(exception, logExceptionToFile: true);
+				ExceptionManager.HandleException(exception, withProjectInfos: true);
 				// This resets the project, so later steps read the reset Project.Instance.
 				Project.Instance = null;
 			}
@@ -767,11 +802,13 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 				// Moving into the same folder does nothing.
 				if (currentFolder.Id == CurrentFolder.Id)
 				{
+					_fc1Logger.End();
 					return;
 				}
 
 				if (!VerifyMovePossible(currentFolder))
 				{
+					_fc1Logger.End();
 					return;
 				}
 
@@ -811,7 +848,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 
 				// The result of the sort is discarded. It is called only for its effect of
 				// reordering the destination's children.
-				_ = _folderService.SortByPosition(currentFolder, false);
+				_folderService.SortByPosition(currentFolder, false);
 				OnPropertyChanged("CurrentFolder");
 			}
 		}
@@ -829,7 +866,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		}
 		catch (Exception ex)
 		{
-			ExceptionManager.HandleException(ex, logExceptionToFile: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 		}
 		_fc1Logger.End();
 	}
@@ -888,9 +925,9 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 				}
 				foreach (Plan plan2 in list)
 				{
-					_ = _folderService.AddPlan(currentFolder, plan2);
+					_folderService.AddPlan(currentFolder, plan2);
 				}
-				_ = _folderService.SortByPosition(currentFolder, false);
+				_folderService.SortByPosition(currentFolder, false);
 				// Assumes the service returns at least one plan. First() throws on an empty list,
 				// and the outer catch handles that.
 				CurrentPlan = list.First();
@@ -899,7 +936,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		}
 		catch (Exception ex)
 		{
-			ExceptionManager.HandleException(ex, logExceptionToFile: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 		}
 	}
 
@@ -942,7 +979,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 				MoveFolders(folderList, currentFolder);
 			}
 
-			_ = _folderService.SortByPosition(currentFolder, false);
+			_folderService.SortByPosition(currentFolder, false);
 			OnPropertyChanged("CurrentFolder");
 		}
 		catch (FolderMaxDepthException)
@@ -959,7 +996,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		}
 		catch (Exception ex)
 		{
-			ExceptionManager.HandleException(ex, logExceptionToFile: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 		}
 	}
 
@@ -1019,12 +1056,12 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			}
 			catch (Exception ex)
 			{
-				ExceptionManager.HandleException(ex, logExceptionToFile: true);
+				ExceptionManager.HandleException(ex, withProjectInfos: true);
 			}
 		}
 		catch (Exception ex2)
 		{
-			ExceptionManager.HandleException(ex2, logExceptionToFile: true);
+			ExceptionManager.HandleException(ex2, withProjectInfos: true);
 		}
 	}
 
@@ -1103,7 +1140,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		}
 		catch (Exception ex)
 		{
-			ExceptionManager.HandleException(ex, logExceptionToFile: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 		}
 	}
 	public virtual async void EditSourceFile()
@@ -1147,7 +1184,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			}
 			catch (Exception ex)
 			{
-				ExceptionManager.HandleException(ex, logExceptionToFile: true);
+				ExceptionManager.HandleException(ex, withProjectInfos: true);
 			}
 			finally
 			{
@@ -1224,7 +1261,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		_fc1Logger.Begin("BrowserPaletteViewModelBase/RefreshProject", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
 		if (string.IsNullOrEmpty(CurrentProject.Id))
 		{
-			// This early return skips _fc1Logger.End, so Begin is left unmatched.
+			_fc1Logger.End();
 			return false;
 		}
 		OnPropertyChanged("Waiting");
@@ -1232,12 +1269,12 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		{
 			Waiting = true;
 			OnPropertyChanged("Waiting");
-			await _projectService.GetLocations(CurrentProject, false, refreshZone: true);
+			await _projectService.GetLocations(CurrentProject, false, noZip: false);
 		}
 		catch (Exception ex2)
 		{
 			Exception exception = ex2;
-			ExceptionManager.HandleException(exception, logExceptionToFile: true);
+			ExceptionManager.HandleException(exception, withProjectInfos: true);
 			Project.Instance = null;
 		}
 		finally
@@ -1275,7 +1312,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 
 	public virtual void GotoPlanFromZone(Localisation localisation)
 	{
-		_fc1Logger.Begin("BrowserPaletteViewModelBase/AddFiles", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
+		_fc1Logger.Begin("BrowserPaletteViewModelBase/GotoPlanFromZone", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
 		// The project locations are updated before the lookup, so a newly linked plan can be
 		// found.
 		_projectService.UpdateProjectLocations(CurrentProject);
@@ -1303,9 +1340,9 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 	public virtual void GotoZoneFromPlan(Localisation localisation)
 	{
 		_fc1Logger.Begin("BrowserPaletteViewModelBase/GotoZoneFromPlan", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
-		// A non-plan returns before _fc1Logger.End, leaving Begin unmatched.
 		if (!(localisation is Plan))
 		{
+			_fc1Logger.End();
 			return;
 		}
 		GotoZoneFromPlan((Plan)localisation);
@@ -1616,7 +1653,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		// Assumes the item is a plan or a folder. A zone leaves localisation null and this line
 		// throws.
 		localisationData.Order = localisation.Order;
-		_ = _folderService.SortByPosition(CurrentFolder, false);
+		_folderService.SortByPosition(CurrentFolder, false);
 		InitFilters();
 		OnPropertyChanged("Locations");
 	}
@@ -1679,7 +1716,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			return;
 		}
 
-		_ = _folderService.SortByPosition(destinationFolder, false);
+		_folderService.SortByPosition(destinationFolder, false);
 		InitFilters();
 		OnPropertyChanged("CurrentFolder");
 	}
@@ -1703,7 +1740,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		}
 		foreach (Plan plan2 in list)
 		{
-			_ = _folderService.AddPlan(destinationFolder, plan2);
+			_folderService.AddPlan(destinationFolder, plan2);
 		}
 	}
 
@@ -1727,7 +1764,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			{
 				_folderService.Remove(folder.Parent, folder);
 				folder.Order = folder2.Order;
-				_ = _folderService.AddFolder(destinationFolder, folder);
+				_folderService.AddFolder(destinationFolder, folder);
 			}
 		}
 	}
@@ -1743,7 +1780,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		}
 		catch (Exception ex)
 		{
-			ExceptionManager.HandleException(ex, logExceptionToFile: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 		}
 		finally
 		{

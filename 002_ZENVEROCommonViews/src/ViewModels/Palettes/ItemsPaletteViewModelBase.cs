@@ -3,7 +3,6 @@ using ZENVERO.BusinessLogic.Services;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.Languages.Services.Interfaces;
 using ZENVERO.Models.Models;
-using ZENVERO.Utils.Helpers;
 using ZENVERO.Utils.ViewModels;
 using GongSolutions.Wpf.DragDrop;
 using System;
@@ -14,12 +13,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using ZENVERO.CommonViews.ViewModels.Generic;
-using BELNOVIK.SWITCH.Airbrake;
-using BELNOVIK.SWITCH.Airbrake.Model;
-using ExtendedButtons;
 
 using System.Windows.Controls;
-using ZENVERO.Models.Enum;
 using ZENVERO.BusinessLogic;
 using System.ComponentModel;
 
@@ -426,7 +421,7 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
         /// A null library entry keeps the current trade, and a null description keeps the current
         /// description; the observation is saved in every case.
         /// </summary>
-        public void ChangeTradeAndObservation(CommonObservation commonObs, string newDesign)
+        public void ChangeTradeAndObservation(CommonObservation commonObs, string newDesign = null)
         {
             //check trade
             if (commonObs != null)

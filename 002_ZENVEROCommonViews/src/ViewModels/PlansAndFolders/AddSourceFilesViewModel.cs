@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Caliburn.Micro;
-using ZENVERO.BusinessLogic.Services.Implementations;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.CommonViews.ViewModels.Generic;
 using ZENVERO.Languages.Services.Interfaces;
@@ -248,18 +247,22 @@ namespace ZENVERO.CommonViews.ViewModels.PlansAndFolders
                 return;
             }
 
-            // In single-select mode the list is cleared before the dropped files are added.
-            if (!IsMultiSelect)
-            {
-                Plans.Clear();
-            }
             var filePaths = (string[])dataObject.GetData(DataFormats.FileDrop, true);
             foreach (var filePath in filePaths)
             {
-                // A path that is not allowed, already queued or fails the check goes to the error
-                // dialog, so duplicates raise an error here.
-                if (_planService.IsUploadAutorized(filePath) && !IsAlreadyPresent(filePath) && IsDwgOk(filePath))
+                // As in AddPlans, a path that is not allowed or already queued is skipped, and only
+                // one that fails the check goes to the error dialog.
+                if (!_planService.IsUploadAutorized(filePath) || IsAlreadyPresent(filePath))
                 {
+                    continue;
+                }
+                if (IsDwgOk(filePath))
+                {
+                    // In single-select mode an accepted file replaces the earlier one.
+                    if (!IsMultiSelect)
+                    {
+                        Plans.Clear();
+                    }
                     var fileInfo = new FileInfo(filePath);
                     Plans.Add(fileInfo);
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Data;
 using Caliburn.Micro;
-using ZENVERO.Languages.Services.Implementations;
 using ZENVERO.Languages.Services.Interfaces;
 using ZENVERO.Models.Models;
 using ZENVERO.Utils.ViewModels;

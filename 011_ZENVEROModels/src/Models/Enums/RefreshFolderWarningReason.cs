@@ -11,6 +11,7 @@ namespace ZENVERO.Models.Models.Enums
 		PlanMoved,
 		FolderRemoved,
 		LayerRemoved,
-		LayerRenamed
+		LayerRenamed,
+		Ok
 	}
 }
