@@ -184,14 +184,14 @@ namespace ZENVERO.Acad.Utils
             return null;
         }
         
-        public static string GetRealPath(Database database)
+        public static string GetRealPath(this Database database)
         {
             // For a file path that contains "appdata" in any letter case, the name the drawing was
             // opened from is reported instead.
             return database.Filename.ToLower().Contains("appdata") ? database.OriginalFileName : database.Filename;
         }
 
-        public static Matrix3d GetUcsMatrix(Database database)
+        public static Matrix3d GetUcsMatrix(this Database database)
         {
             var origin = database.Ucsorg;
             var xAxis = database.Ucsxdir;
@@ -203,7 +203,7 @@ namespace ZENVERO.Acad.Utils
             return matrix.Inverse();
         }
 
-        public static ObjectId GetObjectId(Database database, long handleValue)
+        public static ObjectId GetObjectId(this Database database, long handleValue)
         {
             try
             {
@@ -267,7 +267,7 @@ namespace ZENVERO.Acad.Utils
             return ms;
         }
 
-        public static MText GetPolylineUniqueText(Polyline polyline, List<MText> texts)
+        public static MText GetPolylineUniqueText(this Polyline polyline, List<MText> texts)
         {
             MText suitableText = null;
             bool found = false;
@@ -347,7 +347,7 @@ namespace ZENVERO.Acad.Utils
 
         private static readonly double _defaultTextSize = 0.45;
         
-        public static void AutoStyleHeight(Database database)
+        public static void AutoStyleHeight(this Database database)
         {
             using(Transaction transaction = database.TransactionManager.StartTransaction())
             {
@@ -451,7 +451,7 @@ namespace ZENVERO.Acad.Utils
             }
         }
         
-        public static void SetUcs(Editor editor, Point3d startPt, Matrix3d currentUcs, Point3d endPt)
+        public static void SetUcs(this Editor editor, Point3d startPt, Matrix3d currentUcs, Point3d endPt)
         {
             startPt = startPt.TransformBy(currentUcs);
             endPt = endPt.TransformBy(currentUcs);

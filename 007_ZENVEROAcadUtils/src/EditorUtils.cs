@@ -113,7 +113,7 @@ namespace ZENVERO.Acad.Utils
         /// <param name="wcsStartPt">first point</param>
         /// <param name="wcsEndPt">second point</param>
         /// <returns>result status</returns>
-        public static bool GetPairOfPoint(Editor editor, out Point3d wcsStartPt, out Point3d wcsEndPt)
+        public static bool GetPairOfPoint(this Editor editor, out Point3d wcsStartPt, out Point3d wcsEndPt)
         {
             // Both points are returned in WCS; each is converted from the UCS value the prompt
             // returns.
@@ -362,7 +362,7 @@ namespace ZENVERO.Acad.Utils
         /// </summary>
         /// <param name="document">model document</param>
         /// <returns>true</returns>
-        public static bool QuickSave(Document document)
+        public static bool QuickSave(Document document = null)
         {
             try
             {
@@ -420,7 +420,7 @@ namespace ZENVERO.Acad.Utils
         /// <param name="message">message of user</param>
         /// <param name="acceptSpaces">accept spaces</param>
         /// <returns>user string</returns>
-        public static string GetString(Editor editor, string message, bool acceptSpaces = false)
+        public static string GetString(this Editor editor, string message, bool acceptSpaces = false)
         {
             PromptStringOptions pso = new PromptStringOptions(message);
             if (acceptSpaces)
@@ -451,7 +451,7 @@ namespace ZENVERO.Acad.Utils
         /// <param name="document">current document</param>
         /// <param name="method">method</param>
         /// <returns>true</returns>
-        public static bool SetImpliedSelection(Document document, Func<Database, Transaction, ObjectIdCollection, bool> method)
+        public static bool SetImpliedSelection(this Document document, Func<Database, Transaction, ObjectIdCollection, bool> method)
         {
             Database database = document.Database;
             Editor editor = document.Editor;
@@ -586,7 +586,7 @@ namespace ZENVERO.Acad.Utils
         /// Dialog box to get a value of size
         /// </summary>
         /// <returns>value</returns>
-        public static PromptDoubleResult GetSizeInputValue(Document document, string message)
+        public static PromptDoubleResult GetSizeInputValue(this Document document, string message)
         {
             // Rejects zero, negative values and an empty reply, so an OK result always holds a
             // value greater than zero.

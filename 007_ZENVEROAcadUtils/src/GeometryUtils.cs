@@ -451,7 +451,7 @@ namespace ZENVERO.Acad.Utils
         /// closing edge from the last vertex back to vertex 0 is always included, even when the
         /// polyline is not Closed. A point lying on a vertex gives Atan2(0,0), which is 0.
         /// </summary>
-        public static bool IsPointInPolyline(Polyline pl, Point3d point)
+        public static bool IsPointInPolyline(this Polyline pl, Point3d point)
         {
             int count = pl.NumberOfVertices;
 

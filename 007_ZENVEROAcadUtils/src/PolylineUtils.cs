@@ -42,7 +42,7 @@ namespace ZENVERO.Acad.Utils
             return poly;
         }
         // getPoint at intersection if exist - or basePoint
-        public static Point3d GetPointNearAtIntersectPolyAndDirection(Polyline poly, Vector3d vect, Point3d PtBase)
+        public static Point3d GetPointNearAtIntersectPolyAndDirection(this Polyline poly, Vector3d vect, Point3d PtBase)
         {
             Point3d intersectPointComplete = PtBase;
             double minDist = double.PositiveInfinity;
