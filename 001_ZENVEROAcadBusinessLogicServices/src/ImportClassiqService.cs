@@ -1,3 +1,4 @@
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Services.Interfaces;

@@ -89,6 +89,17 @@ public class PolylineService : IPolylineService
         }
     }
 
+    /// <summary>
+    /// Unites the polylines into one region and replaces them with the polylines of its outline,
+    /// in model space, within the caller's transaction.
+    /// </summary>
+    public void Merge(Database database, Transaction transaction, List<Polyline> polylines)
+    {
+        _fc1Logger.Information(FC1LoggerForWhat.Acad, $"PolylineService/Merge for {polylines.Count} polylines");
+        var ms = transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForWrite) as BlockTableRecord;
+        GeometryUtils.MergePolylines(transaction, ms, polylines);
+    }
+
     public void AddPolyline(Database database)
     {
         _fc1Logger.Information(FC1LoggerForWhat.Acad, "PolylineService/AddPolyline");

@@ -13,7 +13,6 @@ namespace ZENVERO.Acad.BusinessLogic.Services
     using ZENVERO.BusinessLogic.Services;
     using ZENVERO.BusinessLogic.Services.Interfaces;
     using ZENVERO.Models.Models;
-    using static ZENVERO.Resources.Classes.GlobalizationManager;
 
     /// <summary>
     /// TextService.

@@ -10,13 +10,7 @@ using System.Threading.Tasks;
 using Autodesk.AutoCAD.ApplicationServices;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Acad.Utils;
-using ZENVERO.Acad.Utils.Extensions.ApplicationServices;
-using ZENVERO.Acad.Utils.Extensions.DatabaseServices;
-using ZENVERO.Acad.Utils.Extensions.Editor;
 using ZENVERO.Acad.Utils.Extensions.GeometryExtensions;
-using ZENVERO.Acad.Utils.Extensions.GraphicsInterface;
-using ZENVERO.Acad.Utils.Extensions.LayoutManager;
-using ZENVERO.Acad.Utils.Helpers;
 using ZENVERO.BusinessLogic.Services;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Utils;
@@ -35,8 +29,6 @@ using ZENVERO.Models.Dtos.Smartzoning;
 using ZENVERO.Models.Enums.Forge;
 using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.EditorInput;
-using ZENVERO.Acad.Utils.Extensions.DatabaseServices.Filters;
-using ZENVERO.Acad.Utils.Extensions.ToolStrip;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 
@@ -990,7 +982,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Communication, $"ZoningService/CreatePartitioning plan={plan.Id}");
             Folder folder = _folderService.CreateFolder(project, plan.Parent, plan.Name);
             if (!plan.IsFromGed)
-                _ = _planService.DeletePlanSave(project.Id, plan, _loginService.CurrentUser.AccessToken);
+                _planService.DeletePlanSave(project.Id, plan, _loginService.CurrentUser.AccessToken);
             if (folder.Zoning == null)
                 AddZoningFile(project, folder);
             // The downloaded media copy is preferred over the plan's own file when it exists on
@@ -2142,7 +2134,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             MediaResource folderMedia = folder.MediaResource;
             if (folderMedia == null) return false;
-            await _mediaService.GetImage(folderMedia, _loginService.CurrentUser.AccessToken, writeToDisk: true, useCache: true, projectId: project.Id, returnStream: true);
+            await _mediaService.GetImage(folderMedia, _loginService.CurrentUser.AccessToken, overwriteOnlyIfNewest: true, subPath: project.Id);
             Zoning zoningWithoutOpen = LoadWithoutOpen(project, folder);
             if (zoningWithoutOpen == null) return true;
             foreach (Zone zone in zoningWithoutOpen.Zones)
@@ -2151,7 +2143,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 if (plan == null) return false;
                 MediaResource media = plan.MediaResource;
                 if (media == null) return false;
-                await _mediaService.GetImage(media, _loginService.CurrentUser.AccessToken, writeToDisk: true, useCache: true, projectId: project.Id, returnStream: true);
+                await _mediaService.GetImage(media, _loginService.CurrentUser.AccessToken, overwriteOnlyIfNewest: true, subPath: project.Id);
                 if (!System.IO.File.Exists(media.DownloadedPath)) return false;
             }
             return true;
@@ -2201,7 +2193,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             if (textHeight > 0)
                 text.TextHeight = textHeight;
             ((BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForWrite)).AppendEntity(text);
-            _ = transaction.AddNewlyCreatedDBObject(text, true);
+            transaction.AddNewlyCreatedDBObject(text, true);
             return text;
         }
 
@@ -2218,7 +2210,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             Point3d min = database.Extmin;
             Extents3d extent3d = new();
             extent3d.Set(min, max);
-            _ = extent3d.TransformBy(matDcsToWcs.Inverse());
+            extent3d.TransformBy(matDcsToWcs.Inverse());
             Point2d center = new((extent3d.MaxPoint.X + extent3d.MinPoint.X) * 0.5, (extent3d.MaxPoint.Y + extent3d.MinPoint.Y) * 0.5);
             double width = extent3d.MaxPoint.X - extent3d.MinPoint.X;
             double height = extent3d.MaxPoint.Y - extent3d.MinPoint.Y;
@@ -2268,13 +2260,13 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 if (oldFolder.MediaResource != null)
                 {
                     string folderMediaPath = Path.Combine(migratePath, Guid.NewGuid().ToString());
-                    Task.Run(() => _mediaService.GetImage(oldFolder.MediaResource, token, writeToDisk: true, useCache: false, folderMediaPath: folderMediaPath, returnStream: true)).GetAwaiter().GetResult();
+                    Task.Run(() => _mediaService.GetImage(oldFolder.MediaResource, token, fileName: folderMediaPath)).GetAwaiter().GetResult();
                     _folderService.AttachImageFolderSave(newProjectId, newFolder, folderMediaPath, oldFolder.MediaResource.MimeType, token);
                 }
                 if (oldFolder.ZoningMedia != null)
                 {
                     string zoningZipPath = Path.Combine(migratePath, Guid.NewGuid().ToString());
-                    Task.Run(() => _mediaService.GetImage(oldFolder.ZoningMedia, token, writeToDisk: true, useCache: false, folderMediaPath: zoningZipPath, returnStream: true)).GetAwaiter().GetResult();
+                    Task.Run(() => _mediaService.GetImage(oldFolder.ZoningMedia, token, fileName: zoningZipPath)).GetAwaiter().GetResult();
                     AttachZoningFolderSave(newProject, newFolder, zoningZipPath);
                 }
             }
@@ -2286,7 +2278,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     if (!Directory.Exists(planFolder))
                         Directory.CreateDirectory(planFolder);
                     string planMediaPath = Path.Combine(planFolder, Path.GetFileNameWithoutExtension(oldPlan.Name));
-                    Task.Run(() => _mediaService.GetImage(oldPlan.MediaResource, token, writeToDisk: true, useCache: false, folderMediaPath: planMediaPath, returnStream: true)).GetAwaiter().GetResult();
+                    Task.Run(() => _mediaService.GetImage(oldPlan.MediaResource, token, fileName: planMediaPath)).GetAwaiter().GetResult();
                     FileInfo file = new FileInfo(planMediaPath);
                     // A plan whose parent folder was not migrated gets a null parent.
                     var newParent = oldPlan.ParentId.Equals(Guid.Empty) ? newProject.Root : migrateFolders.FirstOrDefault(x => x.Item1.Equals(oldPlan.ParentId))?.Item2;

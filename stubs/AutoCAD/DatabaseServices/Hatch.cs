@@ -38,6 +38,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public HatchLoopTypes LoopTypeAt(int index) => loopTypes[index];
+
+        /// <summary>The loop as a polyline in the hatch's plane (its boundary points, straight segments).</summary>
+        public HatchLoop GetLoopAt(int index)
+        {
+            var loop = new HatchLoop(loopTypes[index]);
+            var plane = new Plane(Point3d.Origin, Normal);
+            foreach (var p in loops[index]) loop.Polyline.Add(new BulgeVertex(p.Convert2d(plane), 0));
+            return loop;
+        }
         public ObjectIdCollection GetAssociatedObjectIds() => new ObjectIdCollection(associatedIds.ToArray());
         public void RemoveAssociatedObjectIds() => associatedIds.Clear();
         public void EvaluateHatch(bool underEstimateNumLines) { }

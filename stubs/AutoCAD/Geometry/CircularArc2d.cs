@@ -5,7 +5,7 @@ namespace Autodesk.AutoCAD.Geometry
     /// Circular arc: angles start at the X axis and run counter-clockwise, or clockwise when IsClockWise;
     /// EndAngle is always above StartAngle (sweep = EndAngle - StartAngle).
     /// </summary>
-    public class CircularArc2d
+    public class CircularArc2d : Curve2d
     {
         public CircularArc2d(Point2d center, double radius) : this(center, radius, 0, 2 * Math.PI, false) { }
 

@@ -1,7 +1,7 @@
 // Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
 namespace Autodesk.AutoCAD.Geometry
 {
-    public class LineSegment2d
+    public class LineSegment2d : Curve2d
     {
         public LineSegment2d(Point2d start, Point2d end) { StartPoint = start; EndPoint = end; }
         public Point2d StartPoint { get; }

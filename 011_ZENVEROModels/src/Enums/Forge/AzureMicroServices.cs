@@ -1,0 +1,11 @@
+namespace ZENVERO.Models.Enums.Forge
+{
+  /// <summary>
+  /// Names of the micro-service endpoints, used through nameof as keys of
+  /// IPluginContextService.GetAPiEndPoint.
+  /// </summary>
+  public enum AzureMicroServices
+  {
+    apiSendToForge,
+  }
+}

@@ -1,0 +1,9 @@
+// Part of the AutoCAD stand-in (stubs/AutoCAD): stands in for AutoCAD's .NET API, written from the project's callers.
+using System.Collections.ObjectModel;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class BulgeVertexCollection : Collection<BulgeVertex>
+    {
+    }
+}
