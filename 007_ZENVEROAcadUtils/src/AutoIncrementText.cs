@@ -62,8 +62,9 @@ public class AutoIncrementText
     }
 
     /// <summary>
-    /// Numbers compare by value; letter runs compare by length first and then from the last
-    /// character backwards, so "AA" beats "Z". A number against letters is never higher.
+    /// Numbers compare by value; letter runs compare by length first and then from the first
+    /// character, as IncrementKey counts them, so "AA" beats "Z" and "BA" beats "AZ". A number
+    /// against letters is never higher.
     /// </summary>
     private bool IsHigherValue(string toIncrement, string previousEntry)
     {
@@ -77,7 +78,7 @@ public class AutoIncrementText
 
             if (toIncrement.Length < previousEntry.Length) return false;
 
-            for (var i = toIncrement.Length - 1; i >= 0; i--)
+            for (var i = 0; i < toIncrement.Length; i++)
                 if (toIncrement[i] != previousEntry[i])
                     return toIncrement[i] > previousEntry[i];
         }

@@ -238,6 +238,8 @@ namespace ZENVERO.Acad.Utils
                 ms.Location = dbText.Position;
                 ms.Contents = dbText.TextString;
                 ms.Height = dbText.Height;
+                // The MText stays on the text's layer, so the layer filter below still finds it.
+                ms.Layer = dbText.Layer;
                 // Changing the attachment this way moves Location, so the text keeps its place on
                 // screen.
                 ms.SetAttachmentMovingLocation(AttachmentPoint.MiddleCenter);
