@@ -45,7 +45,8 @@ namespace ZENVERO.Acad.Utils
             string layerName,
             bool isOff = false,
             bool isPlottable = true,
-            Color color = null)
+            Color color = null,
+            bool isLocked = false)
         {
             LayerTable oLayerTable = (LayerTable)transaction.GetObject(database.LayerTableId, OpenMode.ForWrite);
             if (!oLayerTable.Has(layerName))
@@ -55,6 +56,7 @@ namespace ZENVERO.Acad.Utils
                 oLayerRecord.Name = layerName;
                 oLayerRecord.IsOff = isOff;
                 oLayerRecord.IsPlottable = isPlottable;
+                oLayerRecord.IsLocked = isLocked;
                 if (color != null)
                 {
                     oLayerRecord.Color = color;
