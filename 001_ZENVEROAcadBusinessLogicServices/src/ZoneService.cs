@@ -592,8 +592,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
                 if (!innerPolyline.Closed)
                 {
-                    // Closed is set without UpgradeOpen, so islands must already be open for
-                    // write. Each island is then closed in the drawing itself.
+                    // Islands come opened for read, so each is opened for write and closed in
+                    // the drawing itself.
+                    if (!innerPolyline.IsWriteEnabled)
+                        innerPolyline.UpgradeOpen();
                     innerPolyline.Closed = true;
                 }
 

@@ -396,13 +396,13 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             {
                 try
                 {
-                    Polyline polyline = transaction.GetObject(objectId, OpenMode.ForRead, false) as Polyline;
+                    Polyline polyline = transaction.GetObject(objectId, OpenMode.ForWrite, false) as Polyline;
                     if (polyline != null && polyline.Layer == "ZONING"
                         && !IsObjectInLocalisation(zoning, database, polyline.ObjectId)
                          && polyline.NumberOfVertices > 2)
                     {
-                        // The elevation is flattened to 0 on the opened object so that later 2D
-                        // containment tests compare polylines on one plane.
+                        // The elevation is flattened to 0 on the object, opened for write, so that
+                        // later 2D containment tests compare polylines on one plane.
                         polyline.Elevation = 0;
                         polylines.Add(polyline);
                     }

@@ -21,6 +21,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Add(SymbolTableRecord value)
         {
             if (database == null) throw new Runtime.Exception(ErrorStatus.NotApplicable, "The table is not in a database.");
+            // An anonymous or layout block name ("*U", "*Paper_Space2") is a pattern: a taken one gets the next free number.
+            if (value is BlockTableRecord && value.Name.StartsWith("*", StringComparison.Ordinal) && Has(value.Name))
+            {
+                var stem = value.Name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+                value.Name = stem + Enumerable.Range(1, records.Count + 1).First(n => !Has(stem + n));
+            }
             if (Has(value.Name)) throw new Runtime.Exception(ErrorStatus.DuplicateKey, "Duplicate record name " + value.Name);
             database.TransactionManager.TopTransaction?.Track(this, true);
             var id = database.AddObject(value, ObjectId);

@@ -51,13 +51,12 @@ namespace ElneRio.Commands.Zoning
         /// </summary>
         private static bool SelectObjectsForZoning(Database database, Transaction transaction, ObjectIdCollection idsCollection)
         {
-            var blockModel = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForWrite);
+            var blockModel = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForRead);
             foreach (var objId in blockModel)
             {
-                // Every model space object is opened for write twice, once for each type test.
-                // Objects on locked layers can make a write open fail.
-                var polyline = transaction.GetObject(objId, OpenMode.ForWrite, false) as Polyline;
-                var mText = transaction.GetObject(objId, OpenMode.ForWrite, false) as MText;
+                // Objects are only read, so objects on locked layers are selected too.
+                var polyline = transaction.GetObject(objId, OpenMode.ForRead, false) as Polyline;
+                var mText = transaction.GetObject(objId, OpenMode.ForRead, false) as MText;
                 if (polyline != null && string.Equals(polyline.Layer, "ZONING", System.StringComparison.InvariantCultureIgnoreCase))
                 {
                     idsCollection.Add(polyline.ObjectId);
@@ -87,10 +86,10 @@ namespace ElneRio.Commands.Zoning
         /// </summary>
         private bool SelectTextsForZoning(Database database, Transaction transaction, ObjectIdCollection idsCollection)
         {
-            var blockModel = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForWrite);
+            var blockModel = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForRead);
             foreach (var objId in blockModel)
             {
-                var mText = transaction.GetObject(objId, OpenMode.ForWrite, false) as MText;
+                var mText = transaction.GetObject(objId, OpenMode.ForRead, false) as MText;
                 if (mText != null && string.Equals(mText.Layer, "ZONING", System.StringComparison.InvariantCultureIgnoreCase))
                 {
                     idsCollection.Add(mText.ObjectId);
