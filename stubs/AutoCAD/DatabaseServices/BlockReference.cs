@@ -9,7 +9,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> attributeIds = new();
         internal List<DynamicBlockReferenceProperty> dynamicProperties = new();
 
-        public BlockReference(Point3d position, ObjectId blockTableRecord) { Position = position; BlockTableRecord = blockTableRecord; }
+        public BlockReference(Point3d position, ObjectId blockTableRecord)
+        {
+            Position = position; BlockTableRecord = blockTableRecord;
+            if (blockTableRecord.Database?.Find(blockTableRecord.Handle.Value) is BlockTableRecord { dynamicProperties: { } definitions })
+                dynamicProperties = definitions.Select(p => new DynamicBlockReferenceProperty(p.PropertyName, p.Value, p.ReadOnly)).ToList();
+        }
 
         public Point3d Position { get; set; }
         public double Rotation { get; set; }

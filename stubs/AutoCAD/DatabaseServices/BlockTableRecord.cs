@@ -12,6 +12,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> entities = new();
         internal bool isXref;
         internal ObjectId drawOrderTableId;
+        /// <summary>Dynamic properties of the block (with their default values), which each new reference of it gets.</summary>
+        internal List<DynamicBlockReferenceProperty> dynamicProperties = new();
         [NonSerialized] private Database xrefDatabase;
 
         public Point3d Origin { get; set; }
@@ -27,7 +29,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Database XrefDatabase => IsResolved ? xrefDatabase : null;
         public Database GetXrefDatabase(bool incrementUnloadCount) => XrefDatabase;
         public bool HasAttributeDefinitions => Entities().Any(e => e is AttributeDefinition);
-        public bool IsDynamicBlock => false;
+        public bool IsDynamicBlock => dynamicProperties?.Count > 0;
 
         [ThreadStatic] private static int resolveDepth;
 

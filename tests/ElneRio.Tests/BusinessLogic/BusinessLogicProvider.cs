@@ -14,21 +14,23 @@ using ZENVERO.Languages.Services.Interfaces;
 namespace ElneRio.Tests.BusinessLogic;
 
 /// <summary>
-/// The services registered as PluginBootstrapper registers them, with the mapper of 008's profile,
+/// The services registered as PluginBootstrapper registers them (the AutoCAD-side ones through
+/// register), with the mapper of 008's profile,
 /// and the settings and logger set up as Plugin.Initialize does.
 /// </summary>
 internal static class BusinessLogicProvider
 {
-    public static ServiceProvider Build()
+    public static ServiceProvider Build(Action<IServiceCollection> register = null)
     {
         var mapper = new MapperConfiguration(e => e.AddProfile<AutoMapperProfile>()).CreateMapper();
-        var provider = new ServiceCollection()
+        var services = new ServiceCollection()
             .AddTransient(_ => mapper)
             .AddLanguagesServices()
             .AddUtilsServices()
             .AddBusinessLogicServices()
-            .AddAirbrakeService(new AirbrakeConfig())
-            .BuildServiceProvider();
+            .AddAirbrakeService(new AirbrakeConfig());
+        register?.Invoke(services);
+        var provider = services.BuildServiceProvider();
         var settings = provider.GetRequiredService<ISettingsService>();
         settings.SetVersion(new Version(1, 0, 0));
         settings.SetSoftware(Software.Belnovik);
