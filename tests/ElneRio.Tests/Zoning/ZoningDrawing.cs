@@ -1,14 +1,15 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using ZENVERO.BusinessLogic.Utils.Helpers;
 using ZENVERO.Models.Models;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace ElneRio.Tests.ZoningJobs;
 
 /// <summary>
-/// A user's zoning drawing in millimetres, as the plug-in keeps it in the folder cache (layers XREF and
-/// ZONING): on ZONING, an office (MText) with a storeroom island, and a corridor labelled with a DBText.
+/// A user's zoning drawing in millimetres, made from the plug-in's Zoning.dwt as AddZoningFile makes it:
+/// on layer ZONING, an office (MText) with a storeroom island, and a corridor labelled with a DBText.
 /// </summary>
 internal sealed class ZoningDrawing : IDisposable
 {
@@ -21,13 +22,12 @@ internal sealed class ZoningDrawing : IDisposable
 
     public ZoningDrawing(bool open = true)
     {
-        using (var db = new Database(true, true))
+        File.Copy(FileUtils.GetResourceFilePath("Zoning.dwt"), Path);
+        using (var db = new Database(false, true))
         {
+            db.ReadDwgFile(Path, FileShare.ReadWrite, false, "");
             using (var tr = db.TransactionManager.StartTransaction())
             {
-                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite);
-                layers.Add(new LayerTableRecord { Name = "ZONING" });
-                layers.Add(new LayerTableRecord { Name = "XREF" });
                 var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
                 long Add(Entity e) { e.Layer = "ZONING"; ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true); return e.Handle.Value; }
                 Office = Add(Rect(0, 0, 5000, 4000));
@@ -71,31 +71,6 @@ internal sealed class ZoningDrawing : IDisposable
     {
         using var tr = Database.TransactionManager.StartTransaction();
         return ((DBDictionary)tr.GetObject(Database.LayoutDictionaryId, OpenMode.ForRead)).Cast<DBDictionaryEntry>().Select(e => e.Key).ToList();
-    }
-
-    /// <summary>
-    /// The layout template the plug-in ships in Resources: layout "FC-Layout" with its main viewport,
-    /// 300 wide at the 2.32 ratio that zone and sector layouts look for.
-    /// </summary>
-    public static void EnsureLayoutTemplate()
-    {
-        var path = ZENVERO.BusinessLogic.Utils.Helpers.FileUtils.GetResourceFilePath("FC-Layout.dwg");
-        if (File.Exists(path)) return;
-        using var db = new Database(true, true);
-        using (var tr = db.TransactionManager.StartTransaction())
-        {
-            var sheet = new BlockTableRecord { Name = "*Paper_Space1" };
-            ((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite)).Add(sheet);
-            tr.AddNewlyCreatedDBObject(sheet, true);
-            var viewport = new Viewport { CenterPoint = new Point3d(200, 140, 0), Width = 300, Height = 300 / 2.32 };
-            sheet.AppendEntity(viewport);
-            tr.AddNewlyCreatedDBObject(viewport, true);
-            var layout = new Layout { LayoutName = "FC-Layout" };
-            layout.AddToLayoutDictionary(db, sheet.ObjectId);
-            tr.AddNewlyCreatedDBObject(layout, true);
-            tr.Commit();
-        }
-        db.SaveAs(path, DwgVersion.Current);
     }
 
     /// <summary>Auto-zoning as FZAZONING runs it.</summary>

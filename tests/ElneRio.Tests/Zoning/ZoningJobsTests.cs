@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using BELNOVIK.Switch.Utils.Extensions;
-using Microsoft.Extensions.DependencyInjection;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Acad.Utils;
 using ZENVERO.BusinessLogic.Services.Interfaces;
@@ -11,12 +10,10 @@ namespace ElneRio.Tests.ZoningJobs;
 
 // The zoning jobs of ZoningCommands, ZoningToolsCommands and the browser palette, through the services
 // they call with the arguments they pass, on a user's drawing opened as a stand-in document.
-public class ZoningJobsTests
+[Collection(AcadServices.AcadDocuments.Name)]
+public class ZoningJobsTests : AcadServices.AcadDocumentTest
 {
-    private static readonly ServiceProvider Provider = ZoningProvider.Build();
-    private readonly IZoningService _zoning = Provider.GetRequiredService<IZoningService>();
-
-    static ZoningJobsTests() => ZoningDrawing.EnsureLayoutTemplate();
+    private IZoningService _zoning => Service<IZoningService>();
 
     private static string Layer(Zone zone, string kind) => $"ZENVERO-{kind}-Zone-{zone.Name.CleanFileNameAndAccents()}-{zone.Id}";
 
@@ -162,37 +159,33 @@ public class ZoningJobsTests
     public void Zones_take_the_colour_of_their_names_keyword(string locale, string name, string rgb)
     {
         Project.Instance.Locale = locale;
-        Assert.Equal(rgb, Provider.GetRequiredService<IZoneColorService>().GetZoneColor(new Zone { Name = name }).ColorNameForDisplay);
+        Assert.Equal(rgb, Service<IZoneColorService>().GetZoneColor(new Zone { Name = name }).ColorNameForDisplay);
         Project.Instance.Locale = "en";
     }
 
-    // The browser palette saves the zoning into its drawing whether open or not (Save(zoning)) and
-    // reads it from the folder cache without opening it (LoadWithoutOpen).
+    // The browser palette's new zoning: AddZoningFile puts the template in the folder cache, the master
+    // plan is set (SetMasterPlan), Save(zoning) writes into the closed drawing; LoadWithoutOpen reads it
+    // back from the folder cache without opening it.
     [Fact]
     public void A_zoning_saved_into_its_closed_drawing_loads_back_without_opening_it()
     {
         var project = new Project { Id = Guid.NewGuid().ToString() };
         var folder = new Folder { Name = "Level 1" };
-        var path = Path.GetFullPath(_zoning.GetDrawingFilePath(project, folder));
         try
         {
-            using (var drawing = new ZoningDrawing(open: false))
-            {
-                File.Copy(drawing.Path, path);
-                drawing.Zoning.DrawingFile = new FileInfo(path);
-                drawing.Zoning.Zones.Add(new Zone { Name = "Hall", TextId = drawing.OfficeText, PolylineId = drawing.Office });
-                _zoning.Save(drawing.Zoning);
-                folder.Zoning = drawing.Zoning;
-            }
+            _zoning.AddZoningFile(project, folder);
+            folder.Zoning.MasterLayer = new MasterLayer();
+            folder.Zoning.Zones.Add(new Zone { Name = "Hall", TextId = 42 });
+            _zoning.Save(folder.Zoning);
 
             var loaded = _zoning.LoadWithoutOpen(project, folder);
-            Assert.Equal((folder.Zoning.Id, path), (loaded.Id, loaded.DrawingFile.FullName));
+            Assert.Equal((folder.Id.ToString(), Path.GetFullPath(_zoning.GetDrawingFilePath(project, folder))), (loaded.Id, loaded.DrawingFile.FullName));
             Assert.Equal(folder.Zoning.Zones.Select(z => (z.Id, z.Name, z.TextId)), loaded.Zones.Select(z => (z.Id, z.Name, z.TextId)));
             Assert.Null(_zoning.LoadWithoutOpen(project, new Folder { Name = "Level 2" }));
         }
         finally
         {
-            Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(path)), true);
+            Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(_zoning.GetDrawingFilePath(project, folder))), true);
         }
     }
 
