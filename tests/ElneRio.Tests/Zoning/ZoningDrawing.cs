@@ -73,6 +73,12 @@ internal sealed class ZoningDrawing : IDisposable
         return ((DBDictionary)tr.GetObject(Database.LayoutDictionaryId, OpenMode.ForRead)).Cast<DBDictionaryEntry>().Select(e => e.Key).ToList();
     }
 
+    public int Entities()
+    {
+        using var tr = Database.TransactionManager.StartTransaction();
+        return ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(Database), OpenMode.ForRead)).Cast<ObjectId>().Count();
+    }
+
     /// <summary>Auto-zoning as FZAZONING runs it.</summary>
     public void AutoZoning(ZENVERO.Acad.BusinessLogic.Services.Interfaces.IZoningService service)
     {

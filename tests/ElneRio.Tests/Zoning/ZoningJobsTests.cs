@@ -215,24 +215,55 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         Assert.True(drawing.Id(workHatch).IsErased && drawing.Id(band).IsErased && !drawing.Id(drawing.Office).IsErased);
     }
 
-    // The publish step: Export plots each zone layout and the sector layout, made from FC-Layout.dwg,
-    // to <zone id>.pdf and <zoning id>.pdf in the export folder, and leaves no export layout in the
-    // drawing. (GenerateFolderJson, which then writes <zoning id>.json, can't run here: the
-    // coordinates ZoneService.GetCoordinate reads are System.Windows points, from WPF's WindowsBase.)
+    // The browser palette's hatch switch (ShowHideAllHatch, CheckHasHatch) and its invalidation of a zone
+    // whose plan went away: the drawn outline and text move to the red DELETED layer.
     [Fact]
-    public void Export_writes_a_pdf_per_zone_layout_and_for_the_sector_layout()
+    public void The_palette_hides_and_shows_the_hatches_and_invalidates_a_zone()
+    {
+        using var drawing = new ZoningDrawing();
+        drawing.AutoZoning(_zoning);
+        var folder = new Folder { Zoning = drawing.Zoning };
+        var (zones, sectors) = (Service<IZoneService>(), Service<ISectorService>());
+
+        zones.ZoneHatchOnOff(folder.Zoning.Zones, folder, true);
+        sectors.SectorHatchOnOff(folder, true);
+        Assert.False(zones.CheckHasHatchOn(folder) || sectors.CheckHasHatchOn(folder));
+        zones.ZoneHatchOnOff(folder.Zoning.Zones, folder, false);
+        sectors.SectorHatchOnOff(folder, false);
+        Assert.True(zones.CheckHasHatchOn(folder) && sectors.CheckHasHatchOn(folder));
+
+        var corridor = folder.Zoning.Zones[0];
+        _zoning.InvalidateZone(folder.Zoning, corridor);
+        Assert.Equal(new[] { "Office 1" }, _zoning.Load(drawing.Database).Zones.Select(z => z.Name));
+        using var tr = drawing.Database.TransactionManager.StartTransaction();
+        Assert.Equal("DELETED", drawing.Read<Polyline>(tr, corridor.PolylineId).Layer);
+        Assert.Equal("DELETED", drawing.Read<MText>(tr, corridor.TextId).Layer);
+        Assert.DoesNotContain(drawing.Layers(), l => l.Contains("Corridor"));
+    }
+
+    // The publish step: Export plots each zone layout and the sector layout, made from FC-Layout.dwg,
+    // to <zone id>.pdf and <zoning id>.pdf in the export folder with each export strategy (publish:
+    // no work hatches; zone list: default; raw), and leaves the drawing as it was. (GenerateFolderJson,
+    // which then writes <zoning id>.json, can't run here: the coordinates ZoneService.GetCoordinate
+    // reads are System.Windows points, from WPF's WindowsBase.)
+    [Theory]
+    [InlineData(false, false)]
+    [InlineData(false, true)]
+    [InlineData(true, true)]
+    public void Export_writes_a_pdf_per_zone_layout_and_for_the_sector_layout(bool isRawExport, bool drawHatches)
     {
         using var drawing = new ZoningDrawing();
         drawing.AutoZoning(_zoning);
         var zoning = drawing.Zoning;
         var exportPath = Path.Combine(drawing.Dir, "Export");
+        var before = (drawing.Layouts().Count, drawing.Entities());
 
         using (drawing.Document.LockDocument())
-            _zoning.Export(zoning, drawing.Database, exportPath, null, true, false, false, true);
+            _zoning.Export(zoning, drawing.Database, exportPath, null, true, isRawExport, drawHatches, true);
 
         var expected = zoning.Zones.Select(z => z.Id + ".pdf").Append(zoning.Id + ".pdf").Order();
         Assert.Equal(expected, Directory.GetFiles(exportPath).Select(Path.GetFileName).Order());
         Assert.DoesNotContain(0L, zoning.Zones.Select(z => z.ViewportLayoutId).Append(zoning.Sector.ViewportId));
-        Assert.DoesNotContain(drawing.Layouts(), l => l.StartsWith("ZENVERO-"));
+        Assert.Equal(before, (drawing.Layouts().Count, drawing.Entities()));
     }
 }
