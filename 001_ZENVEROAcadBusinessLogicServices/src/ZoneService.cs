@@ -97,7 +97,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 zoning.DeletedZones.Remove(deletedZone);
             }
 
-            // IslandsId records every island passed in, including those the hatch builders skip.
+            // No islands (null) is an empty list. IslandsId records every island passed in,
+            // including those the hatch builders skip.
+            islands ??= new List<Entity>();
             foreach (var island in islands)
             {
                 zone.IslandsId.Add(island.ObjectId.Handle.Value);

@@ -82,6 +82,27 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         Assert.Equal("Office 1", drawing.Read<MText>(check, drawing.OfficeText).Contents);
     }
 
+    // Esc at the island prompt gives no island list (null), which IZoneService.AddZone takes for "no islands".
+    [Fact]
+    public void FZZONE_with_Esc_at_the_island_prompt_makes_a_zone_without_islands()
+    {
+        using var drawing = new ZoningDrawing();
+        var editor = drawing.Document.Editor;
+        editor.Input.Enqueue(drawing.Id(drawing.OfficeText));
+        editor.Input.Enqueue(drawing.Id(drawing.Office));
+
+        using (drawing.Document.LockDocument())
+        using (var tr = drawing.Database.TransactionManager.StartTransaction())
+        {
+            var text = (MText)EditorUtils.GetEntity(tr, editor, "text", typeof(MText));
+            var outline = EditorUtils.GetPolygone(tr, editor, "polyline");
+            _zoning.AddZone(drawing.Zoning, drawing.Database, tr, text, outline, EditorUtils.GetMultipleEntities(tr, editor, "islands", typeof(Polyline)));
+            tr.Commit();
+        }
+
+        Assert.Empty(Assert.Single(_zoning.Load(drawing.Database).Zones).IslandsId);
+    }
+
     [Fact]
     public void FZRESETZONING_removes_the_zones_their_layers_and_the_sector()
     {
