@@ -158,13 +158,12 @@ namespace ElneRio
 
             Application.SystemVariableChanged += ApplicationOnSystemVariableChanged;
 
-            // Documents already open only get the command handlers here, not
-            // ImpliedSelectionChanged, so selection highlighting works only in documents created
-            // later.
+            // Documents already open get the same handlers as those created later.
             foreach (Document doc in Application.DocumentManager)
             {
                 doc.CommandWillStart += Document_CommandWillStart;
                 doc.CommandEnded += Document_CommandEnded;
+                doc.ImpliedSelectionChanged += doc_ImpliedSelectionChanged;
             }
         }
 

@@ -266,7 +266,7 @@ namespace ElneRio
             seeItemsButtonId = _ribbonService.AddToggleCommandButton(addInTabId, belnovikPanelId, _multiLanguagesService.GetString("ribbon.see_items"), new ItemsToggleButton(), null, Images.RibSeePinDark);
             // The parameters button is created disabled and stays so until the items toggle turns
             // it on through ChangeseeItemsParamsIdIdButton.
-            seeItemsParamsIdId = _ribbonService.AddCommandButton(addInTabId, belnovikPanelId, _multiLanguagesService.GetString("ribbon.see_itemsParam"), new ItemsToggleButtonParam(), null, Images.RibSettingsDark, initialState: false);
+            seeItemsParamsIdId = _ribbonService.AddCommandButton(addInTabId, belnovikPanelId, _multiLanguagesService.GetString("ribbon.see_itemsParam"), new ItemsToggleButtonParam(), null, Images.RibSettingsDark, isEnable: false);
             ChangeseeItemsParamsIdIdButton(false);
             // The separators keep their ids so UpdateRibbonTheme can hide them with the buttons
             // they group.
@@ -333,8 +333,8 @@ namespace ElneRio
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeDocumentsButtonId, Images.RibSeeDocLight);
                 }
 
-                // The documents button stays as it was when logged out, while the other project
-                // buttons and both separators are hidden.
+                // Logged in, the project buttons and both separators are shown; logged out, they
+                // are hidden.
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeInWebButtonId, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, refreshButtonId, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, countButtonId, true);
@@ -356,6 +356,7 @@ namespace ElneRio
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsParamsIdId, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, separ1, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, separ2, false);
+                _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeDocumentsButtonId, false);
 
                 // Update login button text to login
                 _ribbonService.SetButtonText(addInTabId, belnovikPanelId, loginButtonId, _multiLanguagesService.GetString("ribbon.disconnected.login"));

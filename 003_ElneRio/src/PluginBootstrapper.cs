@@ -14,6 +14,7 @@ using ZENVERO.BusinessLogic.Utils.Helpers;
 using ZENVERO.CommonViews.Extensions;
 using ZENVERO.CommonViews.ViewModels.Authentication;
 using ZENVERO.Languages.Services.Interfaces;
+using ZENVERO.Utils.Helper;
 using ElneRio.Extensions;
 using Hangfire;
 using Hangfire.MemoryStorage;
@@ -140,6 +141,14 @@ public class PluginBootstrapper : BootstrapperBase
         // Any failed Caliburn coroutine, such as an action or dialog result, ends up in one error
         // handler.
         Coroutine.Completed += CoroutineOnCompleted;
+
+        // The views' actions are CustomActionMessages, which report the errors they raise.
+        Parser.InterpretMessageText = (target, methodName) =>
+        {
+            var message = IoC.Get<CustomActionMessage>();
+            message.MethodName = methodName;
+            return message;
+        };
     }
 
     protected virtual void ConfigureMapper(IMapperConfigurationExpression mapperConfigurationExpression)

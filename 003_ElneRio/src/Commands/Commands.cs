@@ -3,7 +3,6 @@ using Autodesk.AutoCAD.Runtime;
 using Caliburn.Micro;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Services.Interfaces;
-using ZENVERO.BusinessLogic.Utils.ExtensionMethods;
 using ZENVERO.BusinessLogic.Utils.Models;
 using ZENVERO.CommonViews;
 using ZENVERO.CommonViews.ViewModels;
@@ -235,11 +234,18 @@ namespace ElneRio.Commands
 
         private bool FRefreshProject(Autodesk.AutoCAD.ApplicationServices.Document document)
         {
-            BrowserPaletteViewModel model = IoC.Get<BrowserPaletteViewModel>();
-            model.RefreshProject();
-            model.MoveInsideFolder();
+            RefreshProjectThenRoot(IoC.Get<BrowserPaletteViewModel>());
 
             return true;
+        }
+
+        /// <summary>
+        /// The browser goes back to the root only once the refresh has reloaded the project.
+        /// </summary>
+        private static async void RefreshProjectThenRoot(BrowserPaletteViewModel model)
+        {
+            await model.RefreshProject();
+            model.MoveInsideFolder(null);
         }
 
         #endregion PROJECT

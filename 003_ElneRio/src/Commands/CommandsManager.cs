@@ -5,7 +5,6 @@ using Caliburn.Micro;
 using ZENVERO.Acad.Utils;
 using ZENVERO.BusinessLogic.Services;
 using ZENVERO.BusinessLogic.Services.Interfaces;
-using ZENVERO.BusinessLogic.Utils.ExtensionMethods;
 using ZENVERO.BusinessLogic.Utils.Models;
 using ZENVERO.CommonViews;
 using ZENVERO.Languages.Services.Interfaces;
@@ -59,7 +58,7 @@ namespace ElneRio.Commands
                     // NeedZoningFile and NeedMeasure.
                     if (context.HasFlag(CommandContext.NeedMeasure) || context.HasFlag(CommandContext.NeedZoningFile))
                     {
-                        Zoning zoning = _contextService?.CurrentFolder?.Zoning;
+                        ZENVERO.Models.Models.Zoning zoning = _contextService?.CurrentFolder?.Zoning;
 
                         if (context.HasFlag(CommandContext.NeedZoningFile) && zoning == null)
                         {

@@ -4,18 +4,12 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Caliburn.Micro;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
-using ZENVERO.Acad.ViewModels;
-using ZENVERO.Acad.Views.Windows;
-using ZENVERO.BusinessLogic.Services.Implementations;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Utils.Models;
-using ZENVERO.Commands;
-using ZENVERO.CommonViews.ViewModels.Dialog;
 using ZENVERO.Languages.Services.Interfaces;
 using Autodesk.AutoCAD.DatabaseServices;
 using ZENVERO.Acad.Utils;
 using Autodesk.AutoCAD.EditorInput;
-using ZENVERO.Acad.BusinessLogic.Services.Implementations;
 
 namespace ElneRio.Commands.Preparation;
 
@@ -134,7 +128,11 @@ public class CleanCommands
     /// </summary>
     private bool FScale(Document document)
     {
-        var ratio = document.GetSizeInputValue(_multiLanguagesService.GetString($"Commands.Enter.Quotation")).Value;
+        var sizeInput = document.GetSizeInputValue(_multiLanguagesService.GetString($"Commands.Enter.Quotation"));
+        // After Esc there is no typed value to scale to.
+        if (sizeInput.Status != PromptStatus.OK)
+            return true;
+        var ratio = sizeInput.Value;
         
         var measure = EditorUtils.MeasureBeforeScale(document.Database, document.Editor, 
             _multiLanguagesService.GetString($"Commands.Select.Quotation"));

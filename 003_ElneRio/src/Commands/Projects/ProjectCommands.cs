@@ -3,13 +3,9 @@ using Autodesk.AutoCAD.Runtime;
 using Caliburn.Micro;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Services.Interfaces;
-using ZENVERO.Commands;
 using ZENVERO.CommonViews.ViewModels.Generic;
 using ZENVERO.Languages.Services.Interfaces;
 using ZENVERO.Models.Models;
-using ZENVERO.Utils.Constants;
-using ZENVERO.Utils.Services.Interfaces;
-using static ZENVERO.CommonViews.Services.Interfaces.ToolsGuiService;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -71,7 +67,7 @@ public class ProjectCommands
             // Pulls the first GUID-shaped run out of the typed text, so braces, parentheses,
             // hyphens or surrounding words are tolerated. Only the matched value, not the whole
             // input, is sent to GetProject.
-            var match = Regex.Match(viewmodel.NewText, "[{(]?[0-9A-Fa-f]{8}[-]?[0-9A-Fa-f]{8}[-]?([0-9A-Fa-f]{4}[-]?){3}[0-9A-Fa-f]{12}[)}]?");
+            var match = Regex.Match(viewmodel.NewText, "[{(]?[0-9A-Fa-f]{8}[-]?([0-9A-Fa-f]{4}[-]?){3}[0-9A-Fa-f]{12}[)}]?");
             if (match.Success)
             {
                 var project = _projectService.GetProject(match.Value);

@@ -3,7 +3,6 @@ using Autodesk.Windows;
 using Caliburn.Micro;
 using ZENVERO.BusinessLogic.Services;
 using ZENVERO.BusinessLogic.Services.Interfaces;
-using ZENVERO.CommonViews.Interfaces;
 using ZENVERO.CommonViews.ViewModels;
 using System;
 using System.Windows.Input;

@@ -263,7 +263,7 @@ namespace ElneRio.Commands.Tools
         private bool AutoSize(Document document)
         {
             Database db = document.Database;
-            Zoning zoning = _contextService.CurrentFolder.Zoning;
+            ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
             // The last argument, 1, is passed to AutoSize as is.
             _textService.AutoSize(zoning, db, 1);
             return true;

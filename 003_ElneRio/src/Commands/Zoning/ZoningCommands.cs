@@ -78,7 +78,7 @@ namespace ElneRio.Commands.Zoning
 
                 // The zone is added to the zoning of the current context folder, so a folder must
                 // be active before this command runs.
-                Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
+                ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
                 _zoningService.AddZone(zoning, database, transaction, mText, zone, islands);
 
                 // The commit happens only after AddZone returns. If AddZone throws, the using
@@ -109,7 +109,7 @@ namespace ElneRio.Commands.Zoning
 
             using (Transaction transaction = database.TransactionManager.StartTransaction())
             {
-                Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
+                ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
                 _zoningService.AutoZoning(zoning, database, transaction);
 
                 transaction.Commit();
@@ -137,7 +137,7 @@ namespace ElneRio.Commands.Zoning
 
             using (Transaction transaction = database.TransactionManager.StartTransaction())
             {
-                Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
+                ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
                 _zoningService.ResetZoning(zoning, database, transaction);
 
                 transaction.Commit();
@@ -194,7 +194,7 @@ namespace ElneRio.Commands.Zoning
             // detected. On failure, the zoning is left untouched.
             if (SetDatabaseUnit(editor, database))
             {
-                Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
+                ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
                 zoning.HasValidMeasure = true;
                 _zoningService.Save(database, zoning);
                 database.AutoStyleHeight();
@@ -262,7 +262,7 @@ namespace ElneRio.Commands.Zoning
             Database database = document.Database;
             Editor editor = document.Editor;
 
-            Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
+            ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
 
             PromptSelectionResult selectedBlocks = editor.SelectImplied();
             string rgb = editor.GetString(_multiLanguagesService.GetString("commands.fillcolor.ask_rgb"), false);
@@ -292,7 +292,7 @@ namespace ElneRio.Commands.Zoning
                             ObjectId id = selectedPoint.Value.GetObjectIds().First();
                             // Each pick is coloured immediately and separately, so zones already
                             // coloured stay coloured when the loop ends.
-                            _ = _zoningService.SetZonesColorFromObjectId(zoning, database, id.Yield(), rgb);
+                            _zoningService.SetZonesColorFromObjectId(zoning, database, id.Yield(), rgb);
                         }
                         else
                         {
@@ -325,7 +325,7 @@ namespace ElneRio.Commands.Zoning
         {
             Database database = document.Database;
 
-            Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
+            ZENVERO.Models.Models.Zoning zoning = _contextService.CurrentFolder.Zoning;
             using (var t = database.TransactionManager.StartTransaction())
             {
                 int fixedIdPlans = _zoningService.DebugIdPlan(zoning, database, t);

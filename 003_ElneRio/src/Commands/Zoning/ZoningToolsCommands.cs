@@ -137,7 +137,7 @@ namespace ElneRio.Commands.Zoning
             if (folder is null)
                 return false;
 
-            Models.Zoning zoning = folder.Zoning;
+            ZENVERO.Models.Models.Zoning zoning = folder.Zoning;
 
             var filename = GetRevitFileName();
             if (string.IsNullOrEmpty(filename))
@@ -220,7 +220,7 @@ namespace ElneRio.Commands.Zoning
             var levelName = GetLevelName(document);
             var sectorName = GetSectorName(document, folder.Name);
 
-            _ = _importRevitService.ImportRevitCleanXRef(document, filename, levelName, sectorName);
+            _importRevitService.ImportRevitCleanXRef(document, filename, levelName, sectorName);
             return true;
         }
 

@@ -5,7 +5,6 @@ using Exception = System.Exception;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using BELNOVIK.Switch.Utils.Extensions;
 using GongSolutions.Wpf.DragDrop;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using ZENVERO.BusinessLogic;
 using ZENVERO.BusinessLogic.Exceptions;
 using ZENVERO.BusinessLogic.Services;
@@ -279,9 +278,9 @@ namespace ElneRio.ViewModels.Palettes
                     // iterations for the zone rows that follow.
                     folder = _folderService.GetFolderById(CurrentProject.Root, Guid.Parse(id));
 
+                    parentFolderFound = folder != null;
                     if (folder == null)
                     {
-                        parentFolderFound = false;
                         continue;
                     }
 
@@ -610,7 +609,7 @@ namespace ElneRio.ViewModels.Palettes
                         if (localisation is Folder folder)
                         {
                             var computeNumberOfIssues = _folderService.ComputeNumberOfIssues(folder);
-                            if (computeNumberOfIssues.issues + computeNumberOfIssues.observations > 0)
+                            if (computeNumberOfIssues.nbFollowed + computeNumberOfIssues.nbObs > 0)
                             {
                                 AvertViewModel avertViewModel = IoC.Get<AvertViewModel>();
                                 avertViewModel.Title = _languagesService.GetString("plans.modal.delete_folder_with_items.modal_title");
@@ -684,10 +683,8 @@ namespace ElneRio.ViewModels.Palettes
                             // is searched for the zone that produced the plan.
                             if (!foundZone)
                             {
-                                var zoneTuple =
+                                (Folder zoneFolder, Zone zone) =
                                     GetZoneFromFolder(plan.Id, CurrentProject.Root);
-                                Folder zoneFolder = zoneTuple.folder;
-                                Zone zone = zoneTuple.zone;
                                 if (zone != null)
                                 {
                                     lst.Add((zoneFolder, zone));
@@ -797,7 +794,7 @@ namespace ElneRio.ViewModels.Palettes
                 }
 
                 var computeNumberOfIssues = _folderService.ComputeNumberOfIssues(CurrentFolder);
-                if (computeNumberOfIssues.issues + computeNumberOfIssues.observations > 0)
+                if (computeNumberOfIssues.nbFollowed + computeNumberOfIssues.nbObs > 0)
                 {
                     AvertViewModel avertViewModel = IoC.Get<AvertViewModel>();
                     avertViewModel.Title = _languagesService.GetString("plans.modal.delete_folder_with_items.modal_title");
@@ -840,7 +837,7 @@ namespace ElneRio.ViewModels.Palettes
         /// Searches depth first, starting with the folder's own zoning and then its subfolders. It
         /// returns the folder that owns the zone, or (null, null) when no zone matches.
         /// </summary>
-        protected override (Folder folder, Zone zone) GetZoneFromFolder(Guid zoneId, Folder folder)
+        protected override (Folder, Zone) GetZoneFromFolder(Guid zoneId, Folder folder)
         {
             // Folder in edit ?
             Zoning zoneZone = _zoningService.LoadWithoutOpen(CurrentProject, folder);
@@ -860,10 +857,10 @@ namespace ElneRio.ViewModels.Palettes
             {
                 if (location is Folder subFolder)
                 {
-                    Zone zone = GetZoneFromFolder(zoneId, subFolder).zone;
+                    (Folder zoneFolder, Zone zone) = GetZoneFromFolder(zoneId, subFolder);
                     if (zone != null)
                     {
-                        return (subFolder, zone);
+                        return (zoneFolder, zone);
                     }
                 }
             }
@@ -884,7 +881,7 @@ namespace ElneRio.ViewModels.Palettes
 
             // When the first warning reports a removal, the folder is treated as invalid and the
             // caller drops it.
-            if (listResult.FirstOrDefault().Reason == RefreshFolderWarningReason.Remove)
+            if (listResult.FirstOrDefault().Reason == RefreshFolderWarningReason.FolderRemoved)
             {
                 return false;
             }
@@ -901,7 +898,7 @@ namespace ElneRio.ViewModels.Palettes
                 Zone zone = _zoningService.GetZoneFromId(folder.Zoning, warning.ZoneId);
                 if (zone != null)
                 {
-                    if (warning.Reason == RefreshFolderWarningReason.Updated)
+                    if (warning.Reason == RefreshFolderWarningReason.LayerRemoved)
                     {
                         // An updated zone is invalidated, so it is processed again on the next
                         // publish.
@@ -909,7 +906,7 @@ namespace ElneRio.ViewModels.Palettes
                     }
 
                     // Name have been modified on plans data, sync it on zones
-                    if (warning.Reason == RefreshFolderWarningReason.NameFromPlans)
+                    if (warning.Reason == RefreshFolderWarningReason.LayerRenamed)
                     {
                         string zoneName = _zoningService.ExtractNameFromPlanName(warning.NewName, folder.Zoning);
                         _zoningService.RenameZone(folder.Zoning, zone, zoneName);
@@ -1494,6 +1491,42 @@ namespace ElneRio.ViewModels.Palettes
 
         public override void PublishAllProject()
         {
+            _fc1Logger.Begin("BrowserPaletteViewModel/PublishAllProject", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
+            try
+            {
+                if (IsCommandInProgress())
+                {
+                    return;
+                }
+
+                // Every folder of the project, each publishing its own subfolders.
+                Folder root = CurrentProject.Root;
+                List<string> lstAllOpenNamedDocs = [];
+                foreach (Document d in Application.DocumentManager)
+                {
+                    if (d.IsNamedDrawing)
+                    {
+                        lstAllOpenNamedDocs.Add(d.Name);
+                    }
+                }
+
+                if (!ChoiceOfLayers(CurrentProject, root, [root]))
+                {
+                    return;
+                }
+
+                foreach (Folder folder in root.Locations.OfType<Folder>().ToArray())
+                {
+                    _zoningService.PublishFolder(CurrentProject, folder, true, lstAllOpenNamedDocs);
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionManager.HandleException(ex, true);
+            }
+
+            RefreshZoningDisplay();
+            _fc1Logger.End();
         }
 
         public override void PublishCurrentZones()
@@ -1739,11 +1772,11 @@ namespace ElneRio.ViewModels.Palettes
                             continue;
                         }
 
-                        // Defaults to ticked when the zoning has a layer of this name. If it has
-                        // several with the same exported name, one slot is added per layer, which
-                        // shifts the columns after it.
+                        // Defaults to ticked when the zoning has a layer of this name. Layers
+                        // sharing one exported name share its one slot.
                         lcl.SelectedLayers.Add(true);
                         foundLayer = true;
+                        break;
                     }
 
                     if (!foundLayer)
@@ -2817,6 +2850,29 @@ namespace ElneRio.ViewModels.Palettes
                 TestAllChecked();
             }
 
+            _fc1Logger.End();
+        }
+
+        public override async void AddCurrentFile()
+        {
+            _fc1Logger.Begin("BrowserPaletteViewModel/AddCurrentFile", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
+            // The active drawing is added as a plan of the current folder, as AddLocation does for
+            // a picked file.
+            string path = Application.DocumentManager.MdiActiveDocument?.Database.Filename;
+            try
+            {
+                if (!string.IsNullOrEmpty(path) && Path.GetExtension(path).Equals(".dwg", StringComparison.CurrentCultureIgnoreCase))
+                {
+                    await _planService.CreatePlanAsync(CurrentProject, CurrentFolder, new FileInfo(path), GetMimeType(path));
+                }
+            }
+            catch (Exception ex)
+            {
+                ExceptionManager.HandleException(ex, true);
+            }
+
+            OnPropertyChanged("CurrentFolder");
+            TestAllChecked();
             _fc1Logger.End();
         }
 

@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.Runtime;
 using Caliburn.Micro;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Services.Interfaces;
-using ZENVERO.BusinessLogic.Utils.ExtensionMethods;
 using ZENVERO.CommonViews.ViewModels.Palettes;
 using ZENVERO.Languages.Services.Interfaces;
 using ZENVERO.Models.Models;

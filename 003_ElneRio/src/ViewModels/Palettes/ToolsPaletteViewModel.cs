@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Caliburn.Micro;
 using ZENVERO.BusinessLogic.Services.Interfaces;
-using ZENVERO.BusinessLogic.Utils.ExtensionMethods;
 using ZENVERO.Models.Models;
 using ZENVERO.Utils.ViewModels;
 using System;
