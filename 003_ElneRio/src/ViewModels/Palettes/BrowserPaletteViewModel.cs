@@ -308,7 +308,7 @@ namespace ElneRio.ViewModels.Palettes
                     if (parentFolderFound && !string.IsNullOrEmpty(renameInfo.ZoneName) && !string.IsNullOrEmpty(renameInfo.ZoneNewName) && renameInfo.ZoneName != renameInfo.ZoneNewName)
                     {
                         Zone zone = null;
-                        if (folder != null)
+                        if (folder?.Zoning != null)
                         {
                             // Search zone on parent folder
                             zone = _zoningService.GetZoneFromId(folder.Zoning, Guid.Parse(id));
