@@ -22,6 +22,7 @@ using BELNOVIK.Switch.Airbrake.Services.Interfaces;
 using Hangfire;
 using Hangfire.Storage;
 using Media = System.Windows.Media;
+using Environment = System.Environment;
 using Serilog;
 using PluginApplication = Autodesk.AutoCAD.ApplicationServices.Application;
 using Core = Autodesk.AutoCAD.ApplicationServices.Core;

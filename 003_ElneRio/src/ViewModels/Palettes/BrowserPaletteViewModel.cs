@@ -2,6 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Caliburn.Micro;
 using Exception = System.Exception;
+using Environment = System.Environment;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using BELNOVIK.Switch.Utils.Extensions;
 using GongSolutions.Wpf.DragDrop;
