@@ -12,26 +12,19 @@ namespace ElneRio.Tests.Plugin;
 [Collection(BackendCollection.Name)]
 public class BatchRenameTests(BackendFixture backend)
 {
-    private static T In<T>(Folder parent, T location) where T : Localisation
-    {
-        location.Parent = parent;
-        parent.Locations.Add(location);
-        return location;
-    }
-
     [Fact]
     public void The_sheet_lists_the_plans_folders_and_zones_and_an_edited_sheet_reads_back_as_renames()
     {
         PluginStart.Start();
         var project = new Project { Id = Guid.NewGuid().ToString() };
-        var sitePlan = In(project.Root, new Plan { Name = "Site plan" });
-        var building = In(project.Root, new Folder { Name = "Building" });
-        var level = In(building, new Folder { Name = "Level 1" });
+        var sitePlan = PluginStart.In(project.Root, new Plan { Name = "Site plan" });
+        var building = PluginStart.In(project.Root, new Folder { Name = "Building" });
+        var level = PluginStart.In(building, new Folder { Name = "Level 1" });
         var zone = new Zone { Name = "A1" };
         level.Zoning = new Zoning { Zones = { zone } };
         // The plan published from zone A1 is listed as the zone only.
-        In(level, new Plan { Name = "A1", Id = zone.Id });
-        var facade = In(level, new Plan { Name = "Facade" });
+        PluginStart.In(level, new Plan { Name = "A1", Id = zone.Id });
+        var facade = PluginStart.In(level, new Plan { Name = "Facade" });
         var dialog = IoC.Get<BatchRenameViewModel>();
         dialog.InitData(project);
         try

@@ -85,6 +85,16 @@ internal static class PluginStart
     }
 
     /// <summary>
+    /// A location of the project tree, as the project service links it to its folder.
+    /// </summary>
+    public static T In<T>(Folder parent, T location) where T : Localisation
+    {
+        location.Parent = parent;
+        parent.Locations.Add(location);
+        return location;
+    }
+
+    /// <summary>
     /// The user's side of the dialogs: each dialog the plug-in opens is answered by the given
     /// function, in place of the window the user would answer.
     /// </summary>

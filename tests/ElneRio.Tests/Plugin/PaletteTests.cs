@@ -1,0 +1,99 @@
+using System.Data;
+using System.Reflection;
+using Autodesk.AutoCAD.DatabaseServices;
+using Caliburn.Micro;
+using ElneRio.Tests.Backend;
+using ElneRio.ViewModels;
+using ElneRio.ViewModels.Palettes;
+using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
+using ZENVERO.BusinessLogic.Services.Interfaces;
+using ZENVERO.Models.Models;
+
+namespace ElneRio.Tests.Plugin;
+
+[Collection(BackendCollection.Name)]
+public class PaletteTests
+{
+    [Fact]
+    public void FPublish_offers_the_layers_of_every_zoning_of_the_project_one_column_per_exported_name()
+    {
+        PluginStart.Start();
+        var drawing = Path.GetTempFileName();
+        Folder ZoningFolder(string name, params string[] layers)
+        {
+            var zoning = new Zoning { DrawingFile = new FileInfo(drawing), Zones = { new Zone { Name = "A1" } } };
+            zoning.SecondaryLayers.AddRange(layers.Select(layer => new SecondaryLayer { Name = layer }));
+            return new Folder { Name = name, Zoning = zoning };
+        }
+        var project = new Project { Id = Guid.NewGuid().ToString(), Organization = new Organization { Id = "organization" } };
+        // Two layers of Level 1 are exported under one name.
+        PluginStart.In(project.Root, ZoningFolder("Level 1", "Electricity", "ELECTRICITY"));
+        PluginStart.In(project.Root, ZoningFolder("Level 2", "Plumbing"));
+        try
+        {
+            Project.Instance = project;
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+            LayerChoiceViewModel choice = null;
+            using (PluginStart.Answer(dialog =>
+            {
+                choice ??= dialog as LayerChoiceViewModel;
+                return false;
+            }))
+            {
+                palette.PublishAllProject();
+            }
+
+            Assert.NotNull(choice);
+            Assert.Equal(["Electricity", "Plumbing"], choice.Datas.Columns.Cast<DataColumn>().Skip(3).Select(c => c.ColumnName));
+            Assert.Equal(
+            [
+                ["", true, true, true, true],
+                ["Level 1", true, true, true, DBNull.Value],
+                ["Level 2", true, true, DBNull.Value, true],
+            ], choice.Datas.Rows.Cast<DataRow>().Select(row => row.ItemArray));
+        }
+        finally
+        {
+            Project.Instance = null;
+            File.Delete(drawing);
+        }
+    }
+
+    [Fact]
+    public void The_plan_of_a_zone_two_levels_down_is_traced_to_the_zoning_that_holds_it()
+    {
+        PluginStart.Start();
+        var project = new Project { Id = Guid.NewGuid().ToString(), Organization = new Organization { Id = "organization" } };
+        var building = PluginStart.In(project.Root, new Folder { Name = "Building" });
+        var level = PluginStart.In(building, new Folder { Name = "Level 1" });
+        var zone = new Zone { Name = "A1" };
+        // The zoning drawing of Level 1 as the plug-in saves it in the project's cache.
+        var zoningService = IoC.Get<IZoningService>();
+        var path = zoningService.GetDrawingFilePath(project, level);
+        Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+        using (var database = new Database(true, false))
+        {
+            zoningService.Save(database, new Zoning { Id = level.Id.ToString(), DrawingFile = new FileInfo(path), MasterLayer = new MasterLayer(), Zones = { zone } });
+            database.SaveAs(path, DwgVersion.Newest);
+        }
+        try
+        {
+            Project.Instance = project;
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+
+            // As DeleteLocalisation looks for the zone of a plan deleted elsewhere.
+            var (folder, found) = ((Folder, Zone))typeof(BrowserPaletteViewModel).GetMethod("GetZoneFromFolder", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .Invoke(palette, [zone.Id, project.Root])!;
+
+            Assert.Same(level, folder);
+            Assert.Equal(zone.Id, found.Id);
+        }
+        finally
+        {
+            Project.Instance = null;
+            Directory.Delete(IoC.Get<IProjectService>().GetCachePath(project), true);
+        }
+    }
+}
