@@ -79,17 +79,6 @@ internal sealed class ZoningDrawing : IDisposable
         return ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(Database), OpenMode.ForRead)).Cast<ObjectId>().Count();
     }
 
-    /// <summary>Auto-zoning as FZAZONING runs it.</summary>
-    public void AutoZoning(ZENVERO.Acad.BusinessLogic.Services.Interfaces.IZoningService service)
-    {
-        using (Document.LockDocument())
-        using (var tr = Database.TransactionManager.StartTransaction())
-        {
-            service.AutoZoning(Zoning, Database, tr);
-            tr.Commit();
-        }
-    }
-
     public void Dispose()
     {
         if (Document != null && !Document.IsDisposed) Document.CloseAndDiscard();

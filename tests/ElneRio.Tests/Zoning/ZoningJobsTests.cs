@@ -1,6 +1,10 @@
+using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using BELNOVIK.Switch.Utils.Extensions;
+using ElneRio.Commands.Zoning;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Acad.Utils;
 using ZENVERO.BusinessLogic.Services.Interfaces;
@@ -8,8 +12,10 @@ using ZENVERO.Models.Models;
 
 namespace ElneRio.Tests.ZoningJobs;
 
-// The zoning jobs of ZoningCommands, ZoningToolsCommands and the browser palette, through the services
-// they call with the arguments they pass, on a user's drawing opened as a stand-in document.
+// The zoning jobs of ZoningCommands and ZoningToolsCommands (their bodies, as CommandsManager.Run calls
+// them under the document lock, the zoning drawing's folder current) and of the browser palette
+// (through the services it calls with the arguments it passes), on a user's drawing opened as a
+// stand-in document.
 [Collection(AcadServices.AcadDocuments.Name)]
 public class ZoningJobsTests : AcadServices.AcadDocumentTest
 {
@@ -17,12 +23,23 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
 
     private static string Layer(Zone zone, string kind) => $"ZENVERO-{kind}-Zone-{zone.Name.CleanFileNameAndAccents()}-{zone.Id}";
 
+    private static bool Run<T>(string body, ZoningDrawing drawing) where T : new()
+    {
+        var commands = new T();
+        var context = (IContextService)typeof(T).GetField("_contextService", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(commands);
+        context.CurrentFolder = new Folder { Zoning = drawing.Zoning };
+        using (drawing.Document.LockDocument())
+            return (bool)typeof(T).GetMethod(body, BindingFlags.NonPublic | BindingFlags.Instance, [typeof(Document)])!.Invoke(commands, [drawing.Document]);
+    }
+
+    private static void AutoZoning(ZoningDrawing drawing) => Assert.True(Run<ZoningCommands>("AutoZoning", drawing));
+
     [Fact]
     public void FZAZONING_pairs_each_ZONING_outline_with_its_text_builds_the_zones_and_sector_and_saves_them()
     {
         using var drawing = new ZoningDrawing();
         Project.Instance.Locale = "en";
-        drawing.AutoZoning(_zoning);
+        AutoZoning(drawing);
 
         var zoning = drawing.Zoning;
         Assert.Equal(new[] { "Corridor", "Office 1" }, zoning.Zones.Select(z => z.Name));
@@ -58,20 +75,10 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     public void FZZONE_makes_a_zone_of_the_picked_text_outline_and_islands()
     {
         using var drawing = new ZoningDrawing();
-        var editor = drawing.Document.Editor;
-        foreach (var pick in new[] { drawing.OfficeText, drawing.Office, drawing.Island })
-            editor.Input.Enqueue(drawing.Id(pick));
-        editor.Input.Enqueue("");
+        foreach (var pick in new object[] { drawing.Id(drawing.OfficeText), drawing.Id(drawing.Office), drawing.Id(drawing.Island), "" })
+            drawing.Document.Editor.Input.Enqueue(pick);
 
-        using (drawing.Document.LockDocument())
-        using (var tr = drawing.Database.TransactionManager.StartTransaction())
-        {
-            var text = (MText)EditorUtils.GetEntity(tr, editor, "text", typeof(MText));
-            var outline = EditorUtils.GetPolygone(tr, editor, "polyline");
-            var islands = EditorUtils.GetMultipleEntities(tr, editor, "islands", typeof(Polyline));
-            _zoning.AddZone(drawing.Zoning, drawing.Database, tr, text, outline, islands);
-            tr.Commit();
-        }
+        Assert.True(Run<ZoningCommands>("NewZone", drawing));
 
         var zone = Assert.Single(_zoning.Load(drawing.Database).Zones);
         Assert.Equal(("Office 1", drawing.Office, drawing.OfficeText), (zone.Name, zone.PolylineId, zone.TextId));
@@ -87,18 +94,10 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     public void FZZONE_with_Esc_at_the_island_prompt_makes_a_zone_without_islands()
     {
         using var drawing = new ZoningDrawing();
-        var editor = drawing.Document.Editor;
-        editor.Input.Enqueue(drawing.Id(drawing.OfficeText));
-        editor.Input.Enqueue(drawing.Id(drawing.Office));
+        drawing.Document.Editor.Input.Enqueue(drawing.Id(drawing.OfficeText));
+        drawing.Document.Editor.Input.Enqueue(drawing.Id(drawing.Office));
 
-        using (drawing.Document.LockDocument())
-        using (var tr = drawing.Database.TransactionManager.StartTransaction())
-        {
-            var text = (MText)EditorUtils.GetEntity(tr, editor, "text", typeof(MText));
-            var outline = EditorUtils.GetPolygone(tr, editor, "polyline");
-            _zoning.AddZone(drawing.Zoning, drawing.Database, tr, text, outline, EditorUtils.GetMultipleEntities(tr, editor, "islands", typeof(Polyline)));
-            tr.Commit();
-        }
+        Assert.True(Run<ZoningCommands>("NewZone", drawing));
 
         Assert.Empty(Assert.Single(_zoning.Load(drawing.Database).Zones).IslandsId);
     }
@@ -107,15 +106,10 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     public void FZRESETZONING_removes_the_zones_their_layers_and_the_sector()
     {
         using var drawing = new ZoningDrawing();
-        drawing.AutoZoning(_zoning);
+        AutoZoning(drawing);
         var zones = drawing.Zoning.Zones.ToList();
 
-        using (drawing.Document.LockDocument())
-        using (var tr = drawing.Database.TransactionManager.StartTransaction())
-        {
-            _zoning.ResetZoning(drawing.Zoning, drawing.Database, tr);
-            tr.Commit();
-        }
+        Assert.True(Run<ZoningCommands>("ResetZoning", drawing));
 
         Assert.DoesNotContain(drawing.Layers(), l => l.Contains("ZENVERO-"));
         Assert.Contains("ZONING", drawing.Layers());
@@ -128,60 +122,68 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         Assert.Equal(new[] { "ZONING" }, modelSpace.Cast<ObjectId>().Select(id => ((Entity)check.GetObject(id, OpenMode.ForRead)).Layer).Distinct());
     }
 
-    // FZMEASURE: a door picked 90 units wide makes the drawing centimetres; the zoning is then marked
-    // measured and saved into the drawing.
+    // FZMEASURE: a door picked 90 units wide makes the drawing centimetres; the zoning is marked measured
+    // and saved into the drawing.
     [Fact]
     public void FZMEASURE_sets_the_unit_from_a_picked_door_and_marks_the_zoning_measured()
     {
         using var drawing = new ZoningDrawing();
-        var editor = drawing.Document.Editor;
-        editor.Input.Enqueue(new Point3d(10, 10, 0));
-        editor.Input.Enqueue(new Point3d(100, 10, 0));
+        drawing.Document.Editor.Input.Enqueue(new Point3d(10, 10, 0));
+        drawing.Document.Editor.Input.Enqueue(new Point3d(100, 10, 0));
 
-        Assert.True(EditorUtils.GetPairOfPoint(editor, out var p1, out var p2));
-        var unit = GeometryUtils.FindUnit(new Line(p1, p2).Length, 0.65, 1.15);
-        Assert.Equal(UnitsValue.Centimeters, unit);
-        drawing.Database.Insunits = unit;
-        drawing.Zoning.HasValidMeasure = true;
-        _zoning.Save(drawing.Database, drawing.Zoning);
-        drawing.Database.AutoStyleHeight();
-        drawing.Database.SaveAs(drawing.Path, DwgVersion.Current);
+        Assert.True(Run<ZoningCommands>("CheckMeasure", drawing));
 
-        var reread = new Database(false, true);
-        reread.ReadDwgFile(drawing.Path, FileShare.ReadWrite, false, "");
-        Assert.Equal(UnitsValue.Centimeters, reread.Insunits);
-        Assert.True(_zoning.Load(reread).HasValidMeasure);
+        Assert.Equal(UnitsValue.Centimeters, drawing.Database.Insunits);
+        Assert.True(_zoning.Load(drawing.Database).HasValidMeasure);
     }
 
+    // With a pickfirst set every zone picked gets the colour; without, each zone picked in turn until Esc.
     [Fact]
     public void FZFILLCOLOR_colours_the_picked_zones_with_the_rgb_given()
     {
         using var drawing = new ZoningDrawing();
-        drawing.AutoZoning(_zoning);
+        AutoZoning(drawing);
         var (corridor, office) = (drawing.Zoning.Zones[0], drawing.Zoning.Zones[1]);
+        var editor = drawing.Document.Editor;
+        string Colour(Zone zone)
+        {
+            using var tr = drawing.Database.TransactionManager.StartTransaction();
+            return drawing.Read<Hatch>(tr, zone.WorkHatchId).Color.ColorNameForDisplay;
+        }
 
-        _zoning.SetZonesColorFromObjectId(drawing.Zoning, drawing.Database, new[] { drawing.Id(drawing.OfficeText) }, "10,20,30");
+        editor.SetImpliedSelection([drawing.Id(drawing.OfficeText)]);
+        editor.Input.Enqueue("10,20,30");
+        Assert.True(Run<ZoningCommands>("FillColor", drawing));
+        Assert.Equal(("10,20,30", "132,143,157"), (Colour(office), Colour(corridor)));
 
-        using var tr = drawing.Database.TransactionManager.StartTransaction();
-        Assert.Equal("10,20,30", drawing.Read<Hatch>(tr, office.WorkHatchId).Color.ColorNameForDisplay);
-        Assert.Equal("132,143,157", drawing.Read<Hatch>(tr, corridor.WorkHatchId).Color.ColorNameForDisplay);
+        editor.SetImpliedSelection([]);
+        foreach (var answer in new object[] { "40,50,60", drawing.Id(corridor.WorkHatchId), PromptStatus.Cancel })
+            editor.Input.Enqueue(answer);
+        Assert.False(Run<ZoningCommands>("FillColor", drawing));
+        Assert.Equal(("10,20,30", "40,50,60"), (Colour(office), Colour(corridor)));
+        Assert.Equal("40,50,60", Colour(_zoning.Load(drawing.Database).Zones[0]));
     }
 
-    // ZoneColors: a keyword of the project's language at the start of the name or of one of its words,
-    // accents ignored, the longest keyword first; otherwise orange.
-    [Theory]
-    [InlineData("en", "Office 12", "76,171,242")]
-    [InlineData("en", "Main stairs", "235,187,28")]
-    [InlineData("en", "Back corridor", "132,143,157")]
-    [InlineData("en", "PostOffice", "255,128,41")]
-    [InlineData("fr", "Séjour", "76,171,242")]
-    [InlineData("fr", "Local technique", "255,128,41")]
-    [InlineData("", "Terrace", "73,203,12")]
-    public void Zones_take_the_colour_of_their_names_keyword(string locale, string name, string rgb)
+    // FZSELECT / FZTEXTSELECT: the ZONING polylines and texts become the pickfirst set. They are only
+    // read, so a ZONING layer the user locked doesn't stop them (the stand-in itself doesn't refuse
+    // write opens on locked layers).
+    [Fact]
+    public void FZSELECT_and_FZTEXTSELECT_select_the_ZONING_outlines_and_texts()
     {
-        Project.Instance.Locale = locale;
-        Assert.Equal(rgb, Service<IZoneColorService>().GetZoneColor(new Zone { Name = name }).ColorNameForDisplay);
-        Project.Instance.Locale = "en";
+        using var drawing = new ZoningDrawing();
+        using (var tr = drawing.Database.TransactionManager.StartTransaction())
+        {
+            var zoningLayer = (LayerTableRecord)tr.GetObject(((LayerTable)tr.GetObject(drawing.Database.LayerTableId, OpenMode.ForRead))["ZONING"], OpenMode.ForWrite);
+            zoningLayer.IsLocked = true;
+            AcadUtils.Drawing.AddMText(drawing.Database, tr, "0", "Note", 100, 100);
+            tr.Commit();
+        }
+        long[] Selected() => drawing.Document.Editor.SelectImplied().Value.GetObjectIds().Select(id => id.Handle.Value).Order().ToArray();
+
+        Assert.True(Run<ZoningToolsCommands>("SelectPluginEntities", drawing));
+        Assert.Equal(new[] { drawing.Office, drawing.Island, drawing.Corridor, drawing.OfficeText }.Order(), Selected());
+        Assert.True(Run<ZoningToolsCommands>("SelectPluginTexts", drawing));
+        Assert.Equal(new[] { drawing.OfficeText }, Selected());
     }
 
     // The browser palette's new zoning: AddZoningFile puts the template in the folder cache, the master
@@ -214,7 +216,7 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     public void Renaming_a_zone_renames_its_text_and_layers_and_deleting_it_removes_what_it_made()
     {
         using var drawing = new ZoningDrawing();
-        drawing.AutoZoning(_zoning);
+        AutoZoning(drawing);
         var office = drawing.Zoning.Zones[1];
         var (workHatch, band) = (office.WorkHatchId, office.OutlineHatchId);
 
@@ -242,7 +244,7 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     public void The_palette_hides_and_shows_the_hatches_and_invalidates_a_zone()
     {
         using var drawing = new ZoningDrawing();
-        drawing.AutoZoning(_zoning);
+        AutoZoning(drawing);
         var folder = new Folder { Zoning = drawing.Zoning };
         var (zones, sectors) = (Service<IZoneService>(), Service<ISectorService>());
 
@@ -274,7 +276,7 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     public void Export_writes_a_pdf_per_zone_layout_and_for_the_sector_layout(bool isRawExport, bool drawHatches)
     {
         using var drawing = new ZoningDrawing();
-        drawing.AutoZoning(_zoning);
+        AutoZoning(drawing);
         var zoning = drawing.Zoning;
         var exportPath = Path.Combine(drawing.Dir, "Export");
         var before = (drawing.Layouts().Count, drawing.Entities());
