@@ -32,13 +32,17 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
             return (bool)typeof(T).GetMethod(body, BindingFlags.NonPublic | BindingFlags.Instance, [typeof(Document)])!.Invoke(commands, [drawing.Document]);
     }
 
-    private static void AutoZoning(ZoningDrawing drawing) => Assert.True(Run<ZoningCommands>("AutoZoning", drawing));
+    // The zone colours below are those of the project's language, English.
+    private static void AutoZoning(ZoningDrawing drawing)
+    {
+        Project.Instance.Locale = "en";
+        Assert.True(Run<ZoningCommands>("AutoZoning", drawing));
+    }
 
     [Fact]
     public void FZAZONING_pairs_each_ZONING_outline_with_its_text_builds_the_zones_and_sector_and_saves_them()
     {
         using var drawing = new ZoningDrawing();
-        Project.Instance.Locale = "en";
         AutoZoning(drawing);
 
         var zoning = drawing.Zoning;
