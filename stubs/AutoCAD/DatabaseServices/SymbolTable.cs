@@ -21,6 +21,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Add(SymbolTableRecord value)
         {
             if (database == null) throw new Runtime.Exception(ErrorStatus.NotApplicable, "The table is not in a database.");
+            // A block named with a leading '*' (anonymous or layout) gets the next free number instead of clashing.
+            if (this is BlockTable && value.Name.StartsWith("*", StringComparison.Ordinal) && Has(value.Name))
+            {
+                var stem = value.Name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+                int n = 1;
+                while (Has(stem + n)) n++;
+                value.Name = stem + n;
+            }
             if (Has(value.Name)) throw new Runtime.Exception(ErrorStatus.DuplicateKey, "Duplicate record name " + value.Name);
             database.TransactionManager.TopTransaction?.Track(this, true);
             var id = database.AddObject(value, ObjectId);
