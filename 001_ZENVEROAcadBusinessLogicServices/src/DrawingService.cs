@@ -1127,7 +1127,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                             {
                                 BlockUtils.InsertBlock(database, transaction, null, resourcesDwg, blockName, layer, position, scale, 0, attributes, null);
                             }
-                            catch (Exception)
+                            catch (System.Exception)
                             {
                                 BlockUtils.InsertBlock(database, transaction, null, resourcesDwg, "ZENVERO-Observ", layer, position, scale, 0, attributes, null);
                             }
@@ -1164,7 +1164,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                             {
                                 BlockUtils.InsertBlock(database, transaction, null, resourcesDwg, blockName, layer, position, scale, 0, attributes, null);
                             }
-                            catch (Exception)
+                            catch (System.Exception)
                             {
                                 BlockUtils.InsertBlock(database, transaction, null, resourcesDwg, "ZENVERO-Forms", layer, position, scale, 0, attributes, null);
                             }
