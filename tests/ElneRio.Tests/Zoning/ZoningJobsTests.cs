@@ -216,6 +216,47 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         }
     }
 
+    // The browser palette's DuplicateFolder: the zoned drawing, saved and closed, is copied into the new
+    // folder (AddZoningFile with it as template), reset closed (ResetZonsing) and saved with the new
+    // zoning: the copy keeps the user's outlines and texts but no zone, the source keeps its zones.
+    [Fact]
+    public void A_duplicated_zoning_folder_starts_with_the_drawing_but_no_zones()
+    {
+        using var source = new ZoningDrawing();
+        AutoZoning(source);
+        source.Database.SaveAs(source.Path, DwgVersion.Current);
+        source.Document.CloseAndDiscard();
+        var project = new Project { Id = Guid.NewGuid().ToString() };
+        var copy = new Folder { Name = "Level 1 copy" };
+        try
+        {
+            _zoning.AddZoningFile(project, copy, source.Path);
+            copy.Zoning.MasterLayer = new MasterLayer();
+            _zoning.ResetZonsing(copy.Zoning.DrawingFile.FullName);
+            copy.Zoning.HasValidMeasure = true;
+            copy.Zoning.DeletedZones = new List<Zone>();
+            _zoning.Save(copy.Zoning);
+
+            var loaded = _zoning.LoadWithoutOpen(project, copy);
+            Assert.True(loaded.HasValidMeasure && loaded.Zones.Count == 0 && loaded.DeletedZones.Count == 0 && loaded.Sector == null);
+            var db = new Database(false, true);
+            db.ReadDwgFile(copy.Zoning.DrawingFile.FullName, FileShare.ReadWrite, false, "");
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var modelSpace = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead);
+                Assert.Equal(5, modelSpace.Cast<ObjectId>().Count(id => ((Entity)tr.GetObject(id, OpenMode.ForRead)).Layer == "ZONING"));
+                Assert.DoesNotContain(((LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead)).Cast<ObjectId>(), id => ((LayerTableRecord)tr.GetObject(id, OpenMode.ForRead)).Name.StartsWith("ZENVERO-"));
+            }
+            var sourceDb = new Database(false, true);
+            sourceDb.ReadDwgFile(source.Path, FileShare.ReadWrite, false, "");
+            Assert.Equal(2, _zoning.Load(sourceDb).Zones.Count);
+        }
+        finally
+        {
+            Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(_zoning.GetDrawingFilePath(project, copy))), true);
+        }
+    }
+
     [Fact]
     public void Renaming_a_zone_renames_its_text_and_layers_and_deleting_it_removes_what_it_made()
     {
