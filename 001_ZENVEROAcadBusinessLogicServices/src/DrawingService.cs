@@ -253,8 +253,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
         /// <summary>
         /// Runs three separate transactions so the optional detach and the attach are committed
-        /// before the references are reloaded. The using block disposes the document's own Database
-        /// when it exits.
+        /// before the references are reloaded. The document's own Database stays open.
         /// </summary>
         public void AttachXRef(Document document, string xrefPath, Point3d insertionPoint, double scale, double rotation, string layer, bool cleanBefore = false)
         {
@@ -262,7 +261,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             using (DocumentLock? dblock = document.LockDocument())
             {
-                using (Database database = document.Database)
+                Database database = document.Database;
                 {
                     if (cleanBefore)
                     {

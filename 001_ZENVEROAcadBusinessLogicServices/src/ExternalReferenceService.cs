@@ -1696,8 +1696,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 }
 
 
+                objectIdCollection = new ObjectIdCollection();
                 if (zoning.Sector != null) {
-                    objectIdCollection = new ObjectIdCollection();
                     var id = DrawingUtils.GetObjectId(database, zoning.Sector.HatchId);
                     if (id != ObjectId.Null) { objectIdCollection.Add(id); }
                 }

@@ -78,10 +78,11 @@ public class PolylineService : IPolylineService
             }
             else
             {
-                // Because maxIndex is never below minIndex, this loop runs zero times.
-                for (var i = maxIndex; i < minIndex; i++)
+                // The short way round: the vertices after maxIndex, then those before minIndex.
+                var count = polyline.NumberOfVertices;
+                for (var i = maxIndex + 1; i < minIndex + count; i++)
                 {
-                    polyline.RemoveVertexAt(0);
+                    polyline.RemoveVertexAt(i < count ? maxIndex + 1 : 0);
                 }
             }
 

@@ -1019,8 +1019,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         }
 
         /// <summary>
-        /// Source texts are erased here, before the merged text is built, so callers must not need
-        /// them afterwards. Ids that are neither MText nor DBText are skipped but still count in
+        /// Source texts are erased here, before the merged text is built, so callers that read them
+        /// afterwards open them erased. Ids that are neither MText nor DBText are skipped but still count in
         /// the average.
         /// </summary>
         private static string GetPosAndMessageFromTexts(List<ObjectId> textsId, Transaction transaction, out Point3d pos)
@@ -1355,7 +1355,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         private void MergeTexts(Transaction transaction, BlockTableRecord blockTableRecord, List<ObjectId> textsId)
         {
             var totalText = GetPosAndMessageFromTexts(textsId, transaction, out var position);
-            var original = transaction.GetObject(textsId[0], OpenMode.ForRead) as MText;
+            var original = transaction.GetObject(textsId[0], OpenMode.ForRead, true) as MText;
             var mText = new MText();
             if (original != null)
             {
@@ -1363,7 +1363,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             }
             else
             {
-                var dbText = transaction.GetObject(textsId[0], OpenMode.ForRead) as DBText;
+                var dbText = transaction.GetObject(textsId[0], OpenMode.ForRead, true) as DBText;
                 if (dbText != null)
                 {
                     mText.Layer = dbText.Layer;
@@ -1573,7 +1573,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                         if (polyline.IsPointInPolyline(pt + vector))
                         {
                             var po = polyline.GetClosestPointTo(pt + vector, false);
-                            if (po.DistanceTo(pt + (-vector)) >= (mText.TextHeight / 2))
+                            if (po.DistanceTo(pt + vector) >= (mText.TextHeight / 2))
                             {
                                 listPointAngle.Add((pt + vector, angle));
                                 isFound = true;
