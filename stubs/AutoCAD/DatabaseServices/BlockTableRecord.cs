@@ -88,7 +88,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public IEnumerator<ObjectId> GetEnumerator() => Entities().Select(e => e.ObjectId).ToList().GetEnumerator();
+        /// <summary>The entities there were when the walk began, less those erased before it reaches them.</summary>
+        public IEnumerator<ObjectId> GetEnumerator()
+        {
+            foreach (var id in entities.ToList())
+                if (database?.Find(id.Handle.Value) is Entity { erased: false }) yield return id;
+        }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

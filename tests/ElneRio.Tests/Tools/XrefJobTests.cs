@@ -1,0 +1,141 @@
+using System.Text;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Microsoft.Extensions.DependencyInjection;
+using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
+using ZENVERO.Models.Models;
+using static ElneRio.Tests.Tools.ToolDrawing;
+
+namespace ElneRio.Tests.Tools;
+
+/// <summary>
+/// FEOPENXREFS, FEEASYATTACH, FEALIGN, FEZOOMXREF and FEBACKXREFS: the services called as
+/// ExternalReferenceCommands calls them, on a drawing with a plan attached as an xref.
+/// </summary>
+[Collection(ToolCollection.Name)]
+public class XrefJobTests : IDisposable
+{
+    private readonly ServiceProvider _provider = ToolServices.Build();
+    private readonly IExternalReferenceService _service;
+    private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+    private readonly Document _document = New("ZONING");
+
+    public XrefJobTests() => _service = _provider.GetRequiredService<IExternalReferenceService>();
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    private Database Db => _document.Database;
+
+    /// <summary>A plan drawing holding a 10 × 10 square, saved in the folder and attached at the position.</summary>
+    private ObjectId AttachPlan(string name, Point3d position, bool saved = true)
+    {
+        var path = Path.Combine(_folder, name + ".dwg");
+        if (saved)
+        {
+            var plan = new Database(true, true);
+            Add(plan, Square("0", 0, 0, 10));
+            plan.SaveAs(path, DwgVersion.Current);
+        }
+        ObjectId blockId;
+        using (var tr = Db.TransactionManager.StartTransaction())
+        {
+            blockId = Db.AttachXref(path, name);
+            tr.Commit();
+        }
+        return Add(Db, new BlockReference(position, blockId))[0];
+    }
+
+    [Fact]
+    public void TheResolvedXrefsAreOpened()
+    {
+        AttachPlan("plan", P(0, 0));
+        AttachPlan("gone", P(0, 0), saved: false);
+        var drawingService = _provider.GetRequiredService<IDrawingService>();
+
+        var graph = Db.GetHostDwgXrefGraph(true);
+        for (int i = 1; i < graph.NumNodes; i++)
+            if (graph.GetXrefNode(i).XrefStatus == XrefStatus.Resolved)
+                drawingService.OpenDwg(graph.GetXrefNode(i).Database.Filename, false);
+
+        var opened = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Cast<Document>().Select(d => d.Name).ToList();
+        Assert.Contains(Path.Combine(_folder, "plan.dwg"), opened);
+        Assert.DoesNotContain(Path.Combine(_folder, "gone.dwg"), opened);
+    }
+
+    [Fact]
+    public void PdfPagesAndImagesAreAttachedTenARow()
+    {
+        Add(Db, Polyline("ZONING", true, 0, 0, 100, 0, 100, 50, 0, 50));
+        var pdf = Path.Combine(_folder, "Floor plans.pdf");
+        File.WriteAllText(pdf, "%PDF-1.4\n" + string.Concat(Enumerable.Repeat("<< /Type /Page >>\n", 12)) + "<< /Type /Pages /Count 12 >>\n", Encoding.Latin1);
+        var png = Path.Combine(_folder, "photo.png");
+        File.WriteAllBytes(png, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 200, 0, 0, 0, 100 });
+
+        _service.EasyAttach(Db, new[] { pdf, png });
+
+        var pages = All<PdfReference>(Db);
+        Assert.Equal(12, pages.Count);
+        Assert.All(pages.Take(10), p => Assert.Equal(50, p.Position.Y));
+        Assert.Equal(Enumerable.Range(0, 10).Select(i => i * pages[0].Width), pages.Take(10).Select(p => p.Position.X));
+        Assert.All(pages, p => Assert.Equal(10, p.Height));
+        Assert.Equal(P(0, 60), pages[10].Position);
+        var image = Assert.Single(All<RasterImage>(Db));
+        Assert.Equal(pages[11].Position + new Vector3d(pages[11].Width, 0, 0), image.Position);
+        Assert.Equal(png, Get<RasterImageDef>(image.ImageDefId).SourceFileName);
+    }
+
+    [Fact]
+    public void XrefsAreMovedTurnedAndScaledByTwoPointPairs()
+    {
+        var plan = AttachPlan("plan", P(0, 0));
+        var page = Add(Db, new PdfReference { Position = P(10, 0) }, new BlockReference(P(20, 0), SymbolUtilityServices.GetBlockModelSpaceId(Db)));
+        var pairs = (P(0, 0), P(10, 0), P(5, 5), P(5, 25));
+
+        _service.Align(Db, new List<ObjectId>(), pairs.Item1, pairs.Item2, pairs.Item3, pairs.Item4);
+
+        var xref = Get<BlockReference>(plan);
+        Assert.Equal((P(5, 5), Math.PI / 2, 2.0), (xref.Position, xref.Rotation, xref.ScaleFactors.X));
+        var pdf = Get<PdfReference>(page[0]);
+        Assert.True(pdf.Position.IsEqualTo(P(5, 25)), pdf.Position.ToString());
+        Assert.Equal((Math.PI / 2, 2.0), (pdf.Rotation, pdf.ScaleFactors.X));
+        Assert.Equal(P(20, 0), Get<BlockReference>(page[1]).Position);
+
+        _service.Align(Db, new List<ObjectId> { page[1] }, pairs.Item1, pairs.Item2, pairs.Item3, pairs.Item4);
+        Assert.True(Get<BlockReference>(page[1]).Position.IsEqualTo(P(5, 45)));
+    }
+
+    [Fact]
+    public void TheViewIsZoomedOnTheXref()
+    {
+        Add(Db, Square("ZONING", -500, -500, 20));
+        AttachPlan("plan", P(100, 100));
+
+        _service.ZoomXref(_document, Db);
+
+        var view = _document.Editor.GetCurrentView();
+        Assert.Equal((new Point2d(105, 105), 10.0, 10.0), (view.CenterPoint, view.Width, view.Height));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void XrefsAndPdfsGoBelowTheZoneOutlineHatches(bool withSector)
+    {
+        var hatches = Add(Db, new Hatch { Layer = "ZONING" }, new Hatch { Layer = "ZONING" }, new Hatch { Layer = "ZONING" }, Square("ZONING", 0, 0, 10));
+        var references = new[] { AttachPlan("plan", P(0, 0)), Add(Db, new PdfReference())[0] };
+        var zoning = new Zoning
+        {
+            Sector = withSector ? new Sector { HatchId = hatches[2].Handle.Value } : null,
+            Zones = { new Zone { OutlineHatchId = hatches[0].Handle.Value }, new Zone { OutlineHatchId = hatches[1].Handle.Value } },
+        };
+
+        _service.BackXrefs(Db, zoning);
+
+        var ms = Get<BlockTableRecord>(SymbolUtilityServices.GetBlockModelSpaceId(Db));
+        var order = Get<DrawOrderTable>(ms.DrawOrderTableId).GetFullDrawOrder(0).Cast<ObjectId>().ToList();
+        var below = withSector ? hatches.Take(3) : hatches.Take(2);
+        Assert.All(below, h => Assert.All(references, r => Assert.True(order.IndexOf(h) < order.IndexOf(r))));
+        Assert.All(references, r => Assert.True(order.IndexOf(r) < order.IndexOf(hatches[3])));
+    }
+}
