@@ -1,6 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Microsoft.Extensions.DependencyInjection;
+using ElneRio.Tests.AcadServices;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Acad.Utils;
 using static ElneRio.Tests.Tools.ToolDrawing;
@@ -11,10 +11,10 @@ namespace ElneRio.Tests.Tools;
 /// FPAPOLYLINE, FPARECTANGLE, FPCPOLYLINE, FPCRECTANGLE, FPMERGE and FPREMOVEVERTEX: the polyline
 /// service called as PolylineCommands calls it, on a stand-in drawing.
 /// </summary>
-[Collection(ToolCollection.Name)]
-public class PolylineJobTests
+[Collection(AcadDocuments.Name)]
+public class PolylineJobTests : AcadDocumentTest
 {
-    private readonly IPolylineService _service = ToolServices.Build().GetRequiredService<IPolylineService>();
+    private IPolylineService Service => Service<IPolylineService>();
 
     [Theory]
     [InlineData("_.PLINE", false, 175)]
@@ -23,14 +23,14 @@ public class PolylineJobTests
     [InlineData("_.RECTANGLE", true, 75)]
     public void TheLastDrawnPolylineIsUnitedWithOrCutOutOfThoseItOverlaps(string command, bool cut, double area)
     {
-        var document = New("ZONING");
+        var document = Document = New("ZONING");
         var db = document.Database;
         Add(db, Square("ZONING", 0, 0, 10), Square("ZONING", 30, 0, 10));
         var answers = command == "_.PLINE" ? new object[] { P(5, 5), P(15, 5), P(15, 15), P(5, 15), "C" } : new object[] { P(5, 5), P(15, 15) };
         foreach (var answer in answers) document.Editor.Input.Enqueue(answer);
 
         document.Editor.Command(command);
-        if (cut) _service.CutPolyline(db); else _service.AddPolyline(db);
+        if (cut) Service.CutPolyline(db); else Service.AddPolyline(db);
 
         var polylines = All<Polyline>(db);
         Assert.Equal(new[] { area, 100 }.Order(), polylines.Select(p => Math.Round(p.Area, 6)).Order());
@@ -40,7 +40,7 @@ public class PolylineJobTests
     [Fact]
     public void TheSelectedPolylinesAreFlattenedAndMerged()
     {
-        var document = New("ZONING");
+        var document = Document = New("ZONING");
         var db = document.Database;
         var low = Square("ZONING", 0, 0, 10);
         var high = Square("ZONING", 5, 5, 10);
@@ -53,8 +53,8 @@ public class PolylineJobTests
         {
             var polylines = document.Editor.SelectImplied().Value.GetObjectIds()
                 .Select(id => tr.GetObject(id, OpenMode.ForWrite) as Polyline).Where(p => p != null)
-                .Select(_service.Flatten).ToList();
-            _service.Merge(db, tr, polylines);
+                .Select(Service.Flatten).ToList();
+            Service.Merge(db, tr, polylines);
             tr.Commit();
         }
 
@@ -69,7 +69,7 @@ public class PolylineJobTests
     [InlineData(6, 1, new[] { 1, 2, 3, 4, 5, 6 })]
     public void TheVerticesBetweenTwoPicksAreRemoved(int first, int second, int[] kept)
     {
-        var document = New("ZONING");
+        var document = Document = New("ZONING");
         var vertices = Enumerable.Range(0, 8).Select(k => new Point2d(10 * Math.Cos(k * Math.PI / 4), 10 * Math.Sin(k * Math.PI / 4))).ToArray();
         var id = Add(document.Database, Polyline("ZONING", true, vertices.SelectMany(v => new[] { v.X, v.Y }).ToArray()))[0];
         // Each pick lands just past its vertex, on the segment that vertex starts.
@@ -81,7 +81,7 @@ public class PolylineJobTests
 
         var pick1 = EditorUtils.GetPolylineVertex(document.Editor, ObjectId.Null);
         var pick2 = EditorUtils.GetPolylineVertex(document.Editor, pick1.ObjectId);
-        _service.RemoveVertex(document.Database, document.Editor, pick1, pick2);
+        Service.RemoveVertex(document.Database, document.Editor, pick1, pick2);
 
         var polyline = Get<Polyline>(id);
         Assert.Equal(kept.Select(k => vertices[k]), Enumerable.Range(0, polyline.NumberOfVertices).Select(polyline.GetPoint2dAt));

@@ -1,6 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Microsoft.Extensions.DependencyInjection;
+using ElneRio.Tests.AcadServices;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Acad.Utils;
 using ZENVERO.Models.Models;
@@ -12,17 +12,17 @@ namespace ElneRio.Tests.Tools;
 /// FTCOPY, FTMERGE, FTAUTOMERGE, FTXALIGN, FTYALIGN, FTCENTER, FTAUTOSIZE, FTAUTOMATICTEXTS,
 /// FTGETTEXTS and FTEXTRACTTEXT: the text service called as TextCommands calls it.
 /// </summary>
-[Collection(ToolCollection.Name)]
-public class TextJobTests
+[Collection(AcadDocuments.Name)]
+public class TextJobTests : AcadDocumentTest
 {
-    private readonly ITextService _service = ToolServices.Build().GetRequiredService<ITextService>();
+    private ITextService Service => Service<ITextService>();
 
     private static string[] Contents(Database db) => All<MText>(db).Select(t => t.Contents).Order().ToArray();
 
     [Fact]
     public void CopiesTakeTheNextLabels()
     {
-        var db = New("ZONING").Database;
+        var db = (Document = New("ZONING")).Database;
         var id = Add(db, Text("ZONING", "Office 1", 0, 0, 1.5), Text("ZONING", "Office 2", 10, 0))[0];
 
         MText source;
@@ -32,8 +32,8 @@ public class TextJobTests
             source = (MText)tr.GetObject(id, OpenMode.ForRead);
             counter = new AutoIncrementText(db, tr, source.Text);
         }
-        _service.CreateMtext(db, source, P(20, 0), counter.GetNextText());
-        _service.CreateMtext(db, source, P(30, 0), counter.GetNextText());
+        Service.CreateMtext(db, source, P(20, 0), counter.GetNextText());
+        Service.CreateMtext(db, source, P(30, 0), counter.GetNextText());
 
         var copies = All<MText>(db).Skip(2).ToList();
         Assert.Equal(new[] { "Office 3", "Office 4" }, copies.Select(t => t.Contents));
@@ -44,10 +44,10 @@ public class TextJobTests
     [Fact]
     public void PickedTextsAreMergedTopDownAtTheirMiddle()
     {
-        var db = New("ZONING").Database;
+        var db = (Document = New("ZONING")).Database;
         var ids = Add(db, Text("ZONING", "Office", 0, 10), new DBText { Layer = "ZONING", TextString = "12", Position = P(4, 0) }).ToList();
 
-        _service.Merge(db, ids);
+        Service.Merge(db, ids);
 
         var merged = Assert.Single(All<MText>(db));
         Assert.Empty(All<DBText>(db));
@@ -59,10 +59,10 @@ public class TextJobTests
     [Fact]
     public void TextsInOneZoneAreMergedIntoOne()
     {
-        var db = New("ZONING").Database;
+        var db = (Document = New("ZONING")).Database;
         Add(db, Square("ZONING", 0, 0, 20), Text("ZONING", "Office", 5, 15), Text("ZONING", "12", 5, 5), Square("ZONING", 30, 0, 20), Text("ZONING", "Hall", 40, 10));
 
-        _service.AutoMerge(db);
+        Service.AutoMerge(db);
 
         Assert.Equal(new[] { "Hall", "Office 12" }, Contents(db));
     }
@@ -72,13 +72,13 @@ public class TextJobTests
     [InlineData(false)]
     public void TextsAreAlignedOnTheUcsAxis(bool isX)
     {
-        var document = New("ZONING");
+        var document = Document = New("ZONING");
         var ucs = Matrix3d.Rotation(Math.PI / 6, Vector3d.ZAxis, P(3, 1));
         document.Editor.CurrentUserCoordinateSystem = ucs;
         var inUcs = new[] { P(1, 2), P(4, 6), P(-3, 9) };
         var ids = Add(document.Database, inUcs.Select(p => (Entity)Text("ZONING", "A", p.TransformBy(ucs).X, p.TransformBy(ucs).Y)).ToArray()).ToList();
 
-        _service.Align(document.Database, ids, document.Editor.CurrentUserCoordinateSystem.Inverse(), isX);
+        Service.Align(document.Database, ids, document.Editor.CurrentUserCoordinateSystem.Inverse(), isX);
 
         var expected = inUcs.Select(p => isX ? new Point3d(1, p.Y, 0) : new Point3d(p.X, 2, 0));
         var actual = ids.Select(id => Get<MText>(id).Location.TransformBy(ucs.Inverse()));
@@ -88,11 +88,11 @@ public class TextJobTests
     [Fact]
     public void SelectedTextsAreCentredInTheirPolyline()
     {
-        var document = New("ZONING");
+        var document = Document = New("ZONING");
         var ids = Add(document.Database, Square("ZONING", 0, 0, 10), Text("ZONING", "Office", 2, 2), Square("ZONING", 20, 0, 10), Text("ZONING", "Hall", 22, 2));
         document.Editor.SetImpliedSelection(new[] { ids[1] });
 
-        _service.AutoCenter(document.Database, EditorUtils.GetSelectedIds(document.Editor));
+        Service.AutoCenter(document.Database, EditorUtils.GetSelectedIds(document.Editor));
 
         Assert.Equal(P(5, 5), Get<MText>(ids[1]).Location);
         Assert.Equal(AttachmentPoint.MiddleCenter, Get<MText>(ids[1]).Attachment);
@@ -102,7 +102,7 @@ public class TextJobTests
     [Fact]
     public void ZoneTextsAreSizedAlikeToFitInsideTheirZones()
     {
-        var db = New("ZONING").Database;
+        var db = (Document = New("ZONING")).Database;
         var ids = Add(db, Square("0", 0, 0, 100), Polyline("ZONING", true, 0, 0, 60, 0, 60, 100, 0, 100), Text("ZONING", "Office 1", 30, 50, 5),
             Polyline("ZONING", true, 60, 40, 70, 40, 70, 60, 60, 60), Text("ZONING", "Storage 12", 65, 50, 5));
         var zoning = new Zoning
@@ -111,7 +111,7 @@ public class TextJobTests
             Zones = { Zone(ids[1], ids[2]), Zone(ids[3], ids[4]) },
         };
 
-        _service.AutoSize(zoning, db, 1);
+        Service.AutoSize(zoning, db, 1);
 
         var heights = new[] { ids[2], ids[4] }.Select(id => Get<MText>(id).TextHeight).ToList();
         Assert.Equal(heights[0], heights[1]);
@@ -126,10 +126,10 @@ public class TextJobTests
     [Fact]
     public void UnlabelledPolylinesGetTheNextLabels()
     {
-        var db = New("ZONING").Database;
+        var db = (Document = New("ZONING")).Database;
         Add(db, Square("ZONING", 0, 0, 10), Text("ZONING", "Zone 1", 5, 5), Square("ZONING", 20, 0, 10), Polyline("ZONING", false, 40, 0, 50, 0, 50, 10));
 
-        _service.AutomaticTexts(new Zoning(), db, "Zone 1");
+        Service.AutomaticTexts(new Zoning(), db, "Zone 1");
 
         var label = All<MText>(db).Last();
         Assert.Equal(new[] { "Zone 1", "Zone 2" }, Contents(db));
@@ -140,11 +140,11 @@ public class TextJobTests
     [Fact]
     public void TextsAreCopiedFromAnXref()
     {
-        var xref = New("ROOMS", "NOTES").Database;
+        var xref = Layers(new Database(true, true), "ROOMS", "NOTES");
         Add(xref, Text("ROOMS", "Office", 10, 10), Text("ROOMS", "Hall", 30, 10), Text("NOTES", "Note", 50, 10), Text("ROOMS", "Title", 70, 10, 5));
         var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
         xref.SaveAs(path, DwgVersion.Current);
-        var document = New("ZONING");
+        var document = Document = New("ZONING");
         var db = document.Database;
         ObjectId blockId;
         using (var tr = db.TransactionManager.StartTransaction())
@@ -159,12 +159,12 @@ public class TextJobTests
         document.Editor.Input.Enqueue((office, reference.BlockTransform, new[] { referenceId }));
 
         var picked = EditorUtils.GetNestedElement(db, document.Editor, "", typeof(MText), typeof(DBText));
-        _service.ImportTextFromXref(db, picked.ObjectId, picked.Transform, picked.GetContainers().Last());
+        Service.ImportTextFromXref(db, picked.ObjectId, picked.Transform, picked.GetContainers().Last());
         Assert.Equal(new[] { "Hall", "Office" }, Contents(db));
         Assert.Equal(P(110, 10), All<MText>(db).Single(t => t.Contents == "Office").Location);
 
         picked = EditorUtils.GetNestedElement(db, document.Editor, "", typeof(MText), typeof(DBText));
-        _service.CopyTextFromXref(db, picked.ObjectId, picked.Transform);
+        Service.CopyTextFromXref(db, picked.ObjectId, picked.Transform);
         Assert.Equal(new[] { "Hall", "Office", "Office" }, Contents(db));
         Assert.All(All<MText>(db), t => Assert.Equal("ZONING", t.Layer));
         File.Delete(path);

@@ -1,17 +1,9 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using ZENVERO.Acad.Utils;
 
 namespace ElneRio.Tests.Tools;
-
-/// <summary>
-/// The drawing tools' tests share the stand-in's documents, so they run one after another.
-/// </summary>
-[CollectionDefinition(Name)]
-public class ToolCollection
-{
-    public const string Name = "AutoCAD drawing tools";
-}
 
 /// <summary>
 /// Stand-in drawings as a user's would hold them: layers, polylines and texts in model space.
@@ -22,12 +14,16 @@ internal static class ToolDrawing
     public static Document New(params string[] layers)
     {
         var document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Add("");
-        using var tr = document.Database.TransactionManager.StartTransaction();
-        var table = (LayerTable)tr.GetObject(document.Database.LayerTableId, OpenMode.ForWrite);
-        foreach (var layer in layers)
-            tr.AddNewlyCreatedDBObject(tr.GetObject(table.Add(new LayerTableRecord { Name = layer }), OpenMode.ForWrite), true);
-        tr.Commit();
+        Layers(document.Database, layers);
         return document;
+    }
+
+    public static Database Layers(Database db, params string[] layers)
+    {
+        using var tr = db.TransactionManager.StartTransaction();
+        foreach (var layer in layers) LayerUtils.CreateLayer(db, tr, layer);
+        tr.Commit();
+        return db;
     }
 
     /// <summary>Appends the entities to model space and returns their ids.</summary>

@@ -2,7 +2,7 @@ using System.Text;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Microsoft.Extensions.DependencyInjection;
+using ElneRio.Tests.AcadServices;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Models.Models;
 using static ElneRio.Tests.Tools.ToolDrawing;
@@ -13,19 +13,22 @@ namespace ElneRio.Tests.Tools;
 /// FEOPENXREFS, FEEASYATTACH, FEALIGN, FEZOOMXREF and FEBACKXREFS: the services called as
 /// ExternalReferenceCommands calls them, on a drawing with a plan attached as an xref.
 /// </summary>
-[Collection(ToolCollection.Name)]
-public class XrefJobTests : IDisposable
+[Collection(AcadDocuments.Name)]
+public class XrefJobTests : AcadDocumentTest, IDisposable
 {
-    private readonly ServiceProvider _provider = ToolServices.Build();
-    private readonly IExternalReferenceService _service;
     private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
-    private readonly Document _document = New("ZONING");
 
-    public XrefJobTests() => _service = _provider.GetRequiredService<IExternalReferenceService>();
+    public XrefJobTests() => Document = New("ZONING");
 
-    public void Dispose() => Directory.Delete(_folder, true);
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        Directory.Delete(_folder, true);
+    }
 
-    private Database Db => _document.Database;
+    private IExternalReferenceService Service => Service<IExternalReferenceService>();
+
+    private Database Db => Document.Database;
 
     /// <summary>A plan drawing holding a 10 × 10 square, saved in the folder and attached at the position.</summary>
     private ObjectId AttachPlan(string name, Point3d position, bool saved = true)
@@ -51,7 +54,7 @@ public class XrefJobTests : IDisposable
     {
         AttachPlan("plan", P(0, 0));
         AttachPlan("gone", P(0, 0), saved: false);
-        var drawingService = _provider.GetRequiredService<IDrawingService>();
+        var drawingService = Service<IDrawingService>();
 
         var graph = Db.GetHostDwgXrefGraph(true);
         for (int i = 1; i < graph.NumNodes; i++)
@@ -72,7 +75,7 @@ public class XrefJobTests : IDisposable
         var png = Path.Combine(_folder, "photo.png");
         File.WriteAllBytes(png, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 200, 0, 0, 0, 100 });
 
-        _service.EasyAttach(Db, new[] { pdf, png });
+        Service.EasyAttach(Db, new[] { pdf, png });
 
         var pages = All<PdfReference>(Db);
         Assert.Equal(12, pages.Count);
@@ -92,7 +95,7 @@ public class XrefJobTests : IDisposable
         var page = Add(Db, new PdfReference { Position = P(10, 0) }, new BlockReference(P(20, 0), SymbolUtilityServices.GetBlockModelSpaceId(Db)));
         var pairs = (P(0, 0), P(10, 0), P(5, 5), P(5, 25));
 
-        _service.Align(Db, new List<ObjectId>(), pairs.Item1, pairs.Item2, pairs.Item3, pairs.Item4);
+        Service.Align(Db, new List<ObjectId>(), pairs.Item1, pairs.Item2, pairs.Item3, pairs.Item4);
 
         var xref = Get<BlockReference>(plan);
         Assert.Equal((P(5, 5), Math.PI / 2, 2.0), (xref.Position, xref.Rotation, xref.ScaleFactors.X));
@@ -101,7 +104,7 @@ public class XrefJobTests : IDisposable
         Assert.Equal((Math.PI / 2, 2.0), (pdf.Rotation, pdf.ScaleFactors.X));
         Assert.Equal(P(20, 0), Get<BlockReference>(page[1]).Position);
 
-        _service.Align(Db, new List<ObjectId> { page[1] }, pairs.Item1, pairs.Item2, pairs.Item3, pairs.Item4);
+        Service.Align(Db, new List<ObjectId> { page[1] }, pairs.Item1, pairs.Item2, pairs.Item3, pairs.Item4);
         Assert.True(Get<BlockReference>(page[1]).Position.IsEqualTo(P(5, 45)));
     }
 
@@ -111,9 +114,9 @@ public class XrefJobTests : IDisposable
         Add(Db, Square("ZONING", -500, -500, 20));
         AttachPlan("plan", P(100, 100));
 
-        _service.ZoomXref(_document, Db);
+        Service.ZoomXref(Document, Db);
 
-        var view = _document.Editor.GetCurrentView();
+        var view = Document.Editor.GetCurrentView();
         Assert.Equal((new Point2d(105, 105), 10.0, 10.0), (view.CenterPoint, view.Width, view.Height));
     }
 
@@ -130,7 +133,7 @@ public class XrefJobTests : IDisposable
             Zones = { new Zone { OutlineHatchId = hatches[0].Handle.Value }, new Zone { OutlineHatchId = hatches[1].Handle.Value } },
         };
 
-        _service.BackXrefs(Db, zoning);
+        Service.BackXrefs(Db, zoning);
 
         var ms = Get<BlockTableRecord>(SymbolUtilityServices.GetBlockModelSpaceId(Db));
         var order = Get<DrawOrderTable>(ms.DrawOrderTableId).GetFullDrawOrder(0).Cast<ObjectId>().ToList();
