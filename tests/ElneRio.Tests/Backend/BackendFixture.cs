@@ -44,9 +44,9 @@ public sealed class BackendFixture : IDisposable
     /// <summary>
     /// The services of a new start of the plug-in, pointed at the stand-in.
     /// </summary>
-    public ServiceProvider Start()
+    public ServiceProvider Start(Action<IServiceCollection> register = null)
     {
-        var provider = BusinessLogicProvider.Build();
+        var provider = BusinessLogicProvider.Build(register);
         provider.GetRequiredService<ISettingsService>().SetBackendUrl(Url);
         return provider;
     }
@@ -54,9 +54,9 @@ public sealed class BackendFixture : IDisposable
     /// <summary>
     /// A new start with the stand-in's user signed in with a password.
     /// </summary>
-    public ServiceProvider SignedIn()
+    public ServiceProvider SignedIn(Action<IServiceCollection> register = null)
     {
-        var provider = Start();
+        var provider = Start(register);
         provider.GetRequiredService<ILoginService>().Login(BackendStore.UserLogin, BackendStore.UserPassword);
         return provider;
     }
