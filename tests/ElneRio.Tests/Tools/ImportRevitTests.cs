@@ -35,16 +35,16 @@ public class ImportRevitTests : AcadDocumentTest, IDisposable
     }
 
     /// <summary>
-    /// Level 1 / Sector A of the JSON lists three zones; the export drawing holds the sector's hatch
-    /// and the hatches and texts of two of them.
+    /// Level 1 / Sector A of the JSON lists four zones; the export drawing holds the sector's hatch,
+    /// the hatches and texts of two of them and the hatch alone of a third.
     /// </summary>
     public ImportRevitTests()
     {
-        var sector = new FcSectorDto { Name = "Sector A", FilledRegionId = 900, Zones = new() { Zone("Office 1", 0, 201), Zone("Hall", 1, 202), Zone("Store", 2, 203) } };
+        var sector = new FcSectorDto { Name = "Sector A", FilledRegionId = 900, Zones = new() { Zone("Office 1", 0, 201), Zone("Hall", 1, 202), Zone("Store", 2, 203), Zone("Kitchen", 3, 204) } };
         File.WriteAllText(Json, JsonConvert.SerializeObject(new FcProjectDto { Zonings = new() { new FcZoningDto { Levels = new() { new FcLevelDto { Name = "Level 1", Sectors = new() { sector } } } } } }));
         var export = Layers(new Database(true, true), "A-AREA");
-        var boundaries = Add(export, Square("A-AREA", 0, 0, 10), Square("A-AREA", 10, 0, 10), Polyline("A-AREA", true, 0, 0, 20, 0, 20, 10, 0, 10));
-        var hatches = new[] { 201, 202, 900 }.Select((elementId, i) =>
+        var boundaries = Add(export, Square("A-AREA", 0, 0, 10), Square("A-AREA", 10, 0, 10), Square("A-AREA", 20, 0, 10), Polyline("A-AREA", true, 0, 0, 30, 0, 30, 10, 0, 10));
+        var hatches = new[] { 201, 202, 204, 900 }.Select((elementId, i) =>
         {
             var hatch = Revit(new Hatch { Layer = "A-AREA" }, elementId);
             Add(export, hatch);
@@ -73,8 +73,7 @@ public class ImportRevitTests : AcadDocumentTest, IDisposable
 
         var errors = Service<IImportRevitService>().ImportRevit(Document, Json, "Level 1", "Sector A", zoning);
 
-        var error = Assert.Single(errors);
-        Assert.Equal((3, "Store"), (error.NumError, error.Param));
+        Assert.Equal(new[] { (4, "Kitchen"), (3, "Store") }, errors.Select(e => (e.NumError, e.Param)));
         Assert.Equal(new[] { "Hall", "Office 1" }, zoning.Zones.Select(z => z.Name).Order());
         foreach (var (name, rgb, x) in new[] { ("Office 1", (5, 153, 224), 0), ("Hall", (252, 153, 23), 10) })
         {

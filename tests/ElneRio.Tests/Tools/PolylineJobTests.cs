@@ -8,8 +8,8 @@ using static ElneRio.Tests.Tools.ToolDrawing;
 namespace ElneRio.Tests.Tools;
 
 /// <summary>
-/// FPAPOLYLINE, FPARECTANGLE, FPCPOLYLINE, FPCRECTANGLE, FPMERGE and FPREMOVEVERTEX: the polyline
-/// service called as PolylineCommands calls it, on a stand-in drawing.
+/// FPAPOLYLINE, FPARECTANGLE, FPCPOLYLINE, FPCRECTANGLE and FPREMOVEVERTEX: the polyline service
+/// called as PolylineCommands calls it, on a stand-in drawing (FPMERGE: AcadServices/PolylineMergeTests).
 /// </summary>
 [Collection(AcadDocuments.Name)]
 public class PolylineJobTests : AcadDocumentTest
@@ -35,33 +35,6 @@ public class PolylineJobTests : AcadDocumentTest
         var polylines = All<Polyline>(db);
         Assert.Equal(new[] { area, 100 }.Order(), polylines.Select(p => Math.Round(p.Area, 6)).Order());
         Assert.All(polylines, p => Assert.Equal("ZONING", p.Layer));
-    }
-
-    [Fact]
-    public void TheSelectedPolylinesAreFlattenedAndMerged()
-    {
-        var document = Document = New("ZONING");
-        var db = document.Database;
-        var low = Square("ZONING", 0, 0, 10);
-        var high = Square("ZONING", 5, 5, 10);
-        low.Elevation = 2;
-        high.Elevation = 7;
-        var ids = Add(db, low, high, Text("ZONING", "Office", 2, 2));
-        document.Editor.SetImpliedSelection(ids);
-
-        using (var tr = db.TransactionManager.StartTransaction())
-        {
-            var polylines = document.Editor.SelectImplied().Value.GetObjectIds()
-                .Select(id => tr.GetObject(id, OpenMode.ForWrite) as Polyline).Where(p => p != null)
-                .Select(Service.Flatten).ToList();
-            Service.Merge(db, tr, polylines);
-            tr.Commit();
-        }
-
-        var merged = Assert.Single(All<Polyline>(db));
-        Assert.Equal(175, merged.Area, 6);
-        Assert.Equal(0, merged.Elevation);
-        Assert.Single(All<MText>(db));
     }
 
     [Theory]
