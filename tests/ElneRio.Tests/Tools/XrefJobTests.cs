@@ -57,13 +57,14 @@ public class XrefJobTests : AcadDocumentTest, IDisposable
         var drawingService = Service<IDrawingService>();
 
         var graph = Db.GetHostDwgXrefGraph(true);
+        var opened = new List<Document>();
         for (int i = 1; i < graph.NumNodes; i++)
             if (graph.GetXrefNode(i).XrefStatus == XrefStatus.Resolved)
-                drawingService.OpenDwg(graph.GetXrefNode(i).Database.Filename, false);
+                opened.Add(drawingService.OpenDwg(graph.GetXrefNode(i).Database.Filename, false));
 
-        var opened = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Cast<Document>().Select(d => d.Name).ToList();
-        Assert.Contains(Path.Combine(_folder, "plan.dwg"), opened);
-        Assert.DoesNotContain(Path.Combine(_folder, "gone.dwg"), opened);
+        Assert.Equal(Path.Combine(_folder, "plan.dwg"), Assert.Single(opened).Name);
+        Assert.Contains(opened[0], Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Cast<Document>());
+        opened[0].CloseAndDiscard();
     }
 
     [Fact]
