@@ -1,5 +1,5 @@
 // Stand-in for the product's back end, which can't be had here: the in-memory state that every
-// endpoint reads and changes, seeded at start with one organization (Enterprise subscription), one
+// endpoint reads and changes, seeded at start with one organization (on an unpaid offer until a test's own call sets another), one
 // workspace, one project with a folder tree, a plan, statuses, an observation, a module, a phase
 // and one active user.
 using System.Security.Cryptography;
@@ -159,7 +159,7 @@ public sealed class BackendStore
         Save("organizations", "", OrganizationId, new JsonObject { ["id"] = OrganizationId, ["name"] = "Stand-in Organization", ["public_id"] = "ORG-1" });
         Save("subscriptions", "", OrganizationId, new JsonObject
         {
-            ["subscription_id"] = Id(100), ["name"] = "Enterprise", ["offer_type"] = "Enterprise", ["is_free"] = false
+            ["subscription_id"] = Id(100), ["name"] = "Free", ["offer_type"] = "Free", ["is_free"] = true
         });
         Save("workspaces", OrganizationId, WorkspaceId, new JsonObject
         {

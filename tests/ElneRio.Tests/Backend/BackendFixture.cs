@@ -42,6 +42,15 @@ public sealed class BackendFixture : IDisposable
     public BackendStore Store => _app.Services.GetRequiredService<BackendStore>();
 
     /// <summary>
+    /// The stand-in's organization answers an unpaid offer until a test sets one itself.
+    /// </summary>
+    public void SetOffer(string offerType) =>
+        Store.Save("subscriptions", "", BackendStore.OrganizationId, new System.Text.Json.Nodes.JsonObject
+        {
+            ["subscription_id"] = BackendStore.Id(100), ["name"] = offerType, ["offer_type"] = offerType, ["is_free"] = offerType == "Free"
+        });
+
+    /// <summary>
     /// The services of a new start of the plug-in, pointed at the stand-in.
     /// </summary>
     public ServiceProvider Start(Action<IServiceCollection> register = null)

@@ -29,6 +29,7 @@ public class SlipTests(BackendFixture backend)
     {
         PluginStart.Start(backend.Url);
         IoC.Get<ILoginService>().Login(BackendStore.UserLogin, BackendStore.UserPassword);
+        backend.SetOffer("Enterprise");
         Project.Instance = null;
         using (PluginStart.Answer(dialog =>
         {
