@@ -502,7 +502,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             {
                 if (objId == ObjectId.Null) return;
 
-                Entity ent = transaction.GetObject(objId, OpenMode.ForWrite) as Entity;
+                Entity ent = transaction.GetObject(objId, OpenMode.ForWrite, false, true) as Entity;
 
                 try
                 {

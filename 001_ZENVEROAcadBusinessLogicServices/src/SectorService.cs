@@ -108,7 +108,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.SendToTaltetro, "SectorService/GenerateLayout");
 
             //On récupère la géométrie du secteur
-            var polyline = transaction.GetObject(DrawingUtils.GetObjectId(database, sector.PolylineId), OpenMode.ForWrite) as Polyline;
+            var polyline = transaction.GetObject(DrawingUtils.GetObjectId(database, sector.PolylineId), OpenMode.ForRead) as Polyline;
 
             Database fcLayoutDatabase = new Database(false, true);
             fcLayoutDatabase.ReadDwgFile(FileUtils.GetResourceFilePath("FC-Layout.dwg"), FileOpenMode.OpenForReadAndAllShare, true, "");
@@ -267,7 +267,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             foreach (ObjectId id in modelBtr)
             {
-                var entity = transaction.GetObject(id, OpenMode.ForRead) as Entity;
+                var entity = transaction.GetObject(id, OpenMode.ForRead, false, true) as Entity;
                 // Everything in model space whose layer name contains "ZENVERO-Sector" is erased,
                 // not only the ids stored on the sector. This also catches leftovers from earlier
                 // runs.
@@ -782,7 +782,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             // Only the hatch is transformed here. If the stored handle no longer points to a
             // hatch, nothing happens.
-            if (transaction.GetObject(DrawingUtils.GetObjectId(database, zoning.Sector.HatchId), OpenMode.ForWrite) is not Hatch hatch)
+            if (transaction.GetObject(DrawingUtils.GetObjectId(database, zoning.Sector.HatchId), OpenMode.ForWrite, false, true) is not Hatch hatch)
                 return;
             hatch.TransformBy(DrawingUtils.GetUcsMatrix(database));
         }

@@ -378,7 +378,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         public List<PointDto> GetCoordinate(Database database, Transaction transaction, Zoning zoning, Zone zone)
         {
             _fc1Logger.Information(FC1LoggerForWhat.ZONE, $"ZoneService/GetCoordinate zone={zone.Id}");
-            var sectorHatch = transaction.GetObject(DrawingUtils.GetObjectId(database, zoning.Sector.HatchId), OpenMode.ForWrite) as Hatch;
+            var sectorHatch = transaction.GetObject(DrawingUtils.GetObjectId(database, zoning.Sector.HatchId), OpenMode.ForRead) as Hatch;
             if (sectorHatch == null)
             {
                 return null;
@@ -404,7 +404,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 return null;
             }
 
-            var sectorHatch = transaction.GetObject(DrawingUtils.GetObjectId(database, zoning.Sector.HatchId), OpenMode.ForWrite) as Hatch;
+            var sectorHatch = transaction.GetObject(DrawingUtils.GetObjectId(database, zoning.Sector.HatchId), OpenMode.ForRead) as Hatch;
             if (sectorHatch == null)
             {
                 return null;

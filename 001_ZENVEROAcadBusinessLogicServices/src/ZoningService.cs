@@ -597,7 +597,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             BlockTableRecord modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database), OpenMode.ForWrite);
             foreach (ObjectId objectId in modelSpace)
             {
-                Entity entity = transaction.GetObject(objectId, OpenMode.ForWrite) as Entity;
+                Entity entity = transaction.GetObject(objectId, OpenMode.ForWrite, false, true) as Entity;
                 if (entity != null && entity.Layer.Contains("ZENVERO-"))
                 {
                     entity.Erase(true);

@@ -479,7 +479,7 @@ namespace ZENVERO.Acad.Utils
             var objectId = GetObjectId(database, id);
             if (!objectId.IsErased)
             {
-                transaction.GetObject(objectId, OpenMode.ForWrite).Erase();
+                transaction.GetObject(objectId, OpenMode.ForWrite, false, true).Erase();
             }
         }
         

@@ -12,6 +12,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         [NonSerialized] internal bool writeEnabled;
         [NonSerialized] internal bool modifiedFlag;
         [NonSerialized] internal byte[] openState;
+        [NonSerialized] internal bool forcedOpen;
         internal ObjectId ownerId;
         internal bool erased;
         internal List<ObjectId> reactorIds = new();
@@ -33,8 +34,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>True while the object's state differs from when it was opened, or while its Modified event is raised.</summary>
         public bool IsModified => modifiedFlag || (openState != null && !openState.AsSpan().SequenceEqual(StateFiler.Save(this)));
 
+        /// <summary>An entity whose layer is locked: opening it for write needs forceOpenOnLockedLayer.</summary>
+        internal bool OnLockedLayer => this is Entity e && database?.Find(e.LayerId.Handle.Value) is LayerTableRecord { IsLocked: true };
+
         public void UpgradeOpen()
         {
+            if (!writeEnabled && !forcedOpen && OnLockedLayer) throw new Runtime.Exception(ErrorStatus.OnLockedLayer, "The object is on a locked layer.");
             writeEnabled = true;
             database?.TransactionManager.TopTransaction?.Track(this, true);
         }

@@ -101,20 +101,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal IEnumerable<DBObject> AllObjects => objects.Values;
 
-        internal DBObject Open(ObjectId id, OpenMode mode, bool openErased)
+        internal DBObject Open(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer = false)
         {
             if (IsDisposed) throw new Runtime.Exception(ErrorStatus.NotApplicable, "The database is disposed.");
             var obj = Find(id.Handle.Value) ?? throw new Runtime.Exception(ErrorStatus.UnknownHandle, "Unknown object " + id);
             if (obj.erased && !openErased) throw new Runtime.Exception(ErrorStatus.WasErased, "The object is erased.");
+            if (mode == OpenMode.ForWrite && !forceOpenOnLockedLayer && obj.OnLockedLayer) throw new Runtime.Exception(ErrorStatus.OnLockedLayer, "The object is on a locked layer.");
+            obj.forcedOpen |= forceOpenOnLockedLayer;
             if (mode == OpenMode.ForWrite) obj.writeEnabled = true;
             return obj;
         }
 
-        /// <summary>Opens an object through the top transaction when there is one, so that an abort undoes the change.</summary>
+        /// <summary>Opens an object through the top transaction when there is one, so that an abort undoes the change. These are the database's own edits, which a locked layer doesn't stop.</summary>
         internal T OpenTracked<T>(ObjectId id, bool write) where T : DBObject
         {
             var tr = transactionManager.TopTransaction;
-            return (T)(tr != null ? tr.GetObject(id, write ? OpenMode.ForWrite : OpenMode.ForRead) : Open(id, write ? OpenMode.ForWrite : OpenMode.ForRead, false));
+            return (T)(tr != null ? tr.GetObject(id, write ? OpenMode.ForWrite : OpenMode.ForRead, false, true) : Open(id, write ? OpenMode.ForWrite : OpenMode.ForRead, false, true));
         }
 
         /// <summary>Gives the object the next handle and puts it in the store; the top transaction drops it on abort.</summary>

@@ -27,7 +27,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (IsNull) throw new Runtime.Exception(ErrorStatus.NullObjectId);
             var tr = database.TransactionManager.TopTransaction;
-            return tr != null ? tr.GetObject(this, mode, openErased) : database.Open(this, mode, openErased);
+            return tr != null ? tr.GetObject(this, mode, openErased, forceOpenOnLockedLayer) : database.Open(this, mode, openErased, forceOpenOnLockedLayer);
         }
 
         [Obsolete("Use Transaction.GetObject.")]

@@ -27,7 +27,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (ended) throw new Runtime.Exception(ErrorStatus.NotApplicable, "The transaction has ended.");
             if (id.IsNull) throw new Runtime.Exception(ErrorStatus.NullObjectId);
-            var obj = id.Database.Open(id, mode, openErased);
+            var obj = id.Database.Open(id, mode, openErased, forceOpenOnLockedLayer);
             Track(obj, mode == OpenMode.ForWrite);
             return obj;
         }
@@ -84,7 +84,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private void Close()
         {
-            foreach (var o in states.Keys) { o.writeEnabled = false; o.openState = null; }
+            foreach (var o in states.Keys) { o.writeEnabled = false; o.openState = null; o.forcedOpen = false; }
             foreach (var o in created) o.writeEnabled = false;
         }
 

@@ -17,5 +17,6 @@ namespace Autodesk.AutoCAD.Runtime
         GeneralModelingFailure = 11,
         InvalidIndex = 12,
         DrawingFileCannotBeOpened = 13,
+        OnLockedLayer = 14,
     }
 }

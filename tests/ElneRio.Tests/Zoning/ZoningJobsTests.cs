@@ -283,6 +283,26 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         Assert.True(drawing.Id(workHatch).IsErased && drawing.Id(band).IsErased && !drawing.Id(drawing.Office).IsErased);
     }
 
+    // Each zone change makes the sector again, erasing all that lies on its layer, which the plug-in
+    // keeps locked: a leftover of an earlier run there goes too.
+    [Fact]
+    public void Making_the_sector_again_erases_what_was_left_on_its_locked_layer()
+    {
+        using var drawing = new ZoningDrawing();
+        AutoZoning(drawing);
+        var leftover = new Line(Point3d.Origin, new Point3d(1, 0, 0)) { Layer = "ZENVERO-Sector" };
+        using (var tr = drawing.Database.TransactionManager.StartTransaction())
+        {
+            ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(drawing.Database), OpenMode.ForWrite)).AppendEntity(leftover);
+            tr.AddNewlyCreatedDBObject(leftover, true);
+            tr.Commit();
+        }
+
+        _zoning.DeleteZone(drawing.Zoning, drawing.Zoning.Zones[0]);
+
+        Assert.True(leftover.ObjectId.IsErased);
+    }
+
     // The browser palette's hatch switch (ShowHideAllHatch, CheckHasHatch) and its invalidation of a zone
     // whose plan went away: the drawn outline and text move to the red DELETED layer.
     [Fact]
