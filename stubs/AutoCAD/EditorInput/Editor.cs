@@ -41,8 +41,9 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (a is string t && t.Length == 0) { if (options.AllowNone) return new PromptEntityResult(PromptStatus.None, "", ObjectId.Null, default); continue; }
                 var (id, pt) = a is ValueTuple<ObjectId, Point3d> pair ? pair : a is ObjectId i ? (i, default(Point3d)) : (ObjectId.Null, default);
                 if (id.IsNull) { Messages.Add(options.RejectMessage ?? "Invalid selection."); continue; }
-                var type = id.Database.Find(id.Handle.Value)?.GetType();
-                var locked = id.Database.Find(id.Handle.Value) is Entity ent && id.Database.Find(ent.LayerId.Handle.Value) is LayerTableRecord { IsLocked: true };
+                var picked = id.Database.Find(id.Handle.Value);
+                var type = picked?.GetType();
+                var locked = picked is { OnLockedLayer: true };
                 if ((options.allowed.Count > 0 && !options.allowed.Any(c => c.exactMatch ? c.type == type : c.type.IsAssignableFrom(type))) || (locked && !options.AllowObjectOnLockedLayer))
                 {
                     Messages.Add(options.RejectMessage);
