@@ -3,10 +3,9 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public class PolylineVertex3d : Entity
+    public class PolylineVertex3d : HeavyVertex
     {
         public PolylineVertex3d() { }
-        public PolylineVertex3d(Point3d position) { Position = position; }
-        public Point3d Position { get; set; }
+        public PolylineVertex3d(Point3d position) : base(position) { }
     }
 }

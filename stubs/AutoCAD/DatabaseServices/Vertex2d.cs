@@ -3,10 +3,9 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public class Vertex2d : Entity
+    public class Vertex2d : HeavyVertex
     {
         public Vertex2d() { }
-        public Vertex2d(Point3d position) { Position = position; }
-        public Point3d Position { get; set; }
+        public Vertex2d(Point3d position) : base(position) { }
     }
 }
