@@ -3,6 +3,7 @@ namespace Autodesk.Windows
 {
     public static class ComponentManager
     {
-        public static RibbonControl Ribbon { get; } = new RibbonControl();
+        /// <summary>AutoCAD's ribbon, holding its Add-ins tab from the start.</summary>
+        public static RibbonControl Ribbon { get; } = new RibbonControl { Tabs = { new RibbonTab { Id = "ACAD.RBN_00012112", Name = "Add-ins", Title = "Add-ins" } } };
     }
 }

@@ -21,6 +21,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
             dynamic files = new ExpandoObject();
             files.PrinterDescPath = Path.Combine(Path.GetTempPath(), "AutoCAD", "PMP Files");
             files.PrinterConfigPath = Path.Combine(Path.GetTempPath(), "AutoCAD", "Plotters");
+            // AutoCAD's plotter folders exist from its start.
+            Directory.CreateDirectory(files.PrinterDescPath);
+            Directory.CreateDirectory(files.PrinterConfigPath);
             dynamic preferences = new ExpandoObject();
             preferences.Files = files;
             dynamic app = new ExpandoObject();
