@@ -466,10 +466,10 @@ namespace ZENVERO.Acad.Utils
             // Because Z was zeroed, dir.Z is 0 and the new Y axis stays flat.
             var acs = new CoordinateSystem3d(startPt, dir, new Vector3d(-dir.Y, dir.X, dir.Z));
 
-            var wcs = editor.CurrentUserCoordinateSystem.CoordinateSystem3d;
+            var wcs = Matrix3d.Identity.CoordinateSystem3d;
             var matrix = Matrix3d.AlignCoordinateSystem(wcs.Origin, wcs.Xaxis, wcs.Yaxis, wcs.Zaxis, acs.Origin,
                 acs.Xaxis, acs.Yaxis, acs.Zaxis);
-            // The new UCS maps the current one onto an origin at the start point, with X running
+            // The new UCS maps the world onto an origin at the start point, with X running
             // towards the end point.
             editor.CurrentUserCoordinateSystem = matrix;
         }

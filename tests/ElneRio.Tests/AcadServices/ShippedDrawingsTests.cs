@@ -65,4 +65,36 @@ public class ShippedDrawingsTests : AcadDocumentTest
         Assert.Equal(("NUM", "#42"), (number.Tag, number.TextString));
         Assert.Contains(marker.DynamicBlockReferencePropertyCollection, p => p.PropertyName == "Visibilité1");
     }
+
+    /// <summary>
+    /// The module choice on a plan drawn as the browser palette asks IDrawingService to: the shipped
+    /// BlocksItems.dwg holds each served module's own marker, so switching the Observations module
+    /// off hides its marker and leaves the form's shown.
+    /// </summary>
+    [Fact]
+    public void Switching_a_module_off_hides_its_markers_and_leaves_the_others_shown()
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "plan.dwg");
+        new Database(true, true).SaveAs(path, DwgVersion.Current);
+        var status = new Status { Id = Guid.NewGuid(), LocalizedName = "Open", Color = "#D03020" };
+        var observations = new Module { Id = Guid.NewGuid(), Type = "Observations", Icon = "observations" };
+        var forms = new Module { Id = Guid.NewGuid(), Type = "Forms", Icon = "forms" };
+        var project = new Project { ObservationStatus = { status }, Modules = { observations, forms }, ModulesActifs = { observations.Id, forms.Id } };
+        var plan = new Plan
+        {
+            Observations = { new Observation { LegacyId = "1", Status = status, Module = observations, PositionX = 0.2, PositionY = 0.2 } },
+            FormInstances = { new FormInstance { LegacyId = "2", Module = forms, PositionX = 0.8, PositionY = 0.8 } },
+        };
+        var drawing = Service<IDrawingService>();
+        drawing.DisplayItems(plan, path, project);
+
+        project.ModulesActifs.Remove(observations.Id);
+        drawing.DisplayItemsByModules(plan, path, project);
+
+        Document = Application.DocumentManager.MdiActiveDocument;
+        using var transaction = Document.Database.TransactionManager.StartTransaction();
+        var modelSpace = (BlockTableRecord)transaction.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(Document.Database), OpenMode.ForRead);
+        var markers = modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>();
+        Assert.Equal(new[] { ("ZENVERO-Observ-observations", false), ("ZENVERO-Forms-forms", true) }, markers.Select(m => (m.Name, m.Visible)));
+    }
 }

@@ -1,5 +1,8 @@
+using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
+using ElneRio.Commands.Tools;
 using ElneRio.Tests.AcadServices;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.Acad.Utils;
@@ -83,6 +86,19 @@ public class TextJobTests : AcadDocumentTest
         var expected = inUcs.Select(p => isX ? new Point3d(1, p.Y, 0) : new Point3d(p.X, 2, 0));
         var actual = ids.Select(id => Get<MText>(id).Location.TransformBy(ucs.Inverse()));
         Assert.All(expected.Zip(actual), e => Assert.True(e.First.IsEqualTo(e.Second), $"{e.Second} is not {e.First}"));
+    }
+
+    [Fact]
+    public void EscAtFTYALIGNLeavesTheTextsWhereTheyAre()
+    {
+        var document = Document = New("ZONING");
+        var ids = Add(document.Database, Text("ZONING", "A", 1, 2), Text("ZONING", "B", 4, 6));
+        document.Editor.Input.Enqueue(PromptStatus.Cancel);
+
+        var yAlign = typeof(TextCommands).GetMethod("YAlign", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        Assert.True((bool)yAlign.Invoke(new TextCommands(), [document])!);
+
+        Assert.Equal(new[] { P(1, 2), P(4, 6) }, ids.Select(id => Get<MText>(id).Location));
     }
 
     [Fact]

@@ -141,6 +141,24 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         Assert.True(_zoning.Load(drawing.Database).HasValidMeasure);
     }
 
+    // FZSETUCS from the UCS a first FZSETUCS set: the points are picked in that UCS.
+    [Fact]
+    public void FZSETUCS_twice_puts_the_origin_at_the_first_picked_point_and_X_towards_the_second()
+    {
+        using var drawing = new ZoningDrawing();
+        var editor = drawing.Document.Editor;
+        foreach (var point in new[] { new Point3d(100, 200, 0), new Point3d(100, 300, 0), new Point3d(1000, 1500, 0), new Point3d(2000, 1500, 0) })
+            editor.Input.Enqueue(point);
+
+        Assert.True(Run<ZoningCommands>("SetUcs", drawing));
+        Assert.True(Run<ZoningCommands>("SetUcs", drawing));
+
+        // The first UCS has its origin at (100,200) and X along world Y: (1000,1500) in it is (-1400,1200).
+        var ucs = editor.CurrentUserCoordinateSystem.CoordinateSystem3d;
+        Assert.True(ucs.Origin.IsEqualTo(new Point3d(-1400, 1200, 0)), ucs.Origin.ToString());
+        Assert.True(ucs.Xaxis.IsEqualTo(Vector3d.YAxis), ucs.Xaxis.ToString());
+    }
+
     // With a pickfirst set every zone picked gets the colour; without, each zone picked in turn until Esc.
     [Fact]
     public void FZFILLCOLOR_colours_the_picked_zones_with_the_rgb_given()

@@ -156,8 +156,10 @@ namespace ElneRio.Commands.Tools
 
             var ids = EditorUtils.GetMultipleElementId(db, editor, _multiLanguagesService.GetString("commands.select.entities_to_align"), new[] { typeof(MText) });
             
-            // Unlike XAlign, ids is passed without a null check.
-            _textService.Align(db, ids, matrix3d, false);
+            if (ids != null)
+            {
+                _textService.Align(db, ids, matrix3d, false);
+            }
 
             return true;
         }

@@ -119,7 +119,8 @@ namespace ElneRio.Commands.Zoning
         }
 
         /// <summary>
-        /// Commande de recalcul des numéros de zone du plugin zonage en fonction du quadrillage
+        /// Commande de réinitialisation du zonage : zones passées dans la liste des supprimées, calques,
+        /// entités et secteur générés retirés
         /// </summary>
         [CommandMethod("Zoning", "FZRESETZONING", CommandFlags.Modal)]
         public void ResetZoningCommand()
@@ -156,18 +157,18 @@ namespace ElneRio.Commands.Zoning
         }
 
         /// <summary>
-        /// Two picked points set the new UCS relative to the current UCS matrix. The PLAN command
-        /// then aligns the view to that UCS.
+        /// Two picked points set the new UCS: origin at the first, X axis towards the second. The
+        /// PLAN command then aligns the view to that UCS.
         /// </summary>
         private bool SetUcs(Document document)
         {
             Editor editor = document.Editor;
-            Matrix3d ucs = editor.CurrentUserCoordinateSystem;
 
+            // GetPairOfPoint already returns the points in WCS.
             if (!editor.GetPairOfPoint(out Point3d point1, out Point3d point2))
                 return false;
 
-            editor.SetUcs(point1, ucs, point2);
+            editor.SetUcs(point1, Matrix3d.Identity, point2);
 
             // Escape (char 27) is prefixed only when no implied selection is active, so that any
             // pending command is cancelled. When a pickfirst set is present, the escape is left
