@@ -69,12 +69,13 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             foreach (ObjectId blockId in blockTable)
             {
+                if (blockId.IsErased) continue;
                 // The same id is opened again on the next line with a cast, so the result of this
                 // call is not used.
                 transaction.GetObject(blockId, OpenMode.ForRead);
                 BlockTableRecord blockTableRecord = transaction.GetObject(blockId, OpenMode.ForRead) as BlockTableRecord;
 
-                if (blockTableRecord == null) continue;
+                if (blockTableRecord == null || blockTableRecord.IsLayout) continue;
                 if (string.IsNullOrEmpty(prefix) || blockTableRecord.Name.StartsWith(prefix))
                 {
                     // These reference ids are collected before any anonymous block is erased, so
@@ -86,6 +87,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     // anonymous definition is left pointing at a definition that has been erased.
                     foreach (ObjectId anonymousBlockId in blockTableRecord.GetAnonymousBlockIds())
                     {
+                        if (anonymousBlockId.IsErased) continue;
                         BlockTableRecord annonymousBlockTableRecord = transaction.GetObject(anonymousBlockId, OpenMode.ForRead) as BlockTableRecord;
                         if (annonymousBlockTableRecord == null) continue;
 
@@ -134,7 +136,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             // The scan runs from the block table handle up to the handle seed. For example, with a
             // block table handle of 1 and a handseed of 50000, the check below ends the scan at n
-            // = 39999, where 50000 - 39999 = 10001. So a large drawing is only partly scanned, and
+            // = 10002, where 10002 - 1 = 10001. So a large drawing is only partly scanned, and
             // only its lowest handles are checked.
             for (long n = db.BlockTableId.Handle.Value;
                 n < (long)db.Handseed.Value;
@@ -143,7 +145,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 // проверяем - не более ли, чем на 10 тыс. объектов мы ушли
                 // вперед?
 
-                if (((long)(db.Handseed.Value - n)) > 10000)
+                if ((n - db.BlockTableId.Handle.Value) > 10000)
                     break;
 
                 // Используем Database.TryGetObjectId для
@@ -331,14 +333,19 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     {
                         LayoutManager.Current.CreateLayout("Layout1");
                     }
+                    ObjectIdCollection layoutIds = new ObjectIdCollection();
                     foreach (DBDictionaryEntry entry in dictionary)
                     {
                         // The names are compared case-insensitively through ToLower, so "LAYOUT1"
                         // and "layout1" are both kept.
                         if (!entry.Key.ToLower().Equals("model") && !entry.Key.ToLower().Equals("layout1"))
                         {
-                            RemoveLayout(transaction, entry.Value);
+                            layoutIds.Add(entry.Value);
                         }
+                    }
+                    foreach (ObjectId layoutId in layoutIds)
+                    {
+                        RemoveLayout(transaction, layoutId);
                     }
                 }
                 transaction.Commit();
