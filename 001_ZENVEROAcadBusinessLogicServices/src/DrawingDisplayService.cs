@@ -69,9 +69,15 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     var ext = entity.GeometricExtents;
                     ext.TransformBy(viewMatrix);
                     // Extents are not padded, so the object fills the view edge to edge; a
-                    // point-like entity gives zero width and height.
-                    view.Width = ext.MaxPoint.X - ext.MinPoint.X;
-                    view.Height = ext.MaxPoint.Y - ext.MinPoint.Y;
+                    // flat side takes the current view's proportions, and a point-like entity
+                    // keeps the current view size.
+                    var width = ext.MaxPoint.X - ext.MinPoint.X;
+                    var height = ext.MaxPoint.Y - ext.MinPoint.Y;
+                    if (width <= 0 && height <= 0) { width = view.Width; height = view.Height; }
+                    else if (width <= 0) width = height * view.Width / view.Height;
+                    else if (height <= 0) height = width * view.Height / view.Width;
+                    view.Width = width;
+                    view.Height = height;
                     view.CenterPoint = new Point2d((ext.MaxPoint.X + ext.MinPoint.X) / 2.0,
                         (ext.MaxPoint.Y + ext.MinPoint.Y) / 2.0);
                     editor.SetCurrentView(view);
