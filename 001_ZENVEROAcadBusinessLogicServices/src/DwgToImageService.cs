@@ -25,6 +25,7 @@ public class DwgToImageService
     private long LayoutId { get; set; }
     private long ViewportLayoutId { get; set; }
     private Layout exportLayout { get; set; }
+    private Database exportDatabase { get; set; }
 
     /// <summary>
     /// The caller owns the transaction and must commit it for the added outlines, layout and
@@ -34,6 +35,7 @@ public class DwgToImageService
     {
         _fc1Logger = Caliburn.Micro.IoC.Get<IFC1Logger>();
         _fc1Logger.Information(FC1LoggerForWhat.General, "DwgToImageService/Constructor");
+        exportDatabase = database;
         // Vertices go min-min, min-max, max-max, max-min, so the outline runs around the full
         // extents rectangle in the XY plane.
         BlockTable tbl = (BlockTable)transaction.GetObject(database.BlockTableId,OpenMode.ForRead);
@@ -225,7 +227,18 @@ public class DwgToImageService
 
     public void SwitchLayout()
     {
-        LayoutManager.Current.CurrentLayout = exportLayout.LayoutName;
+        using (Transaction layoutTransaction = exportDatabase.TransactionManager.StartTransaction())
+        {
+            exportLayout = OpenExportLayout(layoutTransaction);
+            LayoutManager.Current.CurrentLayout = exportLayout.LayoutName;
+            layoutTransaction.Commit();
+        }
+    }
+
+    private Layout OpenExportLayout(Transaction transaction)
+    {
+        ObjectId layoutId = exportDatabase.GetObjectId(false, new Handle(LayoutId), 0);
+        return (Layout)transaction.GetObject(layoutId, OpenMode.ForRead);
     }
 
     public void PlotDwg()
@@ -241,6 +254,9 @@ public class DwgToImageService
             // Returns quietly if another plot is already running, so nothing is written.
             if (PlotFactory.ProcessPlotState != ProcessPlotState.NotPlotting)
                 return;
+
+            using Transaction layoutTransaction = exportDatabase.TransactionManager.StartTransaction();
+            exportLayout = OpenExportLayout(layoutTransaction);
 
             using (PlotEngine plotEngine = PlotFactory.CreatePublishEngine())
             {
@@ -279,6 +295,9 @@ public class DwgToImageService
                         numberOfSheets++;
                         progressDialog.PlotProgressPos = numberOfSheets;
                         plotEngine.EndDocument(null);
+                        progressDialog.OnEndPlot();
+                        plotEngine.EndPlot(null);
+                        layoutTransaction.Commit();
                     }
                     catch (System.Exception exception)
                     {
