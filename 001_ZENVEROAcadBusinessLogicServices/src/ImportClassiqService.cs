@@ -98,9 +98,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
           var blueprintFile = _zoningService.GetDrawingFilePath(project, folder);
           var currentDoc = _drawingService.OpenDwg(blueprintFile, true);
           var ids = new ObjectIdCollection();
-          // selection.Value is read without a status check, so a failed or empty selection is not
-          // handled here.
-          foreach (var id in selection.Value.GetObjectIds())
+          // A failed or empty selection has a null value and adds no ids.
+          foreach (var id in selection.Value?.GetObjectIds() ?? new ObjectId[0])
           {
             ids.Add(id);
           }

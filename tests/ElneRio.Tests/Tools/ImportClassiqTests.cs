@@ -35,6 +35,10 @@ public sealed class ImportClassiqTests(BackendFixture backend) : IDisposable
             Add(worksheet, Square("ZONING", 0, 0, 10), Text("ZONING", level[3..], 5, 5), Square("XREF", -10, -10, 40), Text("NOTES", "Note", 50, 50));
             worksheet.SaveAs(Path.Combine(_folder, "BELNOVIK Worksheets", level, "Plan 1.dwg"), DwgVersion.Current);
         }
+        // A worksheet drawing with nothing on XREF or ZONING selects nothing.
+        var notesOnly = Layers(new Database(true, true), "NOTES");
+        Add(notesOnly, Text("NOTES", "Note", 50, 50));
+        notesOnly.SaveAs(Path.Combine(_folder, "BELNOVIK Worksheets", "#1 Level A", "Plan 2.dwg"), DwgVersion.Current);
 
         provider.GetRequiredService<IImportClassiqService>().Import(_folder);
 
@@ -50,5 +54,9 @@ public sealed class ImportClassiqTests(BackendFixture backend) : IDisposable
             Assert.Equal(new[] { "XREF", "ZONING" }, All<Polyline>(zoning).Select(p => p.Layer).Order());
             Assert.Equal(level.Name, Assert.Single(All<MText>(zoning)).Contents);
         }
+        var empty = Assert.Single(Assert.Single(project.Root.Locations.OfType<Folder>(), f => f.Name == "Plan 2").Locations.OfType<Folder>());
+        var emptyZoning = new Database(false, true);
+        emptyZoning.ReadDwgFile(provider.GetRequiredService<IZoningService>().GetDrawingFilePath(project, empty), FileOpenMode.OpenForReadAndAllShare, false, "");
+        Assert.Empty(All<Polyline>(emptyZoning));
     }
 }
