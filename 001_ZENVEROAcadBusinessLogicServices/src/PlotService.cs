@@ -74,11 +74,12 @@ public class PlotService : IPlotService
                     }
 
                     export.PostExport();
+                    progressDialog.OnEndPlot();
+                    plotEngine.EndPlot(null);
                 }
 
-                // The plot has to be ended on the engine after the dialog is disposed and before
+                // The plot is ended on the engine while the dialog is still alive and before
                 // the engine is destroyed.
-                plotEngine.EndPlot(null);
                 plotEngine.Destroy();
             }
 
@@ -111,6 +112,9 @@ public class PlotService : IPlotService
                 var path = Path.Combine(exportPath, $"{zoning.IdList}.pdf");
                 PlotLayout(layout, plotInfo, validator, plotEngine, path, progressDialog);
                 export.PostExport();
+                progressDialog.OnEndPlot();
+                plotEngine.EndPlot(null);
+                plotEngine.Destroy();
             }
 
             validator.Dispose();
