@@ -91,10 +91,14 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         public string AddSeparator(string tabId, string pannelId)
         {
             RibbonPanel pannel = GetPannel(tabId, pannelId);
+            if (pannel == null)
+            {
+                return null;
+            }
             // Same id scheme as buttons: the part of tabId before the first dot, a dot, then a
             // per-panel counter. For tabId "ABC.Main" and a panel holding 3 items the id is
             // "ABC.SEP_BUTTON_4". GetPannel returns null for an unknown tab or panel, and this
-            // method reads pannel.Source without checking it first.
+            // method then returns null.
             string buttonId = $"{$"{tabId.Split('.')[0]}{'.'}"}SEP_BUTTON_{pannel.Source.Items.Count + 1}";
             var commandButton = new RibbonSeparator()
             {
