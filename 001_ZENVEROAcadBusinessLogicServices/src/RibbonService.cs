@@ -69,6 +69,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             {
                 toolTip.HelpSource = uri;
             }
+            sizeRibbonButton.ToolTip = toolTip;
 
             return sizeRibbonButton;
         }
