@@ -664,7 +664,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.SendToTaltetro, $"SectorService/GenerateZoneListLayoutSectorPart folder={folder.Id} path={exportPath}");
 
-            string mediaPath = _mediaService.GetPathInCache(folder.MediaResource.Id, folder.MediaResource.FileName,
+            string mediaPath = folder.MediaResource == null ? null : _mediaService.GetPathInCache(folder.MediaResource.Id, folder.MediaResource.FileName,
                                 project.Id, folder.MediaResource.MimeType);
             double rotation = 0.0;
             double x = margeGauche;
