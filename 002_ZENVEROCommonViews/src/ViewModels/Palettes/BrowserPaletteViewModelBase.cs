@@ -1451,9 +1451,8 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		if (dropInfo.Data is DataObject dataObject)
 		{
 			var droppedFilePaths = (string[])dataObject.GetData(DataFormats.FileDrop, true);
-			// Assumes the FileDrop data exists. A DataObject without files gives null here, and
-			// Length throws.
-			if (droppedFilePaths.Length == 0)
+			// A DataObject without files gives null here, and the drop is refused.
+			if (droppedFilePaths == null || droppedFilePaths.Length == 0)
 			{
 				selected = 0;
 			}
