@@ -43,6 +43,8 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
 
 
         private Status _currentStatus;
+        private Phase _savedPhase;
+        private Company _savedCompany;
         private string _currentImagePath;
         private string _currentAssignedImagePath;
 
@@ -313,13 +315,15 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
             //if index > 0 => set phase
             if(index > 0)
             {
-                // A disabled phase is not saved; the user is told instead and the change stays
-                // unsaved.
+                // A disabled phase is not saved; the user is told instead and the previous phase
+                // is restored.
                 if (CurrentObservation.Phase.Enabled)
                 {
                     WriteObservation();
                     return;
                 }
+                CurrentObservation.Phase = _savedPhase;
+                NotifyOfPropertyChange("CurrentObservation");
 
                 //Phase has been suppressed => Forbidden to set it
                 //Show message info
@@ -354,12 +358,15 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
             if (index > 0)
             {
 
-                // A disabled company is not saved; only a warning is shown.
+                // A disabled company is not saved; the previous company is restored and a warning
+                // is shown.
                 if (CurrentObservation.AssignedToCompany.Enabled)
                 {
                     WriteObservation();
                     return;
                 }
+                CurrentObservation.AssignedToCompany = _savedCompany;
+                NotifyOfPropertyChange("CurrentObservation");
 
                 //Company has been suppressed => Forbidden to set it
                 //Show message info
@@ -716,6 +723,8 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                     _fc1Logger.Information(FC1LoggerForWhat.Nothing, $"ItemsPaletteViewModelBase/ObservationChanged Found observation {legacyId}");
                     
                     this.CurrentObservation = obs;
+                    _savedPhase = obs.Phase;
+                    _savedCompany = obs.AssignedToCompany;
 
                     // Statuses must be rebuilt before notifying, as CurrentStatus binds to
                     // _currentStatus.
@@ -811,6 +820,8 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                 var newObservation = Task.Run(() => _observationService.ModifyObservationSave(CurrentProject, CurrentObservation, _loginService.CurrentUser.AccessToken)).Result;
                
                 MergeValues(newObservation);
+                _savedPhase = CurrentObservation.Phase;
+                _savedCompany = CurrentObservation.AssignedToCompany;
 
                 NotifyPropertiesItems();
 
