@@ -220,7 +220,7 @@ namespace ZENVERO.CommonViews.ViewModels.PlansAndFolders
             {
                 var filePaths = (string[])dataObject.GetData(DataFormats.FileDrop, true);
                 var nb = 0;
-                foreach (var filePath in filePaths)
+                foreach (var filePath in filePaths ?? new string[0])
                 {
                     if (_planService.IsUploadAutorized(filePath))
                     {
@@ -246,7 +246,7 @@ namespace ZENVERO.CommonViews.ViewModels.PlansAndFolders
             }
 
             var filePaths = (string[])dataObject.GetData(DataFormats.FileDrop, true);
-            foreach (var filePath in filePaths)
+            foreach (var filePath in filePaths ?? new string[0])
             {
                 if (_planService.IsUploadAutorized(filePath))
                 {
