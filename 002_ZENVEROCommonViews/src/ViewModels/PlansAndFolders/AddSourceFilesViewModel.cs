@@ -192,6 +192,10 @@ namespace ZENVERO.CommonViews.ViewModels.PlansAndFolders
                     // file.
                     File.Copy(plan.MediaResource.DownloadedPath, filePath, true);
                     var fileInfo = new FileInfo(filePath);
+                    if (!IsMultiSelect)
+                    {
+                        Plans.Clear();
+                    }
                     Plans.Add(fileInfo);
                     OnPropertyChanged(nameof(CanAdd));
                     OnPropertyChanged(nameof(WithMessage));
