@@ -80,6 +80,8 @@ namespace ZENVERO.CommonViews.ViewModels
 
         private Project _currentProject;
 
+        private int _organizationLoadVersion;
+
         /// <summary>
         /// Placeholder workspace with an empty Guid that stands for projects without a workspace;
         /// the filter matches it through Guid.Empty and it is rebuilt on every organisation change.
@@ -238,7 +240,12 @@ namespace ZENVERO.CommonViews.ViewModels
             SelectedOrganizationsId.Insert(0, _currentOrganization.Id);
             SaveSelectedOrganizationsId();
 
+            var loadVersion = ++_organizationLoadVersion;
             _currentSubscription = await _organizationService.GetOrganizationSubscription(_loginService.CurrentUser, _currentOrganization.Id);
+            if (loadVersion != _organizationLoadVersion)
+            {
+                return;
+            }
 
             OnPropertyChanged(nameof(OrganizationError));
             OnPropertyChanged(nameof(CurrentSubscription));
@@ -246,6 +253,8 @@ namespace ZENVERO.CommonViews.ViewModels
             // A new collection is assigned, so the view must be told through the Projects
             // notification below; it stays empty when OrganizationError is true.
             Projects = new ObservableCollection<Project>();
+            SetCollecTionFilter();
+            Waiting = false;
 
             if (!OrganizationError)
             {
@@ -265,6 +274,10 @@ namespace ZENVERO.CommonViews.ViewModels
                     };
 
                     var listWS = await _workspaceService.GetAllWorkspaces(CurrentOrganization, _loginService.CurrentUser.AccessToken);
+                    if (loadVersion != _organizationLoadVersion)
+                    {
+                        return;
+                    }
                     CurrentOrganization.Workspaces = listWS.ToList();
 
                     // SelectedWorkspaces is cleared before ReadWSList, which only fills it when a
@@ -286,6 +299,10 @@ namespace ZENVERO.CommonViews.ViewModels
                     // Runs even if loading workspaces failed; names are then resolved against
                     // whatever Workspaces the organisation already holds.
                     var newProjects = await _projectService.GetAllProjects(_currentOrganization);
+                    if (loadVersion != _organizationLoadVersion)
+                    {
+                        return;
+                    }
                     foreach (var project in newProjects)
                     {
                         if (project.WorkSpaceId is not null)
