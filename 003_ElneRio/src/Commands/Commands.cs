@@ -131,14 +131,20 @@ namespace ElneRio.Commands
         [CommandMethod("Commands", "FPublish", CommandFlags.Session)]
         public void PublishCommand()
         {
-            // This command is not routed through Run, so it logs on its own. Project, organization
-            // and current user must all be non-null, or this line throws.
+            if (this._contextService.Project == null)
+            {
+                return;
+            }
+
+            // This command is not routed through Run, so it logs on its own.
             this._fc1Logger.Begin("FPublish", this._contextService.Project.Organization.Id, this._contextService.Project.Id, this._loginService.CurrentUser.FcUserId);
 
-            // The message is shown but publishing still goes ahead afterwards.
+            // Without a signed-in user the message is shown and nothing is published, as Run does.
             if (string.IsNullOrEmpty(this._loginService.CurrentUser.AccessToken))
             {
                 MessageBox.Show(IoC.Get<IMultiLanguagesService>().GetString("global.http_error.forbidden.title"), string.Empty, MessageBoxButton.OK, MessageBoxImage.Stop);
+                this._fc1Logger.End();
+                return;
             }
 
             Publish();
