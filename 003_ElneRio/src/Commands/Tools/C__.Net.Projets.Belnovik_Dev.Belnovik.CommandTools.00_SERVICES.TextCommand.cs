@@ -37,7 +37,8 @@ namespace ElneRio.Commands.Tools
 
         /// <summary>
         /// The transaction is used only to read the source MText and seed the counter. After
-        /// disposal, mText is still used for its location and as the template for new text.
+        /// disposal, a copy of mText taken inside it is used for its location and as the template
+        /// for new text.
         /// </summary>
         private bool Copy(Document document)
         {
@@ -52,6 +53,8 @@ namespace ElneRio.Commands.Tools
                 mText = EditorUtils.GetEntity(tr, ed, _multiLanguagesService.GetString("commands.select.text_to_copy"), new[] { typeof(MText) }) as MText;
 
                 if (mText == null) return false;
+
+                mText = (MText)mText.Clone();
 
                 autoIncrementText = new AutoIncrementText(db, tr, mText.Text);
             }
