@@ -129,7 +129,7 @@ namespace ElneRio
                     }
                 }
             }
-            catch (Autodesk.AutoCAD.Runtime.Exception ex)
+            catch (System.Exception ex)
             {
                 _fc1Logger.Error(FC1LoggerForWhat.UI, ex, "Error in check version");
             }
@@ -154,7 +154,14 @@ namespace ElneRio
                 _fc1Logger.Begin("Initialize plugin");
                 // The plotter copy runs before the language is set, so its failures surface with
                 // the default language strings.
-                CheckPlotterDevice();
+                try
+                {
+                    CheckPlotterDevice();
+                }
+                catch (System.Exception ex)
+                {
+                    _fc1Logger.Error(FC1LoggerForWhat.UI, ex, "Error in CheckPlotterDevice");
+                }
                 InitializeFeatureFlags();
 
                 // Langue
@@ -179,7 +186,7 @@ namespace ElneRio
                 AcadEventManager.FireEvents();
                 _fc1Logger.End();
             }
-            catch (Autodesk.AutoCAD.Runtime.Exception ex)
+            catch (System.Exception ex)
             {
                 Log.Error(ex.ToString());
                 _fc1Logger.Error(FC1LoggerForWhat.UI, ex, "Error during Initialize");

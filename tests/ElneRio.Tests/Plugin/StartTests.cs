@@ -1,4 +1,8 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using Caliburn.Micro;
 using ZENVERO.Resources;
 
 namespace ElneRio.Tests.Plugin;
@@ -16,5 +20,25 @@ public class StartTests
         Assert.All(images, image => image.GetValue(null));
         Assert.NotEmpty(Images.RibpowerDark);
         Assert.Equal(new byte[] { 0, 0, 1, 0 }, Images.Belnovik_v2[..4]);
+    }
+
+    // OnInitialized awaits CheckVersion before it builds the ribbon and signs in again: with the
+    // version server out of reach, the check is logged and the start goes on.
+    [Fact]
+    public async Task The_version_check_at_the_first_Idle_lets_the_start_go_on_when_the_server_cannot_be_reached()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        PluginStart.Start($"http://127.0.0.1:{closedPort}");
+        var plugin = (ElneRio.Plugin)RuntimeHelpers.GetUninitializedObject(typeof(ElneRio.Plugin));
+        foreach (var field in typeof(ElneRio.Plugin).GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static))
+            if (field.Name is "_settingsService" or "_softwareVersionService" or "_fc1Logger")
+                field.SetValue(field.IsStatic ? null : plugin, IoC.GetInstance(field.FieldType, null));
+
+        var checkVersion = typeof(ElneRio.Plugin).GetMethod("CheckVersion", BindingFlags.NonPublic | BindingFlags.Instance)!;
+
+        Assert.Null(await Record.ExceptionAsync(() => (Task)checkVersion.Invoke(plugin, null)!));
     }
 }
