@@ -115,10 +115,9 @@ namespace ZENVERO.BusinessLogic.Services
                 {
                     instance.Priority = project.FormInstancePriorities.FirstOrDefault(p => p.Id == instance.PriorityId);
                 }
-                // The indexer throws KeyNotFoundException if the creator or updater id is null or
-                // was not added above, so both ids must be set on every enabled instance.
-                instance.CreatedBy = dictionary[instance.CreatedById];
-                instance.UpdatedBy = dictionary[instance.UpdatedById];
+                // A null creator or updater id leaves that user unset, as for the assignee.
+                instance.CreatedBy = instance.CreatedById != null ? dictionary[instance.CreatedById] : null;
+                instance.UpdatedBy = instance.UpdatedById != null ? dictionary[instance.UpdatedById] : null;
                 if (instance.AssigneeId != null)
                 {
                     instance.Assignee = dictionary[instance.AssigneeId];

@@ -73,6 +73,27 @@ public class ProjectLoadTests(BackendFixture backend)
         Assert.Equal(newStatusId, Observation(provider, project).Status.Id);
     }
 
+    [Fact]
+    public async Task Items_load_with_a_form_instance_that_was_never_updated()
+    {
+        using var provider = backend.SignedIn();
+        var projectService = provider.GetRequiredService<IProjectService>();
+        var project = BackendFixture.OpenProject(provider);
+        var id = BackendStore.Id(500);
+        backend.Store.Save("form_instances", BackendStore.ProjectId, id, new System.Text.Json.Nodes.JsonObject
+        {
+            ["id"] = id, ["form_id"] = BackendStore.FormId, ["plan_id"] = BackendStore.PlanId, ["status_id"] = BackendStore.OpenStatusId,
+            ["enabled"] = true, ["created_by"] = BackendStore.UserId
+        });
+
+        await projectService.GetLocations(project, false);
+        await projectService.GetItems(project);
+
+        var instance = Assert.Single(provider.GetRequiredService<IPlanService>().GetPlanFromId(project.Root, G(BackendStore.PlanId)).FormInstances);
+        Assert.Equal(BackendStore.UserId, instance.CreatedBy.FcUserId);
+        Assert.Null(instance.UpdatedBy);
+    }
+
     private static Observation Observation(ServiceProvider provider, Project project) =>
         provider.GetRequiredService<IPlanService>().GetPlanFromId(project.Root, G(BackendStore.PlanId)).Observations.Single(o => o.Id == G(BackendStore.ObservationId));
 
