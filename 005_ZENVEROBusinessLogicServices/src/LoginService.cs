@@ -381,12 +381,15 @@ namespace ZENVERO.BusinessLogic.Services
                 throw new Exception("Auth0 token refresh failed: " + json);
             }
 
-            // Keeps the current refresh token.
+            // Keeps the current refresh token when the response carries none.
             var token = JsonConvert.DeserializeObject<TokenReturn>(json);
             // A refresh response may carry no refresh_token, and ApplyToken overwrites all three
-            // token fields, so the stored refresh token is copied in first to keep it from being
-            // wiped.
-            token.refresh_token = CurrentUser.RefreshToken;
+            // token fields, so the stored refresh token is copied in when none is returned to keep
+            // it from being wiped.
+            if (string.IsNullOrEmpty(token.refresh_token))
+            {
+                token.refresh_token = CurrentUser.RefreshToken;
+            }
             ApplyToken(token);
             DecodeToken(token.access_token);
             if (!string.IsNullOrEmpty(token.id_token))
