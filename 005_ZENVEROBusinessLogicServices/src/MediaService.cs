@@ -118,8 +118,11 @@ namespace ZENVERO.BusinessLogic.Services
                     using (var fileStream = System.IO.File.Create(fileName))
                     {
                         var buffer = new byte[mediaResource.BytesSize];
-                        var n = await stream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
-                        await fileStream.WriteAsync(buffer, 0, n, cancellationToken);
+                        int n;
+                        while ((n = await stream.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
+                        {
+                            await fileStream.WriteAsync(buffer, 0, n, cancellationToken);
+                        }
                         buffer = null;
                         fileStream.Close();
                         if (ForceUpdateDate)
@@ -158,8 +161,11 @@ namespace ZENVERO.BusinessLogic.Services
                     using (var fileStream = System.IO.File.Create(zipPath))
                     {
                         var buffer = new byte[mediaResource.BytesSize];
-                        var n = await stream.ReadAsync(buffer, 0, buffer.Length, cancellationToken);
-                        await fileStream.WriteAsync(buffer, 0, n, cancellationToken);
+                        int n;
+                        while ((n = await stream.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
+                        {
+                            await fileStream.WriteAsync(buffer, 0, n, cancellationToken);
+                        }
                         buffer = null;
                         fileStream.Close();
                     }
