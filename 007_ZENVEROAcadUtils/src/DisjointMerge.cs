@@ -93,11 +93,12 @@ public class DisjointMerge
             if (erase)
                 foreach (var pl in polylines)
                 {
-                    // The source polylines may be open for read only, so each is upgraded before
-                    // erasing.
-                    pl.UpgradeOpen();
+                    // The source polylines may be open for read only, so each one that is not
+                    // already writable is upgraded before erasing.
+                    var upgraded = !pl.IsWriteEnabled;
+                    if (upgraded) pl.UpgradeOpen();
                     pl.Erase(true);
-                    pl.DowngradeOpen();
+                    if (upgraded) pl.DowngradeOpen();
                 }
 
             return newPl;
