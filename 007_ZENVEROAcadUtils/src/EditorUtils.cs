@@ -90,10 +90,10 @@ namespace ZENVERO.Acad.Utils
             PromptPointOptions ppo2 = new PromptPointOptions(Environment.NewLine + multiLanguagesService.GetString("commands.select.pair_of_point.ask_second"));
             ppo2.AllowArbitraryInput = false;
             ppo2.AllowNone = false;
-            // The rubber band is drawn from the base point, which is passed to the prompt
-            // unchanged.
+            // The rubber band is drawn from the base point, which is converted to UCS for the
+            // prompt.
             ppo2.UseBasePoint = true;
-            ppo2.BasePoint = wcsStartPt;
+            ppo2.BasePoint = wcsStartPt.TransformBy(editor.CurrentUserCoordinateSystem.Inverse());
 
             PromptPointResult ppr = editor.GetPoint(ppo2);
             if (ppr.Status != PromptStatus.OK)
@@ -205,7 +205,7 @@ namespace ZENVERO.Acad.Utils
                         DBObject element = transaction.GetObject(res.ObjectId, OpenMode.ForRead);
                         // Accepts an exact type match or a type whose direct base class is listed;
                         // deeper ancestors are not matched.
-                        if (elementTypes == null || elementTypes.Any(elementType => element.GetType() == elementType) || elementTypes.Any(elementType => element.GetType().BaseType == elementType))
+                        if (elementTypes == null || elementTypes.Length == 0 || elementTypes.Any(elementType => element.GetType() == elementType) || elementTypes.Any(elementType => element.GetType().BaseType == elementType))
                         {
                             objectIds.Add(res.ObjectId);
                             continue;
@@ -340,7 +340,7 @@ namespace ZENVERO.Acad.Utils
                 Entity element = transaction.GetObject(res.ObjectId, OpenMode.ForRead) as Entity;
                 // The type filter runs before the null check; the runtime type must equal a listed
                 // type exactly.
-                if (elementTypes != null && !elementTypes.Any(elementType => element.GetType() == elementType))
+                if (elementTypes != null && elementTypes.Length > 0 && !elementTypes.Any(elementType => element.GetType() == elementType))
                 {
                     continue;
                 }
@@ -523,7 +523,7 @@ namespace ZENVERO.Acad.Utils
                     DBObject element = transaction.GetObject(res.ObjectId, OpenMode.ForRead);
                     // Only exact runtime type matches are accepted; a wrong type silently prompts
                     // again.
-                    if (elementTypes == null || elementTypes.Any(elementType => element.GetType() == elementType))
+                    if (elementTypes == null || elementTypes.Length == 0 || elementTypes.Any(elementType => element.GetType() == elementType))
                     {
                         nestedPoint = res;
                         break;
@@ -575,7 +575,7 @@ namespace ZENVERO.Acad.Utils
                 DBObject element = transaction.GetObject(res.ObjectId, OpenMode.ForRead);
                 // An exact type match ends the loop; any other pick prompts again without a
                 // message.
-                if (elementTypes == null || elementTypes.Any(elementType => element.GetType() == elementType))
+                if (elementTypes == null || elementTypes.Length == 0 || elementTypes.Any(elementType => element.GetType() == elementType))
                 {
                     break;
                 }
