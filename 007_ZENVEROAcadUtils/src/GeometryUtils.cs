@@ -215,10 +215,10 @@ namespace ZENVERO.Acad.Utils
                 // We go through the Imperial Units table
                 foreach (var item in ImperialUnitTable)
                 {
-                    // The imperial test multiplies lowerBound by 1/0.0254 or 1/0.3048 but compares
-                    // against upperBound unscaled. Entries are tried in dictionary order, Inches
-                    // before Feet, and the first one that passes wins.
-                    if (length > lowerBound / (item.Value) && length < upperBound)
+                    // The imperial test multiplies both bounds by 1/0.0254 or 1/0.3048. Entries
+                    // are tried in dictionary order, Inches before Feet, and the first one that
+                    // passes wins.
+                    if (length > lowerBound / (item.Value) && length < upperBound / (item.Value))
                         return item.Key;
                 }
                 return UnitsValue.Undefined;
@@ -392,10 +392,10 @@ namespace ZENVERO.Acad.Utils
                 if (from == item.Key)
                 {
                     // An imperial value is first turned into metres, then the conversion runs
-                    // again from Meters. Each length factor is applied once even though this is an
+                    // again from Meters. The length factor is applied twice because this is an
                     // area. An imperial target unit never matches the metric table, so it reaches
                     // the throw.
-                    return InnerConvertToSquareUnit(value * item.Value, UnitsValue.Meters, to, factor);
+                    return InnerConvertToSquareUnit(value * item.Value * item.Value, UnitsValue.Meters, to, factor);
                 }
             }
             // The message names the source unit when it was not found, and otherwise names the
@@ -515,13 +515,13 @@ namespace ZENVERO.Acad.Utils
                     return false;
                 }
 
-                nbInside += 1;
+                if (bIsIn)
+                    nbInside += 1;
             }
 
-            // nbInside is incremented for every vertex, including ones that are outside when full
-            // is false, so it always equals NumberOfVertices when the loop ends. This method
-            // therefore always returns false.
-            if (nbInside == zonePl.NumberOfVertices)
+            // nbInside counts the vertices found inside testPl. When none are inside, this
+            // method returns false.
+            if (nbInside == 0)
                 return false;
 
             return true;

@@ -126,18 +126,20 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
         Assert.Equal(new[] { "ZONING" }, modelSpace.Cast<ObjectId>().Select(id => ((Entity)check.GetObject(id, OpenMode.ForRead)).Layer).Distinct());
     }
 
-    // FZMEASURE: a door picked 90 units wide makes the drawing centimetres; the zoning is marked measured
-    // and saved into the drawing.
-    [Fact]
-    public void FZMEASURE_sets_the_unit_from_a_picked_door_and_marks_the_zoning_measured()
+    // FZMEASURE: a door picked 90 units wide makes the drawing centimetres, 36 units wide inches; the
+    // zoning is marked measured and saved into the drawing.
+    [Theory]
+    [InlineData(90, UnitsValue.Centimeters)]
+    [InlineData(36, UnitsValue.Inches)]
+    public void FZMEASURE_sets_the_unit_from_a_picked_door_and_marks_the_zoning_measured(double doorWidth, UnitsValue unit)
     {
         using var drawing = new ZoningDrawing();
         drawing.Document.Editor.Input.Enqueue(new Point3d(10, 10, 0));
-        drawing.Document.Editor.Input.Enqueue(new Point3d(100, 10, 0));
+        drawing.Document.Editor.Input.Enqueue(new Point3d(10 + doorWidth, 10, 0));
 
         Assert.True(Run<ZoningCommands>("CheckMeasure", drawing));
 
-        Assert.Equal(UnitsValue.Centimeters, drawing.Database.Insunits);
+        Assert.Equal(unit, drawing.Database.Insunits);
         Assert.True(_zoning.Load(drawing.Database).HasValidMeasure);
     }
 
