@@ -48,7 +48,7 @@ namespace ZENVERO.Acad.Utils
             Color color = null,
             bool isLocked = false)
         {
-            LayerTable oLayerTable = (LayerTable)transaction.GetObject(database.LayerTableId, OpenMode.ForWrite);
+            LayerTable oLayerTable = (LayerTable)transaction.GetObject(database.LayerTableId, OpenMode.ForRead);
             if (!oLayerTable.Has(layerName))
             {
                 LayerTableRecord oLayerRecord = new LayerTableRecord();
@@ -62,7 +62,7 @@ namespace ZENVERO.Acad.Utils
                     oLayerRecord.Color = color;
                 }
 
-                oLayerTable.UpgradeOpen();
+                if (!oLayerTable.IsWriteEnabled) oLayerTable.UpgradeOpen();
                 oLayerTable.Add(oLayerRecord);
                 transaction.AddNewlyCreatedDBObject(oLayerRecord, true);
 
