@@ -12,7 +12,7 @@ namespace ZENVERO.BusinessLogic.Utils.Helpers
 		public AutoMapperProfile()
 		{
 			 CreateMap<SoftwareVersion, SoftwareVersioningDto>()
-			   .ForMember(softwareVersioningDto => softwareVersioningDto.Version, expression => expression.MapFrom(softwareVersioning => softwareVersioning.Version.ToString(3)))
+			   .ForMember(softwareVersioningDto => softwareVersioningDto.Version, expression => expression.MapFrom(softwareVersioning => softwareVersioning.Version.ToString(softwareVersioning.Version.Build < 0 ? 2 : 3)))
                            .PreserveReferences()
                            .IncludeAllDerived();
 
