@@ -320,5 +320,14 @@ namespace ZENVERO.Controls.ExtendedButton
             // template that uses the Fc properties must be supplied under that key.
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(ImageButton), new FrameworkPropertyMetadata(typeof(ImageButton)));
         }
+
+        /// <summary>
+        /// Applies the pressed colour fallback to the default values.
+        /// </summary>
+        public ImageButton()
+        {
+            this.CoerceValue(FcPressedBackColorProperty);
+            this.CoerceValue(FcPressedBorderColorProperty);
+        }
     }
 }
