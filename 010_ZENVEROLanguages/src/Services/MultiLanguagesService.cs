@@ -38,6 +38,7 @@ namespace ZENVERO.Languages.Services
         {
             // English is the second-stage fallback for every lookup, whatever language is chosen.
             _defaultResourceManager = localisation_en.ResourceManager;
+            CurrentLocale = "en-US";
         }
 
         public string GetKeyword(string language, string key)
