@@ -71,6 +71,15 @@ namespace ZENVERO.Utils.ViewModels
         private void ShowInNewThreadStartingPoint()
         {
             Show();
+            // Ends this thread's message loop once the window shown above is closed.
+            foreach (System.Windows.PresentationSource source in System.Windows.PresentationSource.CurrentSources)
+            {
+                var window = source.CheckAccess() ? source.RootVisual as System.Windows.Window : null;
+                if (window != null)
+                {
+                    window.Closed += (sender, args) => window.Dispatcher.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Background);
+                }
+            }
             // Runs this thread's message loop; without it the window shown just above would
             // receive no input. The call returns only when the dispatcher shuts down.
             System.Windows.Threading.Dispatcher.Run();
