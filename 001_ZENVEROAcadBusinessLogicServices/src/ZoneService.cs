@@ -57,9 +57,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 throw new ArgumentException("Invalid polyline input");
             }
 
-            // The label is switched to write only for the edit and switched back, so the caller's
-            // open mode is kept.
-            text.UpgradeOpen();
+            // A label open for read is switched to write only for the edit and switched back, so
+            // the caller's open mode is kept.
+            var upgraded = !text.IsWriteEnabled;
+            if (upgraded) text.UpgradeOpen();
             // remove multi spaces
             text.Contents = text.Contents
                 .Replace("\r\n", " ")
@@ -67,7 +68,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 .Replace("\n", " ")
                 .Trim()
                 .RemoveMultiSpaces();
-            text.DowngradeOpen();
+            if (upgraded) text.DowngradeOpen();
 
             // A hatch loop needs a closed boundary, so an open outline is closed in the drawing
             // itself.

@@ -583,9 +583,10 @@ namespace ZENVERO.Acad.Utils
                 // originals survive if an earlier step throws.
                 foreach(var polyline in polylines)
                 {
-                    polyline.UpgradeOpen();
+                    var upgraded = !polyline.IsWriteEnabled;
+                    if (upgraded) polyline.UpgradeOpen();
                     polyline.Erase();
-                    polyline.DowngradeOpen();
+                    if (upgraded) polyline.DowngradeOpen();
                 }
 
                 return DrawingUtils.CreateRegionPolylines(transaction,modelBtr, region1, true);
