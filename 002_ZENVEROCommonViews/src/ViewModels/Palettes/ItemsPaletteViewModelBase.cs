@@ -45,6 +45,7 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
         private Status _currentStatus;
         private Phase _savedPhase;
         private Company _savedCompany;
+        private User _savedAssignee;
         private string _currentImagePath;
         private string _currentAssignedImagePath;
 
@@ -404,6 +405,9 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
             //if index > 0 => assignee can't be set
             if (index > 0)
             {
+                CurrentObservation.AssignedTo = _savedAssignee;
+                NotifyOfPropertyChange("CurrentObservation");
+
                 //Assignee has been suppressed => Forbidden to set it
                 //Show message info
                 AvertViewModel dialogVM = IoC.Get<AvertViewModel>();
@@ -725,6 +729,7 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                     this.CurrentObservation = obs;
                     _savedPhase = obs.Phase;
                     _savedCompany = obs.AssignedToCompany;
+                    _savedAssignee = obs.AssignedTo;
 
                     // Statuses must be rebuilt before notifying, as CurrentStatus binds to
                     // _currentStatus.
@@ -822,6 +827,7 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                 MergeValues(newObservation);
                 _savedPhase = CurrentObservation.Phase;
                 _savedCompany = CurrentObservation.AssignedToCompany;
+                _savedAssignee = CurrentObservation.AssignedTo;
 
                 NotifyPropertiesItems();
 
