@@ -227,7 +227,7 @@ namespace ZENVERO.CommonViews.ViewModels.PlansAndFolders
             {
                 var filePaths = (string[])dataObject.GetData(DataFormats.FileDrop, true);
                 var nb = 0;
-                foreach (var filePath in filePaths)
+                foreach (var filePath in filePaths ?? new string[0])
                 {
                     if (_planService.IsUploadAutorized(filePath))
                     {
@@ -252,7 +252,7 @@ namespace ZENVERO.CommonViews.ViewModels.PlansAndFolders
             }
 
             var filePaths = (string[])dataObject.GetData(DataFormats.FileDrop, true);
-            foreach (var filePath in filePaths)
+            foreach (var filePath in filePaths ?? new string[0])
             {
                 // As in AddPlans, a path that is not allowed or already queued is skipped, and only
                 // one that fails the check goes to the error dialog.
