@@ -604,7 +604,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
                 // Plans are matched to zones by Id.
                 var currentPlan = plans.FirstOrDefault(e => e.Id == zone.Id);
-                string mediaPath = _mediaService.GetPathInCache(currentPlan.MediaResource.Id, currentPlan.MediaResource.FileName,
+                string mediaPath = currentPlan?.MediaResource == null ? null : _mediaService.GetPathInCache(currentPlan.MediaResource.Id, currentPlan.MediaResource.FileName,
                     project.Id, currentPlan.MediaResource.MimeType);
                 double rotation = 0.0;
                 x = loc.X + margeImageLine +
