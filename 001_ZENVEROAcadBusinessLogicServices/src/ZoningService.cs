@@ -632,7 +632,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             DBDictionary dictionary = (DBDictionary)transaction.GetObject(database.LayoutDictionaryId, OpenMode.ForWrite);
             if (dictionary != null)
             {
-                foreach (DBDictionaryEntry entry in dictionary)
+                foreach (DBDictionaryEntry entry in dictionary.Cast<DBDictionaryEntry>().ToList())
                 {
                     try
                     {
