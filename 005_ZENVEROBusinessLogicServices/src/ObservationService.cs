@@ -83,14 +83,13 @@ namespace ZENVERO.BusinessLogic.Services
             // Then for each observation, set the right user (to avoid to have multiple instance of the user in memory)
             foreach (Observation observation in observations)
             {
-                // CreatedById and UpdatedById are not null-checked here, and ContainsKey throws on
-                // a null key, so every observation must carry both ids.
-                if (dico.ContainsKey(observation.CreatedById))
+                // A null creator or updater id leaves that user unset, as for the assignee.
+                if (observation.CreatedById != null && dico.ContainsKey(observation.CreatedById))
                 {
                     observation.CreatedBy = dico[observation.CreatedById];
                 }
 
-                if (dico.ContainsKey(observation.UpdatedById))
+                if (observation.UpdatedById != null && dico.ContainsKey(observation.UpdatedById))
                 {
                     observation.UpdatedBy = dico[observation.UpdatedById];
                 }
