@@ -106,8 +106,8 @@ namespace ElneRio.Commands.Tools
         }
 
         /// <summary>
-        /// Prompts with a rubber band from the source text's location. The picked point comes back
-        /// in UCS and is transformed to WCS before use.
+        /// Prompts with a rubber band from the source text's location, given to the prompt in UCS.
+        /// The picked point comes back in UCS and is transformed to WCS before use.
         /// </summary>
         private Point3d? SetNewTextLocation(Editor editor, MText src)
         {
@@ -116,7 +116,7 @@ namespace ElneRio.Commands.Tools
                 AllowArbitraryInput = false,
                 AllowNone = false,
                 UseBasePoint = true,
-                BasePoint = src.Location
+                BasePoint = src.Location.TransformBy(editor.CurrentUserCoordinateSystem.Inverse())
             };
 
             PromptPointResult ppr = editor.GetPoint(ppo);
