@@ -17,7 +17,6 @@ using System.Linq;
 using AcAp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Color = Autodesk.AutoCAD.Colors.Color;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
-using Split = System.String;
 
 namespace ZENVERO.Acad.BusinessLogic.Services
 {
@@ -474,7 +473,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.ACAD, $"load xrefs for {folder.Name} / {folder.Id}");
 
-            Split dwgPath = folder.Zoning.DrawingFile.FullName;
+            string dwgPath = folder.Zoning.DrawingFile.FullName;
             Document doc = DrawingUtils.IsOpen(dwgPath);
 
             // If the drawing is not opened then load the Xrefs with a side database
@@ -520,7 +519,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 //build list of all files of the layer
                 fileList = layer.blueprints.Select(b => b.FileInfo.FullName).ToList();
             }
-            Split dwgPath = folder.Zoning.DrawingFile.FullName;
+            string dwgPath = folder.Zoning.DrawingFile.FullName;
             Document doc = DrawingUtils.IsOpen(dwgPath);
             // If the drawing is not opened then delete the Xrefs with transaction
             if (doc == null)
@@ -618,7 +617,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.ACAD, $"ChangeXRefToRelative for {folder.Id}");
 
-            Split dwgPath = folder.Zoning.DrawingFile.FullName;
+            string dwgPath = folder.Zoning.DrawingFile.FullName;
             Document doc = DrawingUtils.IsOpen(dwgPath);
             // If the drawing is not opened then make the Xrefs relative with a side database
             if (doc == null)
@@ -665,7 +664,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.ACAD, $"SendXrefsToBack for {zoning.DrawingFile.FullName}");
 
-            Split dwgPath = zoning.DrawingFile.FullName;
+            string dwgPath = zoning.DrawingFile.FullName;
             Document doc = DrawingUtils.IsOpen(dwgPath);
             // If the drawing is not opened then reorder the Xrefs with a side database
             if (doc == null)
