@@ -57,7 +57,7 @@ namespace ElneRio
         private static string seeInWebButtonId;
         private static string seeItemsButtonId;
         private static string seeDocumentsButtonId;
-        private static string seeItemsParamsIdId;
+        private static string seeItemsParamsButtonId;
 
         private static string separ1;
         private static string separ2;
@@ -273,9 +273,9 @@ namespace ElneRio
             separ1 = _ribbonService.AddSeparator(addInTabId, belnovikPanelId);
             seeItemsButtonId = _ribbonService.AddToggleCommandButton(addInTabId, belnovikPanelId, _multiLanguagesService.GetString("ribbon.see_items"), new ItemsToggleButton(), null, Images.RibSeePinDark);
             // The parameters button is created disabled and stays so until the items toggle turns
-            // it on through ChangeseeItemsParamsIdIdButton.
-            seeItemsParamsIdId = _ribbonService.AddCommandButton(addInTabId, belnovikPanelId, _multiLanguagesService.GetString("ribbon.see_itemsParam"), new ItemsToggleButtonParam(), null, Images.RibSettingsDark, isEnable: false);
-            ChangeseeItemsParamsIdIdButton(false);
+            // it on through SetSeeItemsParamsButtonEnabled.
+            seeItemsParamsButtonId = _ribbonService.AddCommandButton(addInTabId, belnovikPanelId, _multiLanguagesService.GetString("ribbon.see_itemsParam"), new ItemsToggleButtonParam(), null, Images.RibSettingsDark, isEnable: false);
+            SetSeeItemsParamsButtonEnabled(false);
             // The separators keep their ids so UpdateRibbonTheme can hide them with the buttons
             // they group.
             separ2 = _ribbonService.AddSeparator(addInTabId, belnovikPanelId);
@@ -289,10 +289,10 @@ namespace ElneRio
         /// Static so toggle commands can call it; it relies on the ids stored by InitializeRibbon
         /// and must not run before it.
         /// </summary>
-        public static void ChangeseeItemsParamsIdIdButton(bool active)
+        public static void SetSeeItemsParamsButtonEnabled(bool active)
         {
             IRibbonService _ribbonService = IoC.Get<IRibbonService>();
-            _ribbonService.SetButtonIsEnable(addInTabId, belnovikPanelId, seeItemsParamsIdId, active);
+            _ribbonService.SetButtonIsEnable(addInTabId, belnovikPanelId, seeItemsParamsButtonId, active);
         }
 
         public static void UpdateRibbonTheme()
@@ -323,7 +323,7 @@ namespace ElneRio
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, batchRenameButtonId, Images.RibBatchDark);
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeInWebButtonId, Images.RibSeeInWebDark);
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeItemsButtonId, Images.RibSeePinDark);
-                    _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeItemsParamsIdId, Images.RibSettingsDark);
+                    _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeItemsParamsButtonId, Images.RibSettingsDark);
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeDocumentsButtonId, Images.RibSeeDocDark);
                 }
 
@@ -337,7 +337,7 @@ namespace ElneRio
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, batchRenameButtonId, Images.RibBatchLight);
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeInWebButtonId, Images.RibSeeInWebLight);
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeItemsButtonId, Images.RibSeePinLight);
-                    _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeItemsParamsIdId, Images.RibSettingsLight);
+                    _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeItemsParamsButtonId, Images.RibSettingsLight);
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, seeDocumentsButtonId, Images.RibSeeDocLight);
                 }
 
@@ -348,7 +348,7 @@ namespace ElneRio
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, countButtonId, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, batchRenameButtonId, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsButtonId, true);
-                _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsParamsIdId, true);
+                _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsParamsButtonId, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, separ1, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, separ2, true);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeDocumentsButtonId, true);
@@ -361,7 +361,7 @@ namespace ElneRio
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, countButtonId, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, batchRenameButtonId, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsButtonId, false);
-                _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsParamsIdId, false);
+                _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeItemsParamsButtonId, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, separ1, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, separ2, false);
                 _ribbonService.SetButtonVisible(addInTabId, belnovikPanelId, seeDocumentsButtonId, false);

@@ -77,12 +77,12 @@ namespace ElneRio.Commands.ToggleButtons
 
                     PaletteManager.UpdateItemsPaletteOffForce();
 
-                    Plugin.ChangeseeItemsParamsIdIdButton(false);
+                    Plugin.SetSeeItemsParamsButtonEnabled(false);
                 }
                 else
                 {
                     _fc1Logger.Information(FC1LoggerForWhat.Client, "show item palette");
-                    Plugin.ChangeseeItemsParamsIdIdButton(true);
+                    Plugin.SetSeeItemsParamsButtonEnabled(true);
                 }
                 _fc1Logger.End();
 
