@@ -408,7 +408,7 @@ namespace ElneRio
             bool isLogged = _loginService.CurrentUser != null && _loginService.CurrentUser.IsActive;
             // Example: state null with the palette shown gives true, so the button offers "hide
             // panels".
-            bool cuurentStat = state==null ?PaletteManager.IsPaletteVisible() : (bool)state;
+            bool isPaletteVisible = state==null ?PaletteManager.IsPaletteVisible() : (bool)state;
 
             if (!isLogged)
             {
@@ -420,7 +420,7 @@ namespace ElneRio
 
             else
             {
-                if (isDarkTheme && cuurentStat)  // Show panels
+                if (isDarkTheme && isPaletteVisible)  // Show panels
                 {
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, panelsButtonId, Images.Ribeye_offDark);
                     _ribbonService.SetButtonText(addInTabId, belnovikPanelId, panelsButtonId, _multiLanguagesService.GetString("ribbon.connected.hide_panels"));
@@ -432,7 +432,7 @@ namespace ElneRio
                     _ribbonService.SetButtonText(addInTabId, belnovikPanelId, panelsButtonId, _multiLanguagesService.GetString("ribbon.connected.show_panels"));
                 }
 
-                else if (cuurentStat) // Show panels
+                else if (isPaletteVisible) // Show panels
                 {
                     _ribbonService.SetButtonImage(addInTabId, belnovikPanelId, panelsButtonId, Images.Ribeye_offLight);
                     _ribbonService.SetButtonText(addInTabId, belnovikPanelId, panelsButtonId, _multiLanguagesService.GetString("ribbon.connected.hide_panels"));
