@@ -179,11 +179,11 @@ public class ProjectCommands
     {
         foreach (var location in folder.Locations)
         {
-            var loc2 = location as Folder;
-            if (loc2 != null)
+            var subFolder = location as Folder;
+            if (subFolder != null)
             {
-                var zoning = _zoningService.LoadWithoutOpen(project, loc2);
-                loc2.Zoning = zoning;
+                var zoning = _zoningService.LoadWithoutOpen(project, subFolder);
+                subFolder.Zoning = zoning;
                 
                 if (zoning != null)
                 {
@@ -197,19 +197,19 @@ public class ProjectCommands
 
                         using (Transaction tr = db.TransactionManager.StartTransaction())
                         {
-                            _zoningService.FixId(loc2, zoning, db, tr);
+                            _zoningService.FixId(subFolder, zoning, db, tr);
                             tr.Commit();
                         }
                         
                         // Saving over the same path before reloading makes the reloaded zoning
                         // reflect the repaired drawing.
                         db.SaveAs(draw, DwgVersion.Newest);
-                        zoning = _zoningService.LoadWithoutOpen(project, loc2);
-                        loc2.Zoning = zoning;
+                        zoning = _zoningService.LoadWithoutOpen(project, subFolder);
+                        subFolder.Zoning = zoning;
                     }
                     
-                    _zoningService.ZoningSave(project, loc2);
-                    FixFolderZoningId(project, loc2);
+                    _zoningService.ZoningSave(project, subFolder);
+                    FixFolderZoningId(project, subFolder);
                 }
             }
         }
