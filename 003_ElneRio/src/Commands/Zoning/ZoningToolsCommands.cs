@@ -120,7 +120,7 @@ namespace ElneRio.Commands.Zoning
         }
 
         [CommandMethod("ZoningTools", "FZImportRevit", CommandFlags.DocExclusiveLock)]
-        public void ImportRevit1()
+        public void ImportRevitCommand()
         {
             CommandsManager.Run(ImportRevitSub, CommandContext.PaletteBrowserInstance | CommandContext.LightActivateSeed);
         }
@@ -196,7 +196,7 @@ namespace ElneRio.Commands.Zoning
         }
 
         [CommandMethod("ZoningTools", "FZImportRevitCleanXRef", CommandFlags.DocExclusiveLock)]
-        public void ImportRevit3()
+        public void ImportRevitCleanXRefCommand()
         {
             CommandsManager.Run(ImportRevitClean, CommandContext.None);
         }
