@@ -45,12 +45,12 @@ namespace ElneRio.Commands.Tools
         private bool OpenXref(Autodesk.AutoCAD.ApplicationServices.Document document)
         {
             var selectedDocument = document;
-            var drawingPath = selectedDocument.Database.GetHostDwgXrefGraph(true);
-            if (drawingPath.NumNodes - 1 > 0)
+            var xrefGraph = selectedDocument.Database.GetHostDwgXrefGraph(true);
+            if (xrefGraph.NumNodes - 1 > 0)
             {
-                for (int i = 1; i < drawingPath.NumNodes; i++)
+                for (int i = 1; i < xrefGraph.NumNodes; i++)
                 {
-                    var node = drawingPath.GetXrefNode(i);
+                    var node = xrefGraph.GetXrefNode(i);
                     if (node.XrefStatus.Equals(XrefStatus.Resolved))
                     {
                         _drawingService.OpenDwg(node.Database.Filename, false);
