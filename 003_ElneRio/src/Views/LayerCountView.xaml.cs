@@ -15,8 +15,8 @@ namespace ElneRio.Views
         }
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            LayerCountViewModel layerChoiceViewModel = (LayerCountViewModel) this.DataContext;
-            layerChoiceViewModel.Abort();
+            LayerCountViewModel layerCountViewModel = (LayerCountViewModel) this.DataContext;
+            layerCountViewModel.Abort();
         }
 
         /// <summary>
