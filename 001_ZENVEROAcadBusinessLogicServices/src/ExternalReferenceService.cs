@@ -385,18 +385,18 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             string xrefName = Path.GetFileName(xrefPath).CleanFileNameAndAccents();
             ObjectId reference = database.AttachXref(xrefPath, xrefName);
-            BlockReference xreflayout_0 = new BlockReference(insertionPoint, reference) {
+            BlockReference blockReference = new BlockReference(insertionPoint, reference) {
                 ScaleFactors = new Scale3d(scale, scale, scale),
                 Rotation = rotation
             };
-            BlockTable block_database = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
-            BlockTableRecord block_layout_0 = (BlockTableRecord)transaction.GetObject(
-                ((SymbolTable)block_database)[BlockTableRecord.ModelSpace],
+            BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
+            BlockTableRecord modelSpace = (BlockTableRecord)transaction.GetObject(
+                ((SymbolTable)blockTable)[BlockTableRecord.ModelSpace],
                 OpenMode.ForWrite
             );
-            block_layout_0.AppendEntity(xreflayout_0);
-            transaction.AddNewlyCreatedDBObject(xreflayout_0, true);
-            ObjectId id = xreflayout_0.BlockTableRecord;
+            modelSpace.AppendEntity(blockReference);
+            transaction.AddNewlyCreatedDBObject(blockReference, true);
+            ObjectId id = blockReference.BlockTableRecord;
             // The path stored by AttachXref is overwritten with the path the caller gave, so a
             // relative or absolute form passed in is kept as given.
             if (transaction.GetObject(id, OpenMode.ForRead) is BlockTableRecord btr && btr.IsFromExternalReference) {
@@ -406,7 +406,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             // The reload covers every xref in the drawing, not only the one just attached.
             ReloadXrefs(database, transaction);
-            if (!String.IsNullOrEmpty(layer)) { xreflayout_0.Layer = layer; }
+            if (!String.IsNullOrEmpty(layer)) { blockReference.Layer = layer; }
         }
 
         /// <summary>
