@@ -242,12 +242,12 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             using (var transaction = database.TransactionManager.StartTransaction())
             {
-                BlockTable modelSpace = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
+                BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
                 // Model space is processed first on its own. It is then reached again in the loop
                 // below, because it is also a record in the block table.
-                RemoveAllHatch(modelSpace[BlockTableRecord.ModelSpace], transaction);
+                RemoveAllHatch(blockTable[BlockTableRecord.ModelSpace], transaction);
 
-                foreach (ObjectId btrId in modelSpace)
+                foreach (ObjectId btrId in blockTable)
                 {
                     RemoveAllHatch(btrId, transaction);
                 }
@@ -269,9 +269,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             using (var transaction = database.TransactionManager.StartTransaction())
             {
-                BlockTable modelSpace = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
+                BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
                 // Внутренние объекты (блоков, точечной подложки)
-                ProcessingDwgsEntities(modelSpace[BlockTableRecord.ModelSpace], transaction, lineWeight);
+                ProcessingDwgsEntities(blockTable[BlockTableRecord.ModelSpace], transaction, lineWeight);
 
                 CLineWeightLayer(database, transaction, lineWeight);
 
@@ -360,10 +360,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             using (var transaction = database.TransactionManager.StartTransaction())
             {
-                BlockTable modelSpace = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForWrite);
-                RemoveAllWipeout(modelSpace[BlockTableRecord.ModelSpace], transaction);
+                BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForWrite);
+                RemoveAllWipeout(blockTable[BlockTableRecord.ModelSpace], transaction);
 
-                foreach (ObjectId btrId in modelSpace)
+                foreach (ObjectId btrId in blockTable)
                 {
                     RemoveAllWipeout(btrId, transaction);
                 }
@@ -626,9 +626,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             try
             {
-                var modelSpace = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
+                var blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
 
-                ProcessingDwgsEntities(modelSpace[BlockTableRecord.ModelSpace], transaction);
+                ProcessingDwgsEntities(blockTable[BlockTableRecord.ModelSpace], transaction);
 
             }
             catch
@@ -714,8 +714,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
             using (var transaction = database.TransactionManager.StartTransaction())
             {
-                BlockTable modelSpace = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
-                ObjectId ms = modelSpace[BlockTableRecord.ModelSpace];
+                BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
+                ObjectId ms = blockTable[BlockTableRecord.ModelSpace];
                 BlockTableRecord btr = (BlockTableRecord)transaction.GetObject(ms, OpenMode.ForRead);
 
                 foreach (var objId in btr)
