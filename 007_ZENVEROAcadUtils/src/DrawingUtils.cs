@@ -222,8 +222,8 @@ namespace ZENVERO.Acad.Utils
         {
             var dbObject = transaction.GetObject(objectId, OpenMode.ForWrite);
             
-            var ms = dbObject as MText;
-            if (ms == null)
+            var mText = dbObject as MText;
+            if (mText == null)
             {
                 // && binds tighter than ||. The method returns null when the object is not a
                 // DBText, or when a layer was requested and the text is on a different one.
@@ -233,25 +233,25 @@ namespace ZENVERO.Acad.Utils
                 }
                 
                 var bt = (BlockTable) transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
-                var msId = (BlockTableRecord) transaction.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
-                ms = new MText();
-                ms.Location = dbText.Position;
-                ms.Contents = dbText.TextString;
-                ms.Height = dbText.Height;
+                var modelSpace = (BlockTableRecord) transaction.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+                mText = new MText();
+                mText.Location = dbText.Position;
+                mText.Contents = dbText.TextString;
+                mText.Height = dbText.Height;
                 // The MText stays on the text's layer, so the layer filter below still finds it.
-                ms.Layer = dbText.Layer;
+                mText.Layer = dbText.Layer;
                 // Changing the attachment this way moves Location, so the text keeps its place on
                 // screen.
-                ms.SetAttachmentMovingLocation(AttachmentPoint.MiddleCenter);
-                msId.AppendEntity(ms);
-                transaction.AddNewlyCreatedDBObject(ms, true);
+                mText.SetAttachmentMovingLocation(AttachmentPoint.MiddleCenter);
+                modelSpace.AppendEntity(mText);
+                transaction.AddNewlyCreatedDBObject(mText, true);
                 // The DBText was opened for write above, so it can be erased here and the MText
                 // replaces it.
                 dbText.Erase();
             }
 
             // This layer filter also applies to objects that were already MText.
-            if (ms.Layer != specificLayer && specificLayer != null)
+            if (mText.Layer != specificLayer && specificLayer != null)
             {
                 return null;
             }
@@ -260,13 +260,13 @@ namespace ZENVERO.Acad.Utils
             {
                 // Text is the plain text without formatting codes. All line breaks and runs of
                 // whitespace become single spaces. If this fails, the contents stay as they were.
-                ms.Contents = Regex.Replace(ms.Text.Replace("\r\n", " ").Replace("\r", " ").Replace("\n"," ").Trim(), @"\s{2,}", " ");
+                mText.Contents = Regex.Replace(mText.Text.Replace("\r\n", " ").Replace("\r", " ").Replace("\n"," ").Trim(), @"\s{2,}", " ");
             }
             catch (System.Exception)
             {
             }
 
-            return ms;
+            return mText;
         }
 
         public static MText GetPolylineUniqueText(this Polyline polyline, List<MText> texts)
