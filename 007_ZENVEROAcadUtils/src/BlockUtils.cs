@@ -120,13 +120,13 @@ public static class BlockUtils
         // An unknown layout name falls back silently to the current space.
         if (!string.IsNullOrEmpty(layoutName))
         {
-            var OId_SSet = ObjectId.Null;
+            var layoutId = ObjectId.Null;
             var acDBDic = (DBDictionary)transaction.GetObject(database.LayoutDictionaryId, OpenMode.ForRead);
 
             try
             {
-                OId_SSet = acDBDic.GetAt(layoutName);
-                var acLay = (Layout)transaction.GetObject(OId_SSet, OpenMode.ForRead);
+                layoutId = acDBDic.GetAt(layoutName);
+                var acLay = (Layout)transaction.GetObject(layoutId, OpenMode.ForRead);
                 currentSpaceId = acLay.BlockTableRecordId;
             }
             catch
