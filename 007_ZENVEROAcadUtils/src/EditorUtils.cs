@@ -501,7 +501,7 @@ namespace ZENVERO.Acad.Utils
         /// <returns>selection result</returns>
         public static PromptNestedEntityResult GetNestedElement(Database database, Editor editor, string message, params Type[] elementTypes)
         {
-            PromptNestedEntityResult nestedPoint = null;
+            PromptNestedEntityResult nestedResult = null;
             // The transaction only opens objects for the type check and is aborted, so nothing is
             // written.
             using (Transaction transaction = database.TransactionManager.StartTransaction())
@@ -525,7 +525,7 @@ namespace ZENVERO.Acad.Utils
                     // again.
                     if (elementTypes == null || elementTypes.Length == 0 || elementTypes.Any(elementType => element.GetType() == elementType))
                     {
-                        nestedPoint = res;
+                        nestedResult = res;
                         break;
                     }
 
@@ -533,7 +533,7 @@ namespace ZENVERO.Acad.Utils
                 transaction.Abort();
             }
 
-            return nestedPoint;
+            return nestedResult;
         }
         /// <summary>
         /// Get a nested element ID
