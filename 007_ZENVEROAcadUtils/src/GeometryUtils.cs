@@ -183,9 +183,9 @@ namespace ZENVERO.Acad.Utils
                     // The box is taken from the origin to MaxPoint. Any offset of MinPoint from
                     // the origin is ignored.
                     P2[] bPts = new P2[] { P2.Origin, new P2(0, max.Y), new P2(max.X, max.Y), new P2(max.X, 0) };
-                    Plane plan = new Plane(txt.Position, txt.Normal);
+                    Plane plane = new Plane(txt.Position, txt.Normal);
                     foreach (P2 pt in bPts)
-                        pts.Add(plan.EvaluatePoint(pt.RotateBy(txt.Rotation, P2.Origin)));
+                        pts.Add(plane.EvaluatePoint(pt.RotateBy(txt.Rotation, P2.Origin)));
                     return true;
                 }
                 return false;
@@ -618,7 +618,7 @@ namespace ZENVERO.Acad.Utils
         public static bool RegionToPolyline(Database database, Transaction transaction, Region reg)
         {
             BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
-            BlockTableRecord btitems = (BlockTableRecord)transaction.GetObject(
+            BlockTableRecord modelSpace = (BlockTableRecord)transaction.GetObject(
                blockTable[BlockTableRecord.ModelSpace],
                OpenMode.ForRead);
             if (reg != null)
@@ -681,8 +681,8 @@ namespace ZENVERO.Acad.Utils
                     // polyline is mapped back to world space before it is appended.
                     line.TransformBy(Matrix3d.PlaneToWorld(plane));
                     line.Closed = true;
-                    btitems.UpgradeOpen();
-                    btitems.AppendEntity(line);
+                    modelSpace.UpgradeOpen();
+                    modelSpace.AppendEntity(line);
                     transaction.AddNewlyCreatedDBObject(line, true);
                     return true;
                 }
@@ -791,23 +791,23 @@ namespace ZENVERO.Acad.Utils
 
         public static Polyline CreatePngPolyline(Transaction tr, ObjectId txtId, ObjectIdCollection pls,bool bIsRep, Zone zone, double percentMargin)
         {                    
-            var debugPts = new Point3dCollection();
-            if (!GetTxtBoundingPts(txtId, tr, debugPts, out var normal))
+            var textPts = new Point3dCollection();
+            if (!GetTxtBoundingPts(txtId, tr, textPts, out var normal))
                 return null;
 
             var bbPts = new Point3dCollection();
 
             if (bIsRep)
             {
-                // debugPts[3] - debugPts[0] is the text baseline, running from lower-left to
+                // textPts[3] - textPts[0] is the text baseline, running from lower-left to
                 // lower-right, so the frame is aligned with the text direction.
-                GetPlBoundingPts(tr, pls, debugPts[3] - debugPts[0], bbPts, 0);
+                GetPlBoundingPts(tr, pls, textPts[3] - textPts[0], bbPts, 0);
             }
             else
             {
                 using (var pl = tr.GetObject(pls[0], OpenMode.ForRead) as Polyline)
                 {
-                    GetPlBoundingPts(tr, pl, debugPts[3] - debugPts[0], bbPts, zone, percentMargin);
+                    GetPlBoundingPts(tr, pl, textPts[3] - textPts[0], bbPts, zone, percentMargin);
                 }
             }
 
@@ -892,9 +892,9 @@ namespace ZENVERO.Acad.Utils
             minExt = minExt.TransformBy(mat2.Inverse());
             minExt = minExt.TransformBy(mat.Inverse());
 
-            var plan = new Plane(minExt, polyline.Normal);
+            var plane = new Plane(minExt, polyline.Normal);
             foreach (P2 pt in bPts)
-                pts.Add(plan.EvaluatePoint(pt.RotateBy(rotation, P2.Origin)));            
+                pts.Add(plane.EvaluatePoint(pt.RotateBy(rotation, P2.Origin)));            
 
             return true;
         }
@@ -990,9 +990,9 @@ namespace ZENVERO.Acad.Utils
             minExt = minExt.TransformBy(mat2.Inverse());
             minExt = minExt.TransformBy(mat.Inverse());
 
-            var plan = new Plane(minExt, normal);
+            var plane = new Plane(minExt, normal);
             foreach (P2 pt in bPts)
-                pts.Add(plan.EvaluatePoint(pt.RotateBy(rotation, P2.Origin)));
+                pts.Add(plane.EvaluatePoint(pt.RotateBy(rotation, P2.Origin)));
 
             return true;
         }
