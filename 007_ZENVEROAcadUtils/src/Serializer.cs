@@ -91,13 +91,13 @@ namespace ZENVERO.Acad.Utils
                             ms.Close();
                         }
 
-                        var folderPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"..", @"DecodeZoning", @"DecodeZoning.Exe");
+                        var decodeZoningExePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"..", @"DecodeZoning", @"DecodeZoning.Exe");
 
 
 
                         string strCmdLine = "\"" + tempFile + "\" \"" + tempFileOut + "\"";
 
-                        Process.Start(new ProcessStartInfo(folderPath)
+                        Process.Start(new ProcessStartInfo(decodeZoningExePath)
                         {
                             UseShellExecute = true,
                             Arguments = strCmdLine,
