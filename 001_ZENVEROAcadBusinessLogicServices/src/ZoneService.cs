@@ -344,10 +344,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 var database = document.Database;
                 using (var transaction = database.TransactionManager.StartTransaction())
                 {
-                    foreach (Zone gisItemZone in folder.Zoning.Zones)
+                    foreach (Zone zone in folder.Zoning.Zones)
                     {
                         var workHatchLayer =
-                            transaction.GetObject(DrawingUtils.GetObjectId(database, gisItemZone.WorkHatchLayerId),
+                            transaction.GetObject(DrawingUtils.GetObjectId(database, zone.WorkHatchLayerId),
                                 OpenMode.ForWrite) as LayerTableRecord;
                         if (workHatchLayer != null && workHatchLayer.IsOff)
                         {
@@ -448,8 +448,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             var pointMax = GeometryUtils.PointRelativeTo(new Point(textExtents.MaxPoint.X, textExtents.MaxPoint.Y), sectorExtents);
             // Min plus half the min-to-max vector is the box centre; a box from (0,0) to (10,4)
             // gives (5,2).
-            var vector3d = textExtents.MinPoint + textExtents.MinPoint.GetVectorTo(textExtents.MaxPoint) / 2;
-            var vectorMid = GeometryUtils.PointRelativeTo(new Point(vector3d.X, vector3d.Y), sectorExtents);
+            var textCenter = textExtents.MinPoint + textExtents.MinPoint.GetVectorTo(textExtents.MaxPoint) / 2;
+            var vectorMid = GeometryUtils.PointRelativeTo(new Point(textCenter.X, textCenter.Y), sectorExtents);
 
             var textWidth = GeometryUtils.DistanceXRelativeTo(textExtents.MaxPoint.X - textExtents.MinPoint.X, sectorExtents);
             var textHeight = GeometryUtils.DistanceYRelativeTo(textExtents.MaxPoint.Y - textExtents.MinPoint.Y, sectorExtents);
