@@ -245,9 +245,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
                         // The page setup is looked up in the template under the same name that
                         // CopyFrom gave the layout.
-                        PlotSettings layoutps2 = (PlotSettings)((DBDictionary)fcLayoutTransaction.GetObject(fcLayoutDatabase.PlotSettingsDictionaryId, OpenMode.ForRead)).GetAt(layout.PlotSettingsName).GetObject(OpenMode.ForRead);
+                        PlotSettings templatePlotSettings = (PlotSettings)((DBDictionary)fcLayoutTransaction.GetObject(fcLayoutDatabase.PlotSettingsDictionaryId, OpenMode.ForRead)).GetAt(layout.PlotSettingsName).GetObject(OpenMode.ForRead);
 
-                        plotSettings.CopyFrom(layoutps2);
+                        plotSettings.CopyFrom(templatePlotSettings);
                     }
                 }
             }
