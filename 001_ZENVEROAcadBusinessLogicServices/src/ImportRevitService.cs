@@ -64,10 +64,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             {
               XrefGraphNode xNode = xg.GetXrefNode(i);
               if (xNode.IsNested) continue;
-              BlockTableRecord xRecord = tr.GetObject(xNode.BlockTableRecordId, OpenMode.ForRead) as BlockTableRecord;
-              if (xRecord is not null && xRecord.IsFromExternalReference && xRecord.IsResolved)
+              BlockTableRecord xrefBlock = tr.GetObject(xNode.BlockTableRecordId, OpenMode.ForRead) as BlockTableRecord;
+              if (xrefBlock is not null && xrefBlock.IsFromExternalReference && xrefBlock.IsResolved)
               {
-                xrefId = xRecord.ObjectId;
+                xrefId = xrefBlock.ObjectId;
                 break;
               }
             }
@@ -111,9 +111,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
       string jsonString = File.ReadAllText(jsonFileName);
       var revitProject = JsonConvert.DeserializeObject<FcProjectDto>(jsonString);
       var scanResult = new List<string>();
-      foreach (var zone in revitProject.Zonings)
+      foreach (var zoning in revitProject.Zonings)
       {
-        foreach (var level in zone.Levels)
+        foreach (var level in zoning.Levels)
         {
           scanResult.Add(level.Name);
           foreach (var sector in level.Sectors)
@@ -134,9 +134,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
       string jsonString = File.ReadAllText(jsonFileName);
       var revitProject = JsonConvert.DeserializeObject<FcProjectDto>(jsonString);
       FcSectorDto revitSector = null;
-      foreach (var zone in revitProject.Zonings)
+      foreach (var zoning in revitProject.Zonings)
       {
-        foreach (var level in zone.Levels)
+        foreach (var level in zoning.Levels)
         {
           if (String.IsNullOrEmpty(revitLevelName) || (revitLevelName.Equals(level.Name, StringComparison.InvariantCultureIgnoreCase)))
           {
@@ -371,9 +371,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             text.Erase();
           }
         }
-        foreach (var acad in NewSectorsHatchIds)
+        foreach (var hatchId in NewSectorsHatchIds)
         {
-          var entity = tr.GetObject(acad, OpenMode.ForWrite);
+          var entity = tr.GetObject(hatchId, OpenMode.ForWrite);
           entity.Erase();
         }
         tr.Commit();
