@@ -39,7 +39,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
       var sub_folders = GetFolders(worksheets_folder);
       // Subfolder nesting is used only when more than one worksheet subfolder holds drawings; with
       // a single one, each file gets its own folder directly under the current folder.
-      var sub_count = sub_folders.Count > 1;
+      var hasSeveralSubFolders = sub_folders.Count > 1;
       foreach (string sub_folder in sub_folders)
       {
         var files = GetFiles(sub_folder);
@@ -47,7 +47,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
           string folder_name = Path.GetFileNameWithoutExtension(file);
           Folder folder = null;
-          if (sub_count)
+          if (hasSeveralSubFolders)
           {
             // création sous dossier
             Folder sub_folder_db = CheckFolderExist(folder_name, currentFolder);
@@ -87,10 +87,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
           var ucs = ed.CurrentUserCoordinateSystem;
           // View twist and UCS are captured from the source drawing so the target drawing can be
           // shown with the same orientation after cloning.
-          double currentView = 0.0;
+          double viewTwist = 0.0;
           using (Autodesk.AutoCAD.DatabaseServices.ViewTableRecord view = ed.GetCurrentView())
           {
-            currentView = view.ViewTwist;
+            viewTwist = view.ViewTwist;
           }
           // The master plan is set before the blueprint path is asked for, as the blueprint
           // drawing is opened from that path right after.
@@ -111,13 +111,13 @@ namespace ZENVERO.Acad.BusinessLogic.Services
               BlockTable blockTable = (BlockTable)transaction.GetObject(currDatabase.BlockTableId, OpenMode.ForRead);
               BlockTableRecord blockTableRecord = (BlockTableRecord)transaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead);
 
-              IdMapping Idmp = new IdMapping();
+              IdMapping idMapping = new IdMapping();
               // DuplicateRecordCloning.Ignore keeps the target's existing layers, blocks and
               // styles when names clash.
-              database.WblockCloneObjects(ids, blockTableRecord.ObjectId, Idmp, DuplicateRecordCloning.Ignore, false);
+              database.WblockCloneObjects(ids, blockTableRecord.ObjectId, idMapping, DuplicateRecordCloning.Ignore, false);
               transaction.Commit();
             }
-            UcsV(currentDoc.Editor, ucs, currentView);
+            SetUcsAndViewTwist(currentDoc.Editor, ucs, viewTwist);
           }
           _zoningService.Save(folder.Zoning);
           // The blueprint is saved and then reopened through the zoning service, so references are
@@ -141,7 +141,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
     /// This applies a UCS and view twist to the editor's current view. The caller holds the
     /// document lock.
     /// </summary>
-    public void UcsV(Autodesk.AutoCAD.EditorInput.Editor ed, Autodesk.AutoCAD.Geometry.Matrix3d ucs, double angle)
+    public void SetUcsAndViewTwist(Autodesk.AutoCAD.EditorInput.Editor ed, Autodesk.AutoCAD.Geometry.Matrix3d ucs, double angle)
     {
       ed.CurrentUserCoordinateSystem = ucs;
       using (Autodesk.AutoCAD.DatabaseServices.ViewTableRecord view = ed.GetCurrentView())
