@@ -708,10 +708,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                         // are tried again against the other texts alone.
                         if (foundIsPosible == false && foundAbovePolyline == false)
                         {
-                            var candidatesPoalPoints = orderPointsList.Select(coupl => coupl.Item1).ToArray();
-                            foreach (var candidatesPoalPoint in candidatesPoalPoints)
+                            var candidatePoints = orderPointsList.Select(pair => pair.Item1).ToArray();
+                            foreach (var candidatePoint in candidatePoints)
                             {
-                                SetTextSizeAndPosition(text, textSize * sectorHeight, originalsWidthRatio[text.ObjectId], candidatesPoalPoint, 0);
+                                SetTextSizeAndPosition(text, textSize * sectorHeight, originalsWidthRatio[text.ObjectId], candidatePoint, 0);
                                 foundIsPosible = IsNotTexteOverTexts(multipleTextList, text);
                                 if (foundIsPosible)
                                 {
