@@ -743,21 +743,21 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             catch (Exception)
             {
             }
-            Zoning t = Serializer.LoadFromDwg(database, nameof(Zoning), filepath) as Zoning;
+            Zoning zoning = Serializer.LoadFromDwg(database, nameof(Zoning), filepath) as Zoning;
             bool somethingChanged = false;
             string cachePath = DrawingUtils.GetRealPath(database);
             // Repairs stored paths after the drawing was moved: DrawingFile is set to the real
             // path, and missing rooted blueprint paths are resolved to a file with the same name
             // beside the drawing. It saves back only when something changed.
-            if (t != null && cachePath != t.DrawingFile.FullName)
+            if (zoning != null && cachePath != zoning.DrawingFile.FullName)
             {
-                t.DrawingFile = new FileInfo(cachePath);
+                zoning.DrawingFile = new FileInfo(cachePath);
                 somethingChanged = true;
             }
 
-            if (t != null)
+            if (zoning != null)
             {
-                foreach (Blueprint b in t.MasterLayer.blueprints)
+                foreach (Blueprint b in zoning.MasterLayer.blueprints)
                 {
                     FileInfo fileInfo = b.FileInfo;
                     if (Path.IsPathRooted(fileInfo.FullName) && !System.IO.File.Exists(fileInfo.FullName))
@@ -774,11 +774,11 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 }
                 if (somethingChanged)
                 {
-                    Save(database, t);
+                    Save(database, zoning);
                 }
-                _fc1Logger.Information(FC1LoggerForWhat.Communication, $"Open zoning -> found {t.Zones.Count} zones");
+                _fc1Logger.Information(FC1LoggerForWhat.Communication, $"Open zoning -> found {zoning.Zones.Count} zones");
             }
-            return t;
+            return zoning;
         }
 
         /// <summary>
