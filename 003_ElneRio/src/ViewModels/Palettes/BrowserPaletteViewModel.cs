@@ -841,11 +841,11 @@ namespace ElneRio.ViewModels.Palettes
         protected override (Folder, Zone) GetZoneFromFolder(Guid zoneId, Folder folder)
         {
             // Folder in edit ?
-            Zoning zoneZone = _zoningService.LoadWithoutOpen(CurrentProject, folder);
-            if (zoneZone != null && zoneZone.Zones.Any())
+            Zoning zoning = _zoningService.LoadWithoutOpen(CurrentProject, folder);
+            if (zoning != null && zoning.Zones.Any())
             {
                 // First search on the folder
-                foreach (Zone z in zoneZone.Zones)
+                foreach (Zone z in zoning.Zones)
                 {
                     if (z.Id == zoneId)
                     {
