@@ -1289,8 +1289,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.ACAD, $"ReloadAllNewXrefsPath for {folder.Id}");
 
             var xrefPaths = new List<string>();
-            var xrefContoursspath = _externalReferenceService.GeXrefsPath(database, false);
-            foreach (var item in xrefContoursspath)
+            var xrefsPath = _externalReferenceService.GeXrefsPath(database, false);
+            foreach (var item in xrefsPath)
             {
                 xrefPaths.Add(item.Value);
             }
