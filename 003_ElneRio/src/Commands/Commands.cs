@@ -348,11 +348,11 @@ namespace ElneRio.Commands
 
                 // Blocks the command thread on the web lookup; Task.Run keeps the await inside it
                 // off the UI synchronization context.
-                FcDocument children = System.Threading.Tasks.Task.Run(() => fcDocumentService.GetFolderByName(project, folderName, this._loginService.CurrentUser.AccessToken)).Result;
+                FcDocument folder = System.Threading.Tasks.Task.Run(() => fcDocumentService.GetFolderByName(project, folderName, this._loginService.CurrentUser.AccessToken)).Result;
 
                 // Falls back to the project documents page when the folder does not exist, else
                 // opens that folder directly.
-                Process.Start(new ProcessStartInfo(children == null ? pluginContextService.GetProjectDocWebUrl(project.OrganizationId, project.Id) : pluginContextService.GetProjectDocFolderWebUrl(project.OrganizationId, project.Id, children.Id.ToString())) { UseShellExecute = true });
+                Process.Start(new ProcessStartInfo(folder == null ? pluginContextService.GetProjectDocWebUrl(project.OrganizationId, project.Id) : pluginContextService.GetProjectDocFolderWebUrl(project.OrganizationId, project.Id, folder.Id.ToString())) { UseShellExecute = true });
             }
 
             return true;
