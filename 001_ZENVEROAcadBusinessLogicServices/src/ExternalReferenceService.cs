@@ -45,7 +45,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.HIDDEN, "ExternalReferenceService/Align");
             using (Transaction transaction = database.TransactionManager.StartTransaction()) {
                 BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForWrite);
-                BlockTableRecord btr = (BlockTableRecord)transaction.GetObject(((SymbolTable)blockTable)[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+                BlockTableRecord btr = (BlockTableRecord)transaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
                 double requestedRotation;
                 double requestedScaleFactor;
                 Point3d requestedPosition;
@@ -391,7 +391,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             };
             BlockTable blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForRead);
             BlockTableRecord modelSpace = (BlockTableRecord)transaction.GetObject(
-                ((SymbolTable)blockTable)[BlockTableRecord.ModelSpace],
+                blockTable[BlockTableRecord.ModelSpace],
                 OpenMode.ForWrite
             );
             modelSpace.AppendEntity(blockReference);
