@@ -864,8 +864,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             // Stored positions are fractions of the plan box with Y measured from the top, while
             // drawing Y grows upward, hence the 1 - Y flip. Example: PositionY 0.25 on a box of
             // height 1536 lands at origin.Y + 1152.
-            double clickedX = (double)observation.PositionX.Value;
-            double clickedY = 1 - (double)observation.PositionY.Value;
+            double clickedX = observation.PositionX.Value;
+            double clickedY = 1 - observation.PositionY.Value;
 
             Point3d position = new Point3d(
                 (origin.X + (clickedX * width)),
@@ -1108,8 +1108,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                             // Observation.Status is read without a null check here, unlike forms,
                             // so a placed observation must have a status.
                             string status = observation.Status.LocalizedName;
-                            double clickedX = (double)observation.PositionX.Value;
-                            double clickedY = 1 - (double)observation.PositionY.Value;
+                            double clickedX = observation.PositionX.Value;
+                            double clickedY = 1 - observation.PositionY.Value;
                             string layer = "ZENVERO-Obs-" + status;
                             Dictionary<string, string> attributes = new Dictionary<string, string>();
                             // The NUM attribute is written with a leading '#', which IsBlockOfItem
@@ -1136,8 +1136,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     {
                         if (elem.PositionX != null && elem.PositionY != null)
                         {
-                            double clickedX = (double)elem.PositionX.Value;
-                            double clickedY = 1 - (double)elem.PositionY.Value;
+                            double clickedX = elem.PositionX.Value;
+                            double clickedY = 1 - elem.PositionY.Value;
                             string status;
                             if (elem.Status == null)
                             {
