@@ -139,7 +139,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             // = 10002, where 10002 - 1 = 10001. So a large drawing is only partly scanned, and
             // only its lowest handles are checked.
             for (long n = db.BlockTableId.Handle.Value;
-                n < (long)db.Handseed.Value;
+                n < db.Handseed.Value;
                 n++)
             {
                 // проверяем - не более ли, чем на 10 тыс. объектов мы ушли
