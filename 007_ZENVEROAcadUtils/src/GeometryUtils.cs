@@ -400,7 +400,7 @@ namespace ZENVERO.Acad.Utils
             }
             // The message names the source unit when it was not found, and otherwise names the
             // target.
-            throw new Exception(string.Format("Unit {0} not found", fromIndex == int.MinValue ? from : (object)to));
+            throw new Exception(string.Format("Unit {0} not found", fromIndex == int.MinValue ? from : to));
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace ZENVERO.Acad.Utils
                 }
             }
 
-            throw new Exception(string.Format("Unit {0} not found", fromIndex == int.MinValue ? from : (object)to));
+            throw new Exception(string.Format("Unit {0} not found", fromIndex == int.MinValue ? from : to));
         }
               
         /// <summary>
