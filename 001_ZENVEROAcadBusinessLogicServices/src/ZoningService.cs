@@ -1239,9 +1239,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             folder.Zoning.MasterLayer.IsSelected = false;
             foreach (SecondaryLayer secondaryLayer in folder.Zoning.SecondaryLayers)
             {
-                var sec = (Layer)secondaryLayer;
-                sec.SavIsSelected = sec.IsSelected;
-                sec.IsSelected = false;
+                secondaryLayer.SavIsSelected = secondaryLayer.IsSelected;
+                secondaryLayer.IsSelected = false;
             }
 
             bool pWithSector = true;
@@ -1300,8 +1299,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             folder.Zoning.MasterLayer.IsSelected = folder.Zoning.MasterLayer.SavIsSelected;
             foreach (SecondaryLayer secondaryLayer in folder.Zoning.SecondaryLayers)
             {
-                var sec = (Layer)secondaryLayer;
-                sec.IsSelected = sec.SavIsSelected;
+                secondaryLayer.IsSelected = secondaryLayer.SavIsSelected;
             }
             _drawingService.LoadXRefs(folder);
             folder.Zoning = zoning;
