@@ -579,7 +579,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 var outlineId = DrawingUtils.GetObjectId(database, zone.WorkHatchId);
 
                 var outlineHatch = (Hatch)transaction.GetObject(DrawingUtils.GetObjectId(database, zone.WorkHatchId), OpenMode.ForWrite);
-                var color = (Color)outlineHatch.Color;
+                var color = outlineHatch.Color;
 
                 nb++;
                 // A row holds 11 cells of 104, which is 1144 in total and equal to longLine. Each
