@@ -219,13 +219,11 @@ namespace ElneRio.Commands.Zoning
 
             Line line = new Line(point1, point2);
 
-            // A null result from FindUnit also differs from Undefined, so it passes this check and
-            // reaches the cast below.
-            UnitsValue? unitFound = GeometryUtils.FindUnit(line.Length, 0.65, 1.15);
+            UnitsValue unitFound = GeometryUtils.FindUnit(line.Length, 0.65, 1.15);
 
             if (unitFound != UnitsValue.Undefined)
             {
-                database.Insunits = (UnitsValue)unitFound;
+                database.Insunits = unitFound;
 
                 editor.WriteMessage(Environment.NewLine + _multiLanguagesService.GetString("commands.measure.unit") + database.Insunits);
                 return true;
