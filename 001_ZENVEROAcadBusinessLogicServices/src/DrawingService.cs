@@ -1185,8 +1185,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         /// </summary>
         private double GetScaleFromDimensions(double width, double height)
         {
-            double gradation = width * 0.00125;
-            return gradation;
+            return width * 0.00125;
         }
 
         /// <summary>
