@@ -44,8 +44,7 @@ namespace ElneRio.Commands.Tools
         /// </summary>
         private bool OpenXref(Autodesk.AutoCAD.ApplicationServices.Document document)
         {
-            var selectedDocument = document;
-            var xrefGraph = selectedDocument.Database.GetHostDwgXrefGraph(true);
+            var xrefGraph = document.Database.GetHostDwgXrefGraph(true);
             if (xrefGraph.NumNodes - 1 > 0)
             {
                 for (int i = 1; i < xrefGraph.NumNodes; i++)
