@@ -423,8 +423,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 }
             }
 
-            var dictionary = (DBDictionary)transaction.GetObject(nod.GetAt(acDictName), OpenMode.ForWrite);
-            return dictionary;
+            return (DBDictionary)transaction.GetObject(nod.GetAt(acDictName), OpenMode.ForWrite);
         }
 
 
