@@ -178,8 +178,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
     private List<string> GetFiles(string classiqFolder)
     {
-      List<string> files = Directory.GetFiles(classiqFolder, "*.dwg").ToList();
-      return files;
+      return Directory.GetFiles(classiqFolder, "*.dwg").ToList();
     }
 
     /// <summary>
