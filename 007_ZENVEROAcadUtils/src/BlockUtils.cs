@@ -187,8 +187,7 @@ public static class BlockUtils
     public static ObjectIdCollection ListBlockFromDefinitionName(Database database, Transaction transaction,
         string blockName)
     {
-        var blockNameTemp = blockName;
-        var acObjIdBlockDef = IsDefined(database, transaction, blockNameTemp);
+        var acObjIdBlockDef = IsDefined(database, transaction, blockName);
         if (acObjIdBlockDef == ObjectId.Null)
             return null;
         var record = (BlockTableRecord)transaction.GetObject(acObjIdBlockDef, OpenMode.ForRead);
