@@ -72,12 +72,8 @@ namespace ZENVERO.Acad.Utils
                     {
                         #region Conversion zonage
 
-                        string name = objName;
-
-
-                        string baseName = name;
-                        string tempFile = Path.Combine(tempPath, baseName + ".in");
-                        string tempFileOut = Path.Combine(tempPath, baseName + ".out");
+                        string tempFile = Path.Combine(tempPath, objName + ".in");
+                        string tempFileOut = Path.Combine(tempPath, objName + ".out");
 
                         File.Delete(tempFile);
                         File.Delete(tempFileOut);
