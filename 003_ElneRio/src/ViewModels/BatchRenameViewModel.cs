@@ -76,8 +76,7 @@ namespace ElneRio.ViewModels
                     var fold = (Folder)loc;
                     if(fold.Zoning == null)
                     {
-                        var fresh = _zoningService.LoadWithoutOpen(project, fold);
-                        fold.Zoning = fresh;
+                        fold.Zoning = _zoningService.LoadWithoutOpen(project, fold);
                     }
                     // A subfolder and its whole subtree are skipped only when it still has no
                     // zoning, its parent has zoning, and that zoning has a zone with the
@@ -85,8 +84,7 @@ namespace ElneRio.ViewModels
                     if(fold.Zoning != null || baseFolder.Zoning == null || _zoningService.GetZoneByFolderId(baseFolder.Zoning, fold.Id) == null)
                     {
                         res.Add(fold);
-                        var tempRes = GetFolders(project, fold);
-                        res.AddRange(tempRes);
+                        res.AddRange(GetFolders(project, fold));
                     }
                 }
             }
