@@ -2169,8 +2169,7 @@ namespace ElneRio.ViewModels.Palettes
 
                 foreach (Zone z in CurrentFolder.Locations.Where(e => e.Selected && e is Zone).Cast<Zone>().ToList())
                 {
-                    var boundaryUpdated = _zoningService.GetZoneFromClone(CurrentFolder.Zoning, z);
-                    zones.Add(boundaryUpdated);
+                    zones.Add(_zoningService.GetZoneFromClone(CurrentFolder.Zoning, z));
                 }
 
                 _zoneService.ZoneHatchOnOff(zones, CurrentFolder, true);
@@ -2197,8 +2196,7 @@ namespace ElneRio.ViewModels.Palettes
 
                 foreach (Zone z in CurrentFolder.Locations.Where(e => e.Selected && e is Zone).Cast<Zone>().ToList())
                 {
-                    Zone boundaryUpdated = _zoningService.GetZoneFromClone(CurrentFolder.Zoning, z);
-                    zones.Add(boundaryUpdated);
+                    zones.Add(_zoningService.GetZoneFromClone(CurrentFolder.Zoning, z));
                 }
 
                 _zoneService.ZoneHatchOnOff(zones, CurrentFolder, false);
