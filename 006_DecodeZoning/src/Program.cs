@@ -16,12 +16,10 @@ namespace DecodeZoning
             BuildMapper();
             string pathToDwg = args[0];
             string pathToJson = args[1];
-            object ZoningObject = LoadFromDwg(pathToDwg);
-            ZENVERO.Models.Models.Zoning zoning = ZoningObject as ZENVERO.Models.Models.Zoning;
+            ZENVERO.Models.Models.Zoning zoning = LoadFromDwg(pathToDwg) as ZENVERO.Models.Models.Zoning;
             DecodeZoning.Models.Zoning decZoning = CloneZoning(zoning);
             decZoning.BeforeExport();
-            string s = Newtonsoft.Json.JsonConvert.SerializeObject(decZoning, Formatting.Indented);
-            System.IO.File.WriteAllText(pathToJson, s);
+            System.IO.File.WriteAllText(pathToJson, Newtonsoft.Json.JsonConvert.SerializeObject(decZoning, Formatting.Indented));
 
         }
 
@@ -38,8 +36,7 @@ namespace DecodeZoning
 
         public static DecodeZoning.Models.Zoning CloneZoning(ZENVERO.Models.Models.Zoning oldZoning)
         {
-            DecodeZoning.Models.Zoning zoning = Mapper.Map<DecodeZoning.Models.Zoning>(oldZoning);
-            return zoning;
+            return Mapper.Map<DecodeZoning.Models.Zoning>(oldZoning);
         }
 
         public static object LoadFromDwg(string filePath)
