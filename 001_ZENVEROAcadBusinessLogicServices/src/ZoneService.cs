@@ -494,7 +494,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             zone.OutlineHatchLayerId = hatchLayerId1.Handle.Value;
             ObjectIdCollection objectIdCollection1 = new ObjectIdCollection();
             objectIdCollection1.Add(polyline.ObjectId);
-            Polyline pngPolyline = GeometryUtils.CreatePngPolyline(transaction, text.ObjectId, objectIdCollection1, false, zone, 1.1);
+            Polyline pngPolyline = GeometryUtils.CreatePngPolyline(transaction, text.ObjectId, objectIdCollection1, false, zone, Constants.DefaultMargin);
 
             pngPolyline.Transparency = new Transparency(ColorUtils.GetTransparencyRateFromOpacityString("100"));
             pngPolyline.LayerId = hatchLayerId1;
