@@ -265,7 +265,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
                     if (!Off)
                     {
-                        transparency = ColorUtils.GetTransparencyRateFromOpacityString("70");
+                        transparency = ColorUtils.GetTransparencyRateFromOpacityString(Constants.WorkHatchTransparency);
                     }
 
                     // Alpha 0 makes the hatch fully transparent, so "off" hides only this zone's
@@ -505,8 +505,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             hatch.Normal = pngPolyline.Normal;
             hatch.SetHatchPattern(HatchPatternType.PreDefined, "SOLID");
             hatch.LayerId = hatchLayerId1;
-            string transparencyRate = "10";
-            hatch.Color = new ColorConverter().ConvertFromString("229,235,240") as Color;
+            string transparencyRate = Constants.ZoneHatchTransparency;
+            hatch.Color = new ColorConverter().ConvertFromString(Constants.ZoneHatchColor) as Color;
             hatch.Transparency = new Transparency(ColorUtils.GetTransparencyRateFromOpacityString(transparencyRate));
             zone.OutlineHatchId = modelBtr.AppendEntity(hatch).Handle.Value;
             transaction.AddNewlyCreatedDBObject(hatch, true);
@@ -577,7 +577,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             hatch.Color = _zoneColorService.GetZoneColor(zone);
             // This opacity "70" must match the value in UpdateColor and the "on" branch of
             // ZoneHatchOnOff; otherwise recolouring or re-showing a zone changes its shading.
-            hatch.Transparency = new Transparency(ColorUtils.GetTransparencyRateFromOpacityString("70"));
+            hatch.Transparency = new Transparency(ColorUtils.GetTransparencyRateFromOpacityString(Constants.WorkHatchTransparency));
             modelBtr.AppendEntity(hatch);
             transaction.AddNewlyCreatedDBObject(hatch, true);
             zone.WorkHatchId = hatch.Handle.Value;
@@ -612,7 +612,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.ZONE, $"ZoneService/UpdateColor zone={zone.Id}");
             var rgb = ColorUtils.GetRgbColorFromString(color);
-            var transparencyRate = ColorUtils.GetTransparencyRateFromOpacityString("70");
+            var transparencyRate = ColorUtils.GetTransparencyRateFromOpacityString(Constants.WorkHatchTransparency);
 
             var hatch = transaction.GetObject(DrawingUtils.GetObjectId(database, zone.WorkHatchId), OpenMode.ForWrite) as Hatch;
             if (hatch != null)
