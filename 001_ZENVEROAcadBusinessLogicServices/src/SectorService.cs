@@ -327,8 +327,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             hatch.SetHatchPattern(HatchPatternType.PreDefined, "SOLID");
             hatch.HatchStyle = HatchStyle.Normal;
             hatch.LayerId = layerId;
-            hatch.Color = new ColorConverter().ConvertFromString("229,235,240") as Color;
-            hatch.Transparency = new Transparency(ColorUtils.GetTransparencyRateFromOpacityString("70"));
+            hatch.Color = new ColorConverter().ConvertFromString(Constants.SectorHatchColor) as Color;
+            hatch.Transparency = new Transparency(ColorUtils.GetTransparencyRateFromOpacityString(Constants.SectorHatchTransparency));
             HatchLoopTypes loopType = HatchLoopTypes.External;
 
 
