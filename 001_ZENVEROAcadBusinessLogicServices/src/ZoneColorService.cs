@@ -71,7 +71,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 FC1LoggerForWhat.FC1Business, $"ZoneColorService/GetZoneColor zone={zone.Id}"
             );
 
-            var defaultColor = new ColorConverter().ConvertFromString("255,128,41") as Color; // Orange
+            var defaultColor = new ColorConverter().ConvertFromString(ZENVERO.Acad.Utils.Constants.DefaultWorkHatchColor) as Color; // Orange
             var locale = _contextService.Project.Locale;
             // An empty locale falls back to the "en" column.
             if (string.IsNullOrEmpty(locale)) locale = "en";
