@@ -1209,8 +1209,8 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     if (acEnt is BlockReference)
                     {
                         // Faire des maths, d'abord le ratio sur la largeur et la hauteur
-                        double destWidth = 2048;
-                        double destHeight = 1536;
+                        double destWidth = Constants.dwgImageWidth;
+                        double destHeight = Constants.dwgImageHeight;
                         double ratioWidth = destWidth / width;
                         double ratioHeight = destHeight / height;
 
