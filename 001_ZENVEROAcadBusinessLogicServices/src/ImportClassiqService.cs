@@ -80,7 +80,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
           var ed = doc.Editor;
           // The filter matches everything on layer XREF, or polylines and multiline text on layer
           // ZONING.
-          TypedValue[] templist = new TypedValue[7] { new TypedValue(-4, "<OR"), new TypedValue(8, "XREF"), new TypedValue(-4, "<AND"), new TypedValue(0, "LWPOLYLINE,MTEXT"), new TypedValue(8, "ZONING"), new TypedValue(-4, "AND>"), new TypedValue(-4, "OR>") };
+          TypedValue[] templist = new TypedValue[7] { new TypedValue((int)DxfCode.Operator, "<OR"), new TypedValue((int)DxfCode.LayerName, "XREF"), new TypedValue((int)DxfCode.Operator, "<AND"), new TypedValue((int)DxfCode.Start, "LWPOLYLINE,MTEXT"), new TypedValue((int)DxfCode.LayerName, "ZONING"), new TypedValue((int)DxfCode.Operator, "AND>"), new TypedValue((int)DxfCode.Operator, "OR>") };
           // The selection runs in the source document's editor, so that document must stay open
           // until the clone is done.
           var selection = ed.SelectAll(new Autodesk.AutoCAD.EditorInput.SelectionFilter(templist));
