@@ -580,8 +580,8 @@ namespace ZENVERO.BusinessLogic.Services
                     {
                         System.IO.StreamReader strReader = new System.IO.StreamReader(response.GetResponseStream());
                         string output = strReader.ReadToEnd();
-                        List<FolderDto> fconvenors = JsonConvert.DeserializeObject<List<FolderDto>>(output);
-                        newFolders.AddRange(fconvenors.Select(e => _mapper.Map<Folder>(e)));
+                        List<FolderDto> folderDtos = JsonConvert.DeserializeObject<List<FolderDto>>(output);
+                        newFolders.AddRange(folderDtos.Select(e => _mapper.Map<Folder>(e)));
                         response.Dispose();
                     }
                 }
