@@ -1808,18 +1808,18 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			}
 		}
 
-		foreach (FileInfo file2 in files)
+		foreach (FileInfo directory in files)
 		{
-			if (file2.Attributes.HasFlag(FileAttributes.Directory))
+			if (directory.Attributes.HasFlag(FileAttributes.Directory))
 			{
-				var folda = _folderService.CreateFolder(CurrentProject, folder, file2.Name);
-				IEnumerable<string> all = Directory.GetFiles(file2.FullName).Concat(Directory.GetDirectories(file2.FullName));
+				var newFolder = _folderService.CreateFolder(CurrentProject, folder, directory.Name);
+				IEnumerable<string> all = Directory.GetFiles(directory.FullName).Concat(Directory.GetDirectories(directory.FullName));
 				var fileInfos = new System.Collections.ObjectModel.ObservableCollection<FileInfo>();
 				foreach (string item in all)
 				{
 					fileInfos.Add(new FileInfo(item));
 				}
-				await AddFilesRecurs(fileInfos, folda);
+				await AddFilesRecurs(fileInfos, newFolder);
 			}
 		}
 	}
