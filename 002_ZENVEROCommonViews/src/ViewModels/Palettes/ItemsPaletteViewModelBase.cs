@@ -647,15 +647,15 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                 return;
             }
 
-            List<double> listfos = GetObservationPosition(CurrentObservation);
+            List<double> position = GetObservationPosition(CurrentObservation);
 
             // A null result, which is what the base GetObservationPosition returns, means no
             // position to save; otherwise index 0 is x and index 1 is y.
-            if (listfos != null)
+            if (position != null)
             {
                 //Save only if positions are modified
-                double x = listfos[0];
-                double y = listfos[1];
+                double x = position[0];
+                double y = position[1];
 
                 if (IsFactorModified(CurrentObservation.PositionX, x) || IsFactorModified(CurrentObservation.PositionY, y))
                 {
