@@ -253,7 +253,7 @@ namespace ZENVERO.CommonViews.ViewModels
             // A new collection is assigned, so the view must be told through the Projects
             // notification below; it stays empty when OrganizationError is true.
             Projects = new ObservableCollection<Project>();
-            SetCollecTionFilter();
+            SetCollectionFilter();
             Waiting = false;
 
             if (!OrganizationError)
@@ -318,10 +318,10 @@ namespace ZENVERO.CommonViews.ViewModels
                     ExceptionManager.HandleException(ex);
                 }
 
-                // SetCollecTionFilter must follow the new Projects collection, since the default
+                // SetCollectionFilter must follow the new Projects collection, since the default
                 // view is tied to that instance.
                 TextSearch = "";
-                SetCollecTionFilter();
+                SetCollectionFilter();
 
                 Waiting = false;
             }
@@ -863,12 +863,12 @@ namespace ZENVERO.CommonViews.ViewModels
         {
             if (_projectCollectionView == null)
             {
-                SetCollecTionFilter();
+                SetCollectionFilter();
             }
             return _projectCollectionView;
         }
 
-        public void SetCollecTionFilter()
+        public void SetCollectionFilter()
         {
             // The default view is tied to the current Projects instance, so this has to run again
             // whenever Projects is replaced.

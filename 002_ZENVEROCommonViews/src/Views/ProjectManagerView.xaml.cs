@@ -88,7 +88,7 @@ namespace ZENVERO.CommonViews.Views
             // Sorts the last column descending each time the bound data is updated, then reapplies
             // the filter and visibility.
             ProjectDataGrid.Columns.Last().SortDirection = System.ComponentModel.ListSortDirection.Descending;
-            ((ProjectManagerViewModel)this.DataContext).SetCollecTionFilter();
+            ((ProjectManagerViewModel)this.DataContext).SetCollectionFilter();
             FilterValue_TextChanged(null, null); 
         }
 
