@@ -126,7 +126,7 @@ namespace ZENVERO.BusinessLogic.Services
             }
         }
 
-        public string GetSSOCLient(string loginName)
+        public string GetSSOClient(string loginName)
         {
             var ssoInfo = VerifySSOClient(loginName);
             if (string.IsNullOrEmpty(ssoInfo))

@@ -29,7 +29,7 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
         /// result.
         /// </summary>
         string VerifySSOClient(string loginName);
-        string GetSSOCLient(string loginName);
+        string GetSSOClient(string loginName);
         /// <summary>
         /// Single sign-on sign-in that also names the identity provider.
         /// </summary>

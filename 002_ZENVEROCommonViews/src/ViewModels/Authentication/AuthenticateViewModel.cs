@@ -427,7 +427,7 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                     return;
                 }
 
-                string connection = _loginService.GetSSOCLient(_email);
+                string connection = _loginService.GetSSOClient(_email);
                 if (string.IsNullOrEmpty(connection))
                 {
                     DialogState = 2;
