@@ -85,7 +85,7 @@ namespace ZENVERO.BusinessLogic.Services
             }
         }
 
-        public void InitializeUti(string dataCenter)
+        public void SetUserDataCenter(string dataCenter)
         {
             CurrentUser.DataCenter = dataCenter;
         }
@@ -663,7 +663,7 @@ namespace ZENVERO.BusinessLogic.Services
             // The data center stored in the file selects the environment before the token call. An
             // unknown or null value leaves the current environment unchanged.
             string fieldSelected = CurrentUser.DataCenter;
-            InitializeUti(fieldSelected);
+            SetUserDataCenter(fieldSelected);
 
             switch (fieldSelected)
             {

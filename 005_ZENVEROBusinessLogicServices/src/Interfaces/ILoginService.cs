@@ -13,7 +13,7 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
 
         //method
         void Save();
-        void InitializeUti(string dataCenter);
+        void SetUserDataCenter(string dataCenter);
         void InitCurrentUser();
         void Login(string loginName, string password);
         /// <summary>

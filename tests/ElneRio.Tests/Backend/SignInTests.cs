@@ -14,7 +14,7 @@ public class SignInTests(BackendFixture backend)
         {
             // As AuthenticateViewModel: data center first, then e-mail and password, then user info.
             var loginService = firstStart.GetRequiredService<ILoginService>();
-            loginService.InitializeUti("production");
+            loginService.SetUserDataCenter("production");
             Assert.ThrowsAny<Exception>(() => loginService.Login(BackendStore.UserLogin, "wrong password"));
             Assert.False(loginService.CurrentUser.IsActive);
 

@@ -64,7 +64,7 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
         /// </summary>
         public void Initialize()
         {
-            _loginService.InitializeUti(_dataCenter);
+            _loginService.SetUserDataCenter(_dataCenter);
             Software = _settingsService.Software;
             InitDataCenter();
         }
@@ -73,7 +73,7 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
         {
             // Any data center name outside the three cases leaves the plugin context data center
             // unchanged.
-            _loginService.InitializeUti(_dataCenter);
+            _loginService.SetUserDataCenter(_dataCenter);
             switch (_dataCenter)
             {
                 case "sandbox":

@@ -40,7 +40,7 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
         {
             // Uses the data center stored with the current user, so the login service targets the
             // same environment the user signed into.
-            _loginService.InitializeUti(_loginService.CurrentUser.DataCenter);
+            _loginService.SetUserDataCenter(_loginService.CurrentUser.DataCenter);
             AccountImage = _loginService.CurrentUser.ImageFile;
             AccountEmail = _loginService.CurrentUser.Email;
             AccountName = _loginService.CurrentUser.Name;
