@@ -662,10 +662,10 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "Refresh user token");
             // The data center stored in the file selects the environment before the token call. An
             // unknown or null value leaves the current environment unchanged.
-            string fieldSelected = CurrentUser.DataCenter;
-            SetUserDataCenter(fieldSelected);
+            string dataCenter = CurrentUser.DataCenter;
+            SetUserDataCenter(dataCenter);
 
-            switch (fieldSelected)
+            switch (dataCenter)
             {
                 case "sandbox":
                     _pluginContextService.SetDataCenter(Models.Models.Enums.Environment.Sandbox);
