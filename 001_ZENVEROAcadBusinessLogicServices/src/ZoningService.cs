@@ -1218,7 +1218,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             string projectId = project.Id;
             Guid folderId = folder.Id;
 
-            string url = string.Format(_pluginContextService.GetAPiEndPoint(nameof(AzureMicroServices.apiSendToForge)), projectId, folderId);
+            string url = string.Format(_pluginContextService.GetApiEndPoint(nameof(AzureMicroServices.apiSendToForge)), projectId, folderId);
             var request = _readDataFromMicroServices.CreateWebRequest(url, "POST", token);
             _ = Task.Run(() => _readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.NoContent));
         }

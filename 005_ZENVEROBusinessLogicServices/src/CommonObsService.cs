@@ -34,7 +34,7 @@ namespace ZENVERO.BusinessLogic.Services
             var locale = _multiLanguagesService.GetApiLanguage();
 
             var projectId = project.Id;
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectCommonObservations"), projectId);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectCommonObservations"), projectId);
 
 
             var stringData = await _readDataFromMicroServices.GetDatas(url, token, "common_observations");

@@ -258,7 +258,7 @@ namespace ZENVERO.BusinessLogic.Services
                     {
                         if (lines.Any())
                         {
-                            var url = _pluginContextService.GetAPiEndPoint("apiSendLogs");
+                            var url = _pluginContextService.GetApiEndPoint("apiSendLogs");
                             string lastElem = lines.Last();
                             var copyAll = lines.AsEnumerable().Reverse().Skip(1).Reverse();
 

@@ -35,7 +35,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FcDocumentService/CreateDocumentSave", doc.Name, doc.Id.ToString(), doc.Type.ToString(), file?.FullName);
             var projectId = project.Id;
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiCreateDocChunkEndPoint"), projectId);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiCreateDocChunkEndPoint"), projectId);
 
             var dto = new DocumentCreationDto {Id = doc.Id.ToString(), Name = doc.Name, Type = doc.Type };
             if (doc.ParentId != null)
@@ -58,7 +58,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FcDocumentService/GetById id=" + id);
             var projectId = project.Id;
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiGetDocEndPoint"), projectId, id, id);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiGetDocEndPoint"), projectId, id, id);
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(url, "GET", token, null);
             
             try
@@ -80,7 +80,7 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FcDocumentService/GetFolderByName search=" + name);
             List<FcDocument> result = new List<FcDocument>();
             var projectId = project.Id;
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiSearchDocEndPoint"), projectId);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiSearchDocEndPoint"), projectId);
             var dto = new FcDocumentFilterDto();
             dto.Name = name;
             dto.ParentId = null;
@@ -109,7 +109,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FcDocumentService/ModifyDocumentSave for " + doc.Id, file?.FullName);
             var projectId = project.Id;
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiModifyDocChunkEndPoint"), projectId, doc.Id);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiModifyDocChunkEndPoint"), projectId, doc.Id);
 
             var dto = new DocumentUploadDto { Name = doc.Name};
             if (doc.ParentId != null)

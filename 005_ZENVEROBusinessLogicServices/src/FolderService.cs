@@ -319,7 +319,7 @@ namespace ZENVERO.BusinessLogic.Services
             string currentProjectId = project.Id;
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiGetFolderEndPoint"), currentProjectId, folderId);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiGetFolderEndPoint"), currentProjectId, folderId);
             HttpWebRequest webRequestEnv = _readDataFromMicroServices.CreateWebRequest(apiURL, "GET", token);
             try
             {
@@ -360,7 +360,7 @@ namespace ZENVERO.BusinessLogic.Services
 
             string currentProjectId = project.Id;
             // Put Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
 
             Folder folderChange = new Folder();
             folderChange.Name = folder.Name;
@@ -411,7 +411,7 @@ namespace ZENVERO.BusinessLogic.Services
 
             string currentProjectId = project.Id;
             // Put Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
 
             Folder folderChange = new Folder();
             folderChange.Name = folder.Name;
@@ -462,7 +462,7 @@ namespace ZENVERO.BusinessLogic.Services
             MediaResource mr = await _mediaService.SendMedia(project.Id, zipPath, "application/zip", _loginService.CurrentUser.AccessToken);
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiAttachZoningMediaChunkToFolder"), project.Id, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiAttachZoningMediaChunkToFolder"), project.Id, folder.Id);
 
             FolderAttachDto folderAttachDto = new FolderAttachDto();
 
@@ -490,7 +490,7 @@ namespace ZENVERO.BusinessLogic.Services
             MediaResource mr = await _mediaService.SendMedia(projectId, filepath, imageMime, token);
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiAttachMediaChunkToFolder"), projectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiAttachMediaChunkToFolder"), projectId, folder.Id);
 
             MediaAttachFolderDto mediaAttachDto = new MediaAttachFolderDto();
 
@@ -517,7 +517,7 @@ namespace ZENVERO.BusinessLogic.Services
             MediaResource mr = await _mediaService.SendMedia(projectId, filepath, "application/json", token);
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiAttachZoningJsonChunkToFolder"), projectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiAttachZoningJsonChunkToFolder"), projectId, folder.Id);
 
             FolderAttachDto folderAttachDto = new FolderAttachDto();
 
@@ -569,7 +569,7 @@ namespace ZENVERO.BusinessLogic.Services
             }
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiMoveFolderEndPoint"), project.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiMoveFolderEndPoint"), project.Id);
 
             HttpWebRequest webRequest = _readDataFromMicroServices.CreateWebRequest(apiURL, "POST", token, loc);
             try
@@ -602,7 +602,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/DeleteFolderSave for {folder.Id}");
 
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiDeleteFolderEndPoint"), projectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiDeleteFolderEndPoint"), projectId, folder.Id);
 
             HttpWebRequest webRequest = _readDataFromMicroServices.CreateWebRequest(apiURL, "DELETE", token);
             try
@@ -634,7 +634,7 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/CreateFolderSave for {folder.Name}");
 
             // Process Folder api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiCreateFolderEndPoint"), projectId);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiCreateFolderEndPoint"), projectId);
 
             FolderDto folderNew = _mapper.Map<FolderDto>(folder);
 

@@ -49,7 +49,7 @@ namespace ZENVERO.BusinessLogic.Services
             // Forms are fetched first so each instance can be given its form and, through it, its
             // status.
             List<Form> forms = await GetForms(project, token);
-            string apiFormInstnaceEndPoint = string.Format(_pluginContextService.GetAPiEndPoint("apiGetPlanFormInstanceEndPoint"), project.Id);
+            string apiFormInstnaceEndPoint = string.Format(_pluginContextService.GetApiEndPoint("apiGetPlanFormInstanceEndPoint"), project.Id);
 
             string jsonResult = await _readDataFromMicroServices.GetDatas(apiFormInstnaceEndPoint, token, "form_instances");
             if (jsonResult != null)
@@ -156,7 +156,7 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FormInstanceService/GetPriorities");
             List<Priority> priorities = new List<Priority>();
             string locale = _multiLanguagesService.GetApiLanguage();
-            string apiPrioritiesEndPoint = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectFormInstancePriorities"), project.Id);
+            string apiPrioritiesEndPoint = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectFormInstancePriorities"), project.Id);
             string jsonResult = await _readDataFromMicroServices.GetDatas(apiPrioritiesEndPoint, token, "priorities");
             if (jsonResult != null)
             {
@@ -174,7 +174,7 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FormInstanceService/GetForms");
             List<Form> forms = new List<Form>();
             string locale = _multiLanguagesService.GetApiLanguage();
-            string apiFormsEndPoint = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectForms"), project.Id);
+            string apiFormsEndPoint = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectForms"), project.Id);
             string jsonResult = await _readDataFromMicroServices.GetDatas(apiFormsEndPoint, token, "forms");
             if (jsonResult != null)
             {
@@ -246,7 +246,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FormInstanceService/GetFormInstanceCount");
             List<FormInstance> forminstances = new List<FormInstance>();
-            string apiFormInstnaceEndPoint = string.Format(_pluginContextService.GetAPiEndPoint("apiGetPlanFormInstanceEndPoint"), project.Id);
+            string apiFormInstnaceEndPoint = string.Format(_pluginContextService.GetApiEndPoint("apiGetPlanFormInstanceEndPoint"), project.Id);
             var CLient = _readDataFromMicroServices.CreateHttpClient(apiFormInstnaceEndPoint, token);
             forminstances = JsonConvert.DeserializeObject<List<FormInstanceDto>>(JsonConvert.DeserializeObject<JObject>(await _readDataFromMicroServices.UseHttpClient(CLient, apiFormInstnaceEndPoint, HttpStatusCode.OK))["form_instances"].ToString()).Select(e => this._mapper.Map<FormInstance>(e)).ToList();
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FormInstanceService/GetFormInstanceCount found {forminstances.Count}");

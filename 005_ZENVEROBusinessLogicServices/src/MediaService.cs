@@ -223,7 +223,7 @@ namespace ZENVERO.BusinessLogic.Services
         private async Task<MediaResource> SendMediaFull(string projectId, string bearer, byte[] fileStream, int fileSize, string md5, string fileName, string mimeType)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic,$"MediaService/SendMediaFull for {fileName}", Array.Empty<string>());
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiUploadMediaFullEndPoint"), projectId);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiUploadMediaFullEndPoint"), projectId);
             using (var httpClient = _readDataFromMicroServices.CreateHttpClient(url, bearer))
             {
                 var form = CreateCreationForm( mimeType, fileStream,  fileSize, fileName, md5, Guid.NewGuid().ToString());
@@ -286,7 +286,7 @@ namespace ZENVERO.BusinessLogic.Services
         private async Task<MediaResource> SendMediaChunk(string projectId, string token, string filePath, int fileSize, string md5, string fileName, string mimeType)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic,$"MediaService/SendMediaChunk for {fileName}", Array.Empty<string>());
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiUploadMediaChunkInitEndPoint"), projectId);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiUploadMediaChunkInitEndPoint"), projectId);
             var mediaInitialize = new ChunkInitializeDto
             {
                 TotalBytes = fileSize,
@@ -300,7 +300,7 @@ namespace ZENVERO.BusinessLogic.Services
             var dtoReturn = JsonConvert.DeserializeObject<ChunkInitializeReturnDto>(dataReturn);
             _fc1Logger.Information(FC1LoggerForWhat.Elastic,$"MediaService/SendMediaChunk Init return {dtoReturn.ChunkId}", Array.Empty<string>());
             {//Send File
-                url = string.Format(_pluginContextService.GetAPiEndPoint("apiUploadMediaChunkAppendEndPoint"), projectId, dtoReturn.MediaId);
+                url = string.Format(_pluginContextService.GetApiEndPoint("apiUploadMediaChunkAppendEndPoint"), projectId, dtoReturn.MediaId);
                 var client = _readDataFromMicroServices.CreateHttpClient(url, token);
                 var stream = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                 var offset = 0;
@@ -341,7 +341,7 @@ namespace ZENVERO.BusinessLogic.Services
                 stream.Close();
             }
             _fc1Logger.Information(FC1LoggerForWhat.Elastic,$"MediaService/SendMediaChunk Terminate chunkId={dtoReturn.ChunkId}", Array.Empty<string>());
-            url = string.Format(_pluginContextService.GetAPiEndPoint("apiUploadMediaChunkEndEndPoint"), projectId, dtoReturn.MediaId);
+            url = string.Format(_pluginContextService.GetApiEndPoint("apiUploadMediaChunkEndEndPoint"), projectId, dtoReturn.MediaId);
             var finishChunk = new ChunkFinalizeDto
             {
                 ChunkId = dtoReturn.ChunkId

@@ -36,7 +36,7 @@ namespace ZENVERO.BusinessLogic.Services
             var locale = _multiLanguagesService.GetApiLanguage();
             var projectId = project.Id;
             // FIRST LOAD MODULES
-            var url = string.Format(_pluginContextService.GetAPiEndPoint("apiGetModulesEndPoint"), projectId);
+            var url = string.Format(_pluginContextService.GetApiEndPoint("apiGetModulesEndPoint"), projectId);
             var result = await _readDataFromMicroServices.GetDatas(url, token, "modules");
             if (result != null)
             {
@@ -45,7 +45,7 @@ namespace ZENVERO.BusinessLogic.Services
                 modules = modules.Where(m => m.Type == "Observations" && m.Enabled).ToList();
             }
             // NEW MODULES
-            var urlV2 = string.Format(_pluginContextService.GetAPiEndPoint("apiGetModulesEndPointV2"), projectId);
+            var urlV2 = string.Format(_pluginContextService.GetApiEndPoint("apiGetModulesEndPointV2"), projectId);
             var resultV2 = await _readDataFromMicroServices.GetDatas(urlV2, token, "modules");
             if (resultV2 != null)
             {

@@ -45,7 +45,7 @@ namespace ZENVERO.BusinessLogic.Services
             string id = project.Id;
             // The endpoint template is filled with the project id as its only argument, so the
             // template must hold exactly one placeholder.
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetPlanObservationsEndPoint"), id);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetPlanObservationsEndPoint"), id);
             string data = await _readDataFromMicroServices.GetDatas(uri, token, "observations");
             if (data != null)
             {
@@ -137,7 +137,7 @@ namespace ZENVERO.BusinessLogic.Services
             List<Priority> priorities = new List<Priority>();
             string locale = _multiLanguagesService.GetApiLanguage();
             string id = project.Id;
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectObservationPriorities"), id);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectObservationPriorities"), id);
             string data = await _readDataFromMicroServices.GetDatas(uri, token, "priorities");
             if (data != null)
             {
@@ -156,7 +156,7 @@ namespace ZENVERO.BusinessLogic.Services
         public async Task<Observation> ModifyObservationSave(Project project, Observation observation, string token)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"ObservationService/SaveObservation");
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiPutObservationsEndPoint"), project.Id, observation.Id);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiPutObservationsEndPoint"), project.Id, observation.Id);
             // Stamped in UTC just before sending, so it records the client-side time of this edit.
             observation.ClientUpdatedAt = DateTime.UtcNow;
             observation.StatusId = observation.Status.Id;

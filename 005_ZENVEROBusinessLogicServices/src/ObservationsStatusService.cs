@@ -41,7 +41,7 @@ namespace ZENVERO.BusinessLogic.Services
             List<Status> status = new List<Status>();
             string locale = _multiLanguagesService.GetApiLanguage();
             string id = project.Id;
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectStatus"), id);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectStatus"), id);
             string data = await _readDataFromMicroServices.GetDatas(uri, token, "statuses");
             if (data != null)
             {
@@ -78,7 +78,7 @@ namespace ZENVERO.BusinessLogic.Services
             List<Status> toStatus = new List<Status>();
             string locale = _multiLanguagesService.GetApiLanguage();
             string id = project.Id;
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectNextStatus"), id, status.Id);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectNextStatus"), id, status.Id);
             string data = await _readDataFromMicroServices.GetDatas(uri, token, "statuses");
             if (data != null)
             {

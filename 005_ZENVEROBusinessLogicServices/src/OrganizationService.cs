@@ -45,7 +45,7 @@ namespace ZENVERO.BusinessLogic.Services
         public async Task<Subscription> GetOrganizationSubscription(User user, string organizationId)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "OrganizationService/GetOrganizationSubscription");
-            string uri = _pluginContextService.GetAPiEndPoint("apiBelnoVikGetOrgaSubscription");
+            string uri = _pluginContextService.GetApiEndPoint("apiBelnoVikGetOrgaSubscription");
             uri = string.Format(uri, organizationId);
             HttpClient httpClient = _readDataFromMicroServices.CreateHttpClient(uri, user.AccessToken);
             try
@@ -78,14 +78,14 @@ namespace ZENVERO.BusinessLogic.Services
             List<OrganizationDto> organizationListDto = new List<OrganizationDto>();
             int cursorSize = 1000;
             int offset = 0;
-            string uri = $"{_pluginContextService.GetAPiEndPoint("apiBelnoVikOrgaEndPoint")}?offset={offset}&limit={cursorSize}";
+            string uri = $"{_pluginContextService.GetApiEndPoint("apiBelnoVikOrgaEndPoint")}?offset={offset}&limit={cursorSize}";
             HttpClient httpClient = _readDataFromMicroServices.CreateHttpClient(uri, user.AccessToken);
             bool doRead = true;
             while (doRead)
             {
                 // The uri is rebuilt each time so the request uses the current offset. Offset
                 // grows by the number actually returned, not by cursorSize.
-                uri = $"{_pluginContextService.GetAPiEndPoint("apiBelnoVikOrgaEndPoint")}?offset={offset}&limit={cursorSize}";
+                uri = $"{_pluginContextService.GetApiEndPoint("apiBelnoVikOrgaEndPoint")}?offset={offset}&limit={cursorSize}";
                 string data = await _readDataFromMicroServices.UseHttpClient(httpClient, uri);
                 OrganizationReadDto organizationReadDto = JsonConvert.DeserializeObject<OrganizationReadDto>(data);
                 if (organizationReadDto.Organizations.Any())
@@ -197,7 +197,7 @@ namespace ZENVERO.BusinessLogic.Services
         public Organization GetOrganization(User user, string organizationId)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"OrganizationService/GetOrganization for {organizationId}");
-            string uri = _pluginContextService.GetAPiEndPoint("apiBelnoVikGetOrgaEndPoint") + organizationId;
+            string uri = _pluginContextService.GetApiEndPoint("apiBelnoVikGetOrgaEndPoint") + organizationId;
             HttpClient httpClient = _readDataFromMicroServices.CreateHttpClient(uri, user.AccessToken);
             string data = Task.Run(() => _readDataFromMicroServices.UseHttpClient(httpClient, uri)).Result;
             OrganizationDto organizationDto = JsonConvert.DeserializeObject<OrganizationDto>(data);

@@ -42,7 +42,7 @@ public class PhaseService : IPhaseService
         var projectId = project.Id;
         // The configured endpoint is a format string whose {0} placeholder receives the project
         // id.
-        string getPhasesUrl = string.Format(_pluginContextService.GetAPiEndPoint("apiGetPhasesEndPoint"), projectId);
+        string getPhasesUrl = string.Format(_pluginContextService.GetApiEndPoint("apiGetPhasesEndPoint"), projectId);
 
         // A null result skips parsing and localization, and the method returns an empty list
         // instead of throwing.

@@ -100,7 +100,7 @@ namespace ZENVERO.BusinessLogic.Services
             // Stays null when the status is not OK, so callers must handle a null plan.
             Plan returnPlan = null;
             var projectId = project.Id;
-            var apiGetPlanEndPoint = _pluginContextService.GetAPiEndPoint("apiGetPlanEndPoint");
+            var apiGetPlanEndPoint = _pluginContextService.GetApiEndPoint("apiGetPlanEndPoint");
             var requestUrl = string.Format(apiGetPlanEndPoint, projectId, planId);
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(requestUrl, "GET", token, null);
 
@@ -206,7 +206,7 @@ namespace ZENVERO.BusinessLogic.Services
                 dtoForRename.Name = plan.Name;
             if (newOrder != null)
                 dtoForRename.Order = newOrder.Value;
-            var apiChangePlanChunkEndPoint = _pluginContextService.GetAPiEndPoint("apiChangePlanChunkEndPoint");
+            var apiChangePlanChunkEndPoint = _pluginContextService.GetApiEndPoint("apiChangePlanChunkEndPoint");
             var urlApiGetLocalisation = string.Format(apiChangePlanChunkEndPoint, projectId, plan.Id);
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(urlApiGetLocalisation, "PUT", token, dtoForRename);
             using (var response = httpWebRequest.GetResponse() as HttpWebResponse)
@@ -246,7 +246,7 @@ namespace ZENVERO.BusinessLogic.Services
             mediasIds.MediaIds = new List<string>();
             mediasIds.MediaIds.Add(plan.MediaResource.Id);
 
-            var apiDetachImagePlanEndPoint = _pluginContextService.GetAPiEndPoint("apiDetachImagePlanEndPoint");
+            var apiDetachImagePlanEndPoint = _pluginContextService.GetApiEndPoint("apiDetachImagePlanEndPoint");
             var urlPostFolderApiGetLocalisation = string.Format(apiDetachImagePlanEndPoint, projectId, plan.Id);
 
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(urlPostFolderApiGetLocalisation, "POST", token, mediasIds);
@@ -291,7 +291,7 @@ namespace ZENVERO.BusinessLogic.Services
                 parentLocalisationMoveDto.ChildIds.Add(plan.Id.ToString());
             }
 
-            var apiMovePlanEndPoint = _pluginContextService.GetAPiEndPoint("apiMovePlanEndPoint");
+            var apiMovePlanEndPoint = _pluginContextService.GetApiEndPoint("apiMovePlanEndPoint");
             var urlPostFolderApiGetLocalisation = string.Format(apiMovePlanEndPoint, projectId);
 
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(urlPostFolderApiGetLocalisation, "POST", token, parentLocalisationMoveDto);
@@ -320,7 +320,7 @@ namespace ZENVERO.BusinessLogic.Services
         public void DeletePlanSave(string projectId, Plan plan, string token)
         {
             _fc1logger.Information(FC1LoggerForWhat.Elastic, $"PlanService/DeletePlanSave for {plan.Id}");
-            var apiDeletePlanEndPoint = _pluginContextService.GetAPiEndPoint("apiDeletePlanEndPoint");
+            var apiDeletePlanEndPoint = _pluginContextService.GetApiEndPoint("apiDeletePlanEndPoint");
             var urlPostFolderApiGetLocalisation = string.Format(apiDeletePlanEndPoint, projectId, plan.Id);
 
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(urlPostFolderApiGetLocalisation, "DELETE", token, null);
@@ -383,7 +383,7 @@ namespace ZENVERO.BusinessLogic.Services
                     RootId = media2.Id
                 };
             }
-            var apiPostPlanChunkEndPoint = _pluginContextService.GetAPiEndPoint("apiCreatePlanChunkEndPoint");
+            var apiPostPlanChunkEndPoint = _pluginContextService.GetApiEndPoint("apiCreatePlanChunkEndPoint");
             var urlPostFolderApiGetLocalisation = string.Format(apiPostPlanChunkEndPoint, projectId);
             var webRequest = _readDataFromMicroServices.CreateWebRequest(urlPostFolderApiGetLocalisation, "POST", token, plandto);
 
@@ -478,7 +478,7 @@ namespace ZENVERO.BusinessLogic.Services
                 };
             }
 
-            var apiChangePlanChunkEndPoint = _pluginContextService.GetAPiEndPoint("apiChangePlanChunkEndPoint");
+            var apiChangePlanChunkEndPoint = _pluginContextService.GetApiEndPoint("apiChangePlanChunkEndPoint");
             var url = string.Format(apiChangePlanChunkEndPoint, projectId, plan.Id);
 
             var httpWebRequest = _readDataFromMicroServices.CreateWebRequest(url, "PUT", token, planModifyDto);

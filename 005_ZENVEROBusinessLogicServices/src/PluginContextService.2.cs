@@ -221,12 +221,12 @@ namespace ZENVERO.BusinessLogic.Services
         private string GetUrlByWebDataCenter(string url)
         {
             // Same replacement as GetUrlByDataCenter but with the web value, so Stage turns
-            // "x.{dataCenterUrl}.y" into "x.eu.staging.y". GetAPiEndPoint does not call this
+            // "x.{dataCenterUrl}.y" into "x.eu.staging.y". GetApiEndPoint does not call this
             // method.
             return url.Replace(".{dataCenterUrl}.", dataCenterUrlWeb);
         }
 
-        public string GetAPiEndPoint(string endPoint)
+        public string GetApiEndPoint(string endPoint)
         {
             string url = "";
 

@@ -176,7 +176,7 @@ namespace ZENVERO.BusinessLogic.Services
             return url.Replace(".{dataCenterUrl}.", dataCenterUrlWeb);
         }
 
-        public string GetAPiEndPoint(string endPoint)
+        public string GetApiEndPoint(string endPoint)
         {
             var url = "";
             switch (endPoint)

@@ -88,8 +88,8 @@ namespace ZENVERO.BusinessLogic.Services
             List<Project> returnList = new List<Project>();
 
             string uri = (organization == null ?
-                _pluginContextService.GetAPiEndPoint("apiBelnoVikProjectsEndPoint") ?? "" :
-                _pluginContextService.GetAPiEndPoint("apiBelnoVikProjectsEndPoint") +
+                _pluginContextService.GetApiEndPoint("apiBelnoVikProjectsEndPoint") ?? "" :
+                _pluginContextService.GetApiEndPoint("apiBelnoVikProjectsEndPoint") +
                                   "?business_organization_id=" + organization.Id);
 
             List<ProjectDto> projectDtos =
@@ -166,7 +166,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "ProjectService/GetCompanies");
             List<Company> companies = new List<Company>();
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectCompanies"), projectId);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectCompanies"), projectId);
             string datas = await _readDataFromMicroServices.GetDatas(uri, token, "companies");
 
             if (datas != null)
@@ -194,7 +194,7 @@ namespace ZENVERO.BusinessLogic.Services
         public Project GetProject(string projectId)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "ProjectService/GetProject for " + projectId);
-            string uri = _pluginContextService.GetAPiEndPoint("apiGetProjectEndPoint") + projectId;
+            string uri = _pluginContextService.GetApiEndPoint("apiGetProjectEndPoint") + projectId;
             string token = _loginService.CurrentUser.AccessToken;
             using var client = _readDataFromMicroServices.CreateHttpClient(uri, token);
             // The call runs on the thread pool and its Result is read while blocking, which
@@ -220,7 +220,7 @@ namespace ZENVERO.BusinessLogic.Services
             if (initialAcces)
                 ContinousTokenFolders = null;
             List<Folder> returnList = new List<Folder>();
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiCreateFolderEndPointDiff"), projectId);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiCreateFolderEndPointDiff"), projectId);
             uri += "?limit=500";
             string newUri = uri;
             bool needtoContinue = true;
@@ -271,7 +271,7 @@ namespace ZENVERO.BusinessLogic.Services
             if (initialAcces)
                 ContinousTokenPlans = null;
             List<Plan> returnList = new List<Plan>();
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectPlansEndPointdiff"), projectId);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectPlansEndPointdiff"), projectId);
             uri += "?limit=500";
             string newUri = uri;
             bool needtoContinue = true;

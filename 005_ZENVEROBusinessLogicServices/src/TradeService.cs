@@ -53,7 +53,7 @@ namespace ZENVERO.BusinessLogic.Services
       string projectId = project.Id;
       // The endpoint template takes the project id as its only placeholder; the module id goes in
       // the POST body instead.
-      string endPoint  = string.Format(this._pluginContextService.GetAPiEndPoint("apiGetProjectModuleTrades"), projectId);
+      string endPoint  = string.Format(this._pluginContextService.GetApiEndPoint("apiGetProjectModuleTrades"), projectId);
       foreach (Module module in project.Modules)
       {
         // Only modules typed exactly "Observations" carry trades; a project with none yields an

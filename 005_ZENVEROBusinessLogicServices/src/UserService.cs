@@ -39,7 +39,7 @@ namespace ZENVERO.BusinessLogic.Services
 
       // The user id is appended directly to the endpoint, so the configured value must end where
       // the id belongs.
-      string url        = this._pluginContextService.GetAPiEndPoint("apiBelnoVikGetUserEndPoint") + userId;
+      string url        = this._pluginContextService.GetApiEndPoint("apiBelnoVikGetUserEndPoint") + userId;
       HttpClient httpClient = this._readDataFromMicroServices.CreateHttpClient(url, currentUser.AccessToken);
 
       try
@@ -67,7 +67,7 @@ namespace ZENVERO.BusinessLogic.Services
     {
       this._fc1Logger.Information(FC1LoggerForWhat.Elastic, "UserService/GetProjectUsers for " + project.Id + " ");
 
-      string url        = string.Format(this._pluginContextService.GetAPiEndPoint("apiBelnoVikGetProjectUserEndPoint"), project.Id);
+      string url        = string.Format(this._pluginContextService.GetApiEndPoint("apiBelnoVikGetProjectUserEndPoint"), project.Id);
       // This client is created and disposed but the request goes through GetDatas, which takes the
       // url and token itself.
       HttpClient httpClient = this._readDataFromMicroServices.CreateHttpClient(url, token);
@@ -121,7 +121,7 @@ namespace ZENVERO.BusinessLogic.Services
     {
       this._fc1Logger.Information(FC1LoggerForWhat.Elastic, "UserService/GetUserInfoSync for " + userId + " ");
 
-      string url        = this._pluginContextService.GetAPiEndPoint("apiBelnoVikGetUserEndPoint") + userId;
+      string url        = this._pluginContextService.GetApiEndPoint("apiBelnoVikGetUserEndPoint") + userId;
       HttpClient httpClient = this._readDataFromMicroServices.CreateHttpClient(url, currentUser.AccessToken);
 
       try
@@ -165,7 +165,7 @@ namespace ZENVERO.BusinessLogic.Services
 
       bool itIs = false;
       // appeler le endpoint pour avoir la liste des permissions du user
-      string url        = this._pluginContextService.GetAPiEndPoint("apiBelnoVikGetUserSpecial");
+      string url        = this._pluginContextService.GetApiEndPoint("apiBelnoVikGetUserSpecial");
       HttpClient httpClient = this._readDataFromMicroServices.CreateHttpClient(url, user.AccessToken);
 
       try

@@ -57,11 +57,11 @@ namespace ZENVERO.BusinessLogic.Services
       string url;
       if (parent == null)
       {
-        url = string.Format(this._pluginContextService.GetAPiEndPoint("apiGetWorkspacesEndPoint"), organization.Id, "");
+        url = string.Format(this._pluginContextService.GetApiEndPoint("apiGetWorkspacesEndPoint"), organization.Id, "");
       }
       else
       {
-        url = string.Format(this._pluginContextService.GetAPiEndPoint("apiGetWorkspacesEndPoint"), organization.Id, parent.Id);
+        url = string.Format(this._pluginContextService.GetApiEndPoint("apiGetWorkspacesEndPoint"), organization.Id, parent.Id);
       }
 
       string response = await this._readDataFromMicroServices.GetDatas(url, token, "workspaces");

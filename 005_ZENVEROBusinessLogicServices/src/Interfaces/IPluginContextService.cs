@@ -39,7 +39,7 @@ namespace ZENVERO.BusinessLogic.Services.Interfaces
         /// Choose the data center before building endpoints or web links, as they depend on it.
         /// </summary>
         void SetDataCenter(Environment environment);
-        string GetAPiEndPoint(string endPoint);
+        string GetApiEndPoint(string endPoint);
         string GetProjectCreationUrl(string organizationId);
         string GetGeneralTermsUrl();
         string GetLegalInfoslUrl();

@@ -2,7 +2,7 @@ namespace ZENVERO.Models.Enums.Forge
 {
   /// <summary>
   /// Names of the micro-service endpoints, used through nameof as keys of
-  /// IPluginContextService.GetAPiEndPoint.
+  /// IPluginContextService.GetApiEndPoint.
   /// </summary>
   public enum AzureMicroServices
   {
