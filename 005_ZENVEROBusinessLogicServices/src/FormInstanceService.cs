@@ -81,26 +81,26 @@ namespace ZENVERO.BusinessLogic.Services
             var UpdatedByIds = formInstances.GroupBy(o => o.UpdatedById).Select(g => g.First().UpdatedById);
 
 
-            //AssigngIds
-            List<string> AssigngIds = formInstances.GroupBy(o => o.AssigneeId).Select(g => g.First().AssigneeId).ToList();
+            //AssigneeIds
+            List<string> userIds = formInstances.GroupBy(o => o.AssigneeId).Select(g => g.First().AssigneeId).ToList();
             // Assignee, updater and creator ids are merged into one list so users shared across
             // roles are fetched a single time.
-            AssigngIds.AddRange(UpdatedByIds);
-            AssigngIds.AddRange(CreatedByIds);
+            userIds.AddRange(UpdatedByIds);
+            userIds.AddRange(CreatedByIds);
             // Keeps the first of each equal id; for example ids a, b, a, c become a, b, c.
-            var FinalIds = AssigngIds.GroupBy(s => s).Select(g => g.First());
+            var distinctUserIds = userIds.GroupBy(s => s).Select(g => g.First());
 
             //search in dictionary and browse filtered Ids
             Dictionary<string, User> dictionary = new Dictionary<string, User>();
             //get user info
-            foreach (var el in FinalIds)
+            foreach (var userId in distinctUserIds)
             {
                 // Null ids are skipped because a dictionary key cannot be null, which covers
                 // instances with no assignee.
-                if (el != null)
+                if (userId != null)
                 {
-                    User user = _userService.GetUserInfoSync(currentUser, el);
-                    dictionary.Add(el, user);
+                    User user = _userService.GetUserInfoSync(currentUser, userId);
+                    dictionary.Add(userId, user);
                 }
             }
             //feed the user to the instance
@@ -247,8 +247,8 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "FormInstanceService/GetFormInstanceCount");
             List<FormInstance> forminstances = new List<FormInstance>();
             string apiFormInstnaceEndPoint = string.Format(_pluginContextService.GetApiEndPoint("apiGetPlanFormInstanceEndPoint"), project.Id);
-            var CLient = _readDataFromMicroServices.CreateHttpClient(apiFormInstnaceEndPoint, token);
-            forminstances = JsonConvert.DeserializeObject<List<FormInstanceDto>>(JsonConvert.DeserializeObject<JObject>(await _readDataFromMicroServices.UseHttpClient(CLient, apiFormInstnaceEndPoint, HttpStatusCode.OK))["form_instances"].ToString()).Select(e => this._mapper.Map<FormInstance>(e)).ToList();
+            var client = _readDataFromMicroServices.CreateHttpClient(apiFormInstnaceEndPoint, token);
+            forminstances = JsonConvert.DeserializeObject<List<FormInstanceDto>>(JsonConvert.DeserializeObject<JObject>(await _readDataFromMicroServices.UseHttpClient(client, apiFormInstnaceEndPoint, HttpStatusCode.OK))["form_instances"].ToString()).Select(e => this._mapper.Map<FormInstance>(e)).ToList();
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FormInstanceService/GetFormInstanceCount found {forminstances.Count}");
             return forminstances;
         }
