@@ -17,10 +17,10 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
     /// </summary>
     public class BrowserPalettViewModelBaseDrop : IDropTarget
 {
-       private BrowserPaletteViewModelBase _palett;
-         public BrowserPalettViewModelBaseDrop(BrowserPaletteViewModelBase palett)
+       private BrowserPaletteViewModelBase _palette;
+         public BrowserPalettViewModelBaseDrop(BrowserPaletteViewModelBase palette)
         {
-            _palett = palett;
+            _palette = palette;
         }
         /// <summary>
         /// A drop is treated as nested when the element hit at the drop position is a Border, so
@@ -39,15 +39,15 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
          {
          // In search mode the method returns without setting Effects or NotHandled, so no drop
          // effect or adorner is set up by this handler.
-         if (_palett.SearchMode)
+         if (_palette.SearchMode)
             {
                 return;
             }
 
-            int NbTBM = 0;
-            string TBM = "";
-            DataObject dao = dropInfo.Data as DataObject;
-            if (dao == null)
+            int fileCount = 0;
+            string effectText = "";
+            DataObject dataObject = dropInfo.Data as DataObject;
+            if (dataObject == null)
             {
                 dropInfo.NotHandled = true;
                 return;
@@ -61,28 +61,28 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                 return;
             }
 
-            if (dao != null)
+            if (dataObject != null)
             {
-                string[] files = (string[]) dao.GetData(DataFormats.FileDrop, true);
+                string[] files = (string[]) dataObject.GetData(DataFormats.FileDrop, true);
                 if (files == null || files.Length == 0)
                 {
-                    NbTBM = 0;
+                    fileCount = 0;
                 }
                 else
                 {
                     // The adorner label shows only the first file's name, even when several files
                     // are dragged.
-                    TBM = (new  FileInfo(files.First()).Name);
-                    NbTBM = files.Length;
+                    effectText = (new  FileInfo(files.First()).Name);
+                    fileCount = files.Length;
                 }
             }
 
-            dropInfo.EffectText = TBM;
+            dropInfo.EffectText = effectText;
 
 
             // Copy is offered only when at least one file is present; other data formats get no
             // effect.
-            if (NbTBM <= 0 )
+            if (fileCount <= 0 )
             {
                 dropInfo.Effects = DragDropEffects.None;
             }
@@ -93,9 +93,9 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
 
             // The adorner reads these static fields, so they must be set before the adorner type
             // is assigned and are shared by every drag in progress.
-            ListViewDragInAdorner.nbToBeMoved = NbTBM;
-            ListViewDragInAdorner.background = _palett.BackgroundColor;
-            ListViewDragInAdorner.foreGround = _palett.TextColor ;
+            ListViewDragInAdorner.nbToBeMoved = fileCount;
+            ListViewDragInAdorner.background = _palette.BackgroundColor;
+            ListViewDragInAdorner.foreGround = _palette.TextColor ;
             dropInfo.DropTargetAdorner = typeof(ListViewDragInAdorner);
         }
 
@@ -109,28 +109,27 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
 
             // The folder is read before the files are collected, so the files go to the folder
             // that was current when the drop began.
-            Folder currentFold = _palett.CurrentFolder;
+            Folder currentFolder = _palette.CurrentFolder;
 
-            DataObject dao = dropInfo.Data as DataObject;
-            if (dao == null)
+            DataObject dataObject = dropInfo.Data as DataObject;
+            if (dataObject == null)
             {
                 dropInfo.NotHandled = true;
                 return;
             }
-            string[] files = (string[])dao.GetData(DataFormats.FileDrop, true);
+            string[] files = (string[])dataObject.GetData(DataFormats.FileDrop, true);
 
-            ObservableCollection<System.IO.FileInfo> listCFFiles = new ObservableCollection<System.IO.FileInfo>();
+            ObservableCollection<System.IO.FileInfo> droppedFiles = new ObservableCollection<System.IO.FileInfo>();
             // GetData returns null when the data holds no file list; this loop is reached without
             // a null check.
             foreach (string file in files)
             {
-                FileInfo tmpFile = new FileInfo(file);
-                listCFFiles.Add(tmpFile);
+                droppedFiles.Add(new FileInfo(file));
             }
             // AddFiles is only called with a non-empty list, so an empty file drop adds nothing.
-            if (listCFFiles.Any())
+            if (droppedFiles.Any())
             {
-                _palett.AddFiles(listCFFiles,currentFold);
+                _palette.AddFiles(droppedFiles,currentFolder);
             }
         }
 }
