@@ -167,7 +167,7 @@ namespace ZENVERO.BusinessLogic.Services
                 // ids, for example "plan <id1>" becomes "plan <id2>" rather than "plan <id1>
                 // <id2>".
                 string[] splitted = filenameOnly.Split(' ');
-                if (!string.IsNullOrEmpty(GuidUtils.RetrieveGUID2(splitted.Last())))
+                if (!string.IsNullOrEmpty(GuidUtils.RetrieveGuid(splitted.Last())))
                 {
                     filenameOnly = string.Join(" ", splitted.Take(splitted.Length - 1));
                     // When the name was only a GUID, the folder name is used so the copy still has
@@ -217,7 +217,7 @@ namespace ZENVERO.BusinessLogic.Services
                 string filenameOnly = Path.GetFileNameWithoutExtension(file.Name);
 
                 string[] splitted = filenameOnly.Split(' ');
-                if (!string.IsNullOrEmpty(GuidUtils.RetrieveGUID2(splitted.Last())))
+                if (!string.IsNullOrEmpty(GuidUtils.RetrieveGuid(splitted.Last())))
                 {
                     filenameOnly = string.Join(" ", splitted.Take(splitted.Length - 1));
                     if (string.IsNullOrEmpty(filenameOnly))
@@ -284,7 +284,7 @@ namespace ZENVERO.BusinessLogic.Services
                 string fileExtension = Path.GetExtension(file.Name);
 
                 string[] splitted = filenameOnly.Split(' ');
-                if (!string.IsNullOrEmpty(GuidUtils.RetrieveGUID2(splitted.Last())))
+                if (!string.IsNullOrEmpty(GuidUtils.RetrieveGuid(splitted.Last())))
                 {
                     filenameOnly = string.Join(" ", splitted.Take(splitted.Length - 1));
                     if (string.IsNullOrEmpty(filenameOnly))

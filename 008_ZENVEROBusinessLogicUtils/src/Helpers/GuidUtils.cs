@@ -7,7 +7,7 @@ namespace ZENVERO.BusinessLogic.Utils.Helpers
         /// <summary>
         /// The GUID held by the token, or null when the token is not one.
         /// </summary>
-        public static string RetrieveGUID2(string token)
+        public static string RetrieveGuid(string token)
         {
             return Guid.TryParse(token, out var guid) ? guid.ToString() : null;
         }
