@@ -147,13 +147,13 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfVisibleIssues for {folder.Name}");
 
-            int number1 = folder.NumberOfVisibleForms;
-            int number2 = folder.NumberOfVisibleObservations;
-            ComputeNumberOfVisibleIssuesRecurs(folder, ref number1, ref number2);
+            int nbForms = folder.NumberOfVisibleForms;
+            int nbObservations = folder.NumberOfVisibleObservations;
+            ComputeNumberOfVisibleIssuesRecurs(folder, ref nbForms, ref nbObservations);
 
-            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfVisibleIssues found {number1} forms {number2} obs");
+            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfVisibleIssues found {nbForms} forms {nbObservations} obs");
 
-            return (number1, number2);
+            return (nbForms, nbObservations);
         }
 
         /// <summary>
@@ -182,13 +182,13 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfIssues");
 
-            int number1 = folder.NumberOfForms;
-            int number2 = folder.NumberOfObservations;
-            ComputeNumberOfIssuesRecurs(folder, ref number1, ref number2);
+            int nbForms = folder.NumberOfForms;
+            int nbObservations = folder.NumberOfObservations;
+            ComputeNumberOfIssuesRecurs(folder, ref nbForms, ref nbObservations);
 
-            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfIssues found {number1} forms {number2} obs");
+            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfIssues found {nbForms} forms {nbObservations} obs");
 
-            return (number1, number2);
+            return (nbForms, nbObservations);
         }
 
         private void ComputeNumberOfIssuesRecurs(Folder folder, ref int nbForms, ref int nbObserv)
@@ -214,7 +214,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/GetNewOrder for {toBeMoved.Id} in {folder.Id}");
 
-            Localisation locAfter2 = null;
+            Localisation nextLocation = null;
             // When locAfter is null or not in the list, IndexOf returns -1, the index becomes 0,
             // and the new Order falls between 0 and the first item's Order, which places the item
             // at the top.
@@ -222,7 +222,7 @@ namespace ZENVERO.BusinessLogic.Services
             indexOfL++;
             if (indexOfL < folder.Locations.Count)
             {
-                locAfter2 = folder.Locations[indexOfL];
+                nextLocation = folder.Locations[indexOfL];
             }
             decimal cur = 0;
             if (locAfter != null)
@@ -233,9 +233,9 @@ namespace ZENVERO.BusinessLogic.Services
             // This default upper bound applies only when there is no next item with an Order and
             // the last item has no Order either.
             decimal next = new decimal(1048576);
-            if (locAfter2 != null && locAfter2.Order.HasValue)
+            if (nextLocation != null && nextLocation.Order.HasValue)
             {
-                next = locAfter2.Order.Value;
+                next = nextLocation.Order.Value;
             }
             else
             {
