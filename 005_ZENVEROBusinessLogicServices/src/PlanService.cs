@@ -375,12 +375,12 @@ namespace ZENVERO.BusinessLogic.Services
             // with its own media Id.
             if (isMimeTypeJpg(mimeType))
             {
-                var media2 = await _mediaService.SendMedia(projectId, file.FullName, mimeType, token);
+                var thumbnailMedia = await _mediaService.SendMedia(projectId, file.FullName, mimeType, token);
                 plandto.ThumbNail = new MediaAttachDto()
                 {
-                    Id = media2.Id,
+                    Id = thumbnailMedia.Id,
                     Label = plan.Name,
-                    RootId = media2.Id
+                    RootId = thumbnailMedia.Id
                 };
             }
             var apiPostPlanChunkEndPoint = _pluginContextService.GetApiEndPoint("apiCreatePlanChunkEndPoint");
@@ -469,12 +469,12 @@ namespace ZENVERO.BusinessLogic.Services
             // upload of the same file.
             if (isMimeTypeJpg(mimeType))
             {
-                var media2 = await _mediaService.SendMedia(projectId, file.FullName, mimeType, token);
+                var thumbnailMedia = await _mediaService.SendMedia(projectId, file.FullName, mimeType, token);
                 planModifyDto.ThumbNail = new MediaAttachDto()
                 {
-                    Id = media2.Id,
+                    Id = thumbnailMedia.Id,
                     Label = plan.Name,
-                    RootId = media2.Id
+                    RootId = thumbnailMedia.Id
                 };
             }
 
