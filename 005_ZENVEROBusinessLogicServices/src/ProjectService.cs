@@ -239,8 +239,8 @@ namespace ZENVERO.BusinessLogic.Services
 
                 var request = _readDataFromMicroServices.CreateWebRequest(newUri, "GET", token);
                 Task<string> result = Task.Run(() => _readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK));
-                var projectDtos = JsonConvert.DeserializeObject<JObject>(result.Result);
-                var foldersDto = JsonConvert.DeserializeObject<List<FolderDto>>(projectDtos["folders"].ToString());
+                var reply = JsonConvert.DeserializeObject<JObject>(result.Result);
+                var foldersDto = JsonConvert.DeserializeObject<List<FolderDto>>(reply["folders"].ToString());
                 // Diff calls keep disabled entries so the merge can remove deleted folders. A full
                 // load keeps enabled folders only.
                 if (!initialAcces)
@@ -249,7 +249,7 @@ namespace ZENVERO.BusinessLogic.Services
                     returnList.AddRange(foldersDto.Select(e => _mapper.Map<Folder>(e)).Where(e => e.Enabled)
                                                .ToList());
 
-                var meta = JsonConvert.DeserializeObject<MetaDto>(projectDtos["meta"].ToString());
+                var meta = JsonConvert.DeserializeObject<MetaDto>(reply["meta"].ToString());
                 // Paging stops when the server reports no relaunch. The token is still stored
                 // afterwards, so the next diff call starts after the last page.
                 if (!meta.NeddRelaunch)
@@ -288,8 +288,8 @@ namespace ZENVERO.BusinessLogic.Services
                 var request = _readDataFromMicroServices.CreateWebRequest(newUri, "GET", token);
                 Task<string> result = Task.Run(() => _readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK));
 
-                var projectDtos = JsonConvert.DeserializeObject<JObject>(result.Result);
-                var plansDto = JsonConvert.DeserializeObject<List<PlanDto>>(projectDtos["plans"].ToString());
+                var reply = JsonConvert.DeserializeObject<JObject>(result.Result);
+                var plansDto = JsonConvert.DeserializeObject<List<PlanDto>>(reply["plans"].ToString());
 
                 // Same paging and filtering as the folder list: diff calls keep disabled plans so
                 // they can be removed, and a full load keeps enabled plans only.
@@ -298,7 +298,7 @@ namespace ZENVERO.BusinessLogic.Services
                 else
                     returnList.AddRange(plansDto.Select(e => _mapper.Map<Plan>(e)).Where(e => e.Enabled)
                                                 .ToList());
-                var meta = JsonConvert.DeserializeObject<MetaDto>(projectDtos["meta"].ToString());
+                var meta = JsonConvert.DeserializeObject<MetaDto>(reply["meta"].ToString());
 
                 if (!meta.NeddRelaunch)
                     needtoContinue = false;
