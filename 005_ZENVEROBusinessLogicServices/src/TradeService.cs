@@ -67,13 +67,13 @@ namespace ZENVERO.BusinessLogic.Services
           HttpWebRequest request = this._readDataFromMicroServices.CreateWebRequest(endPoint, "POST", token, tradeFilterDto);
           // The call is blocked on with Result, so the method runs synchronously despite being
           // async, and any failure surfaces wrapped in an AggregateException.
-          JObject        o  = JsonConvert.DeserializeObject<JObject>(Task.Run(() => this._readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK)).Result);
+          JObject        reply  = JsonConvert.DeserializeObject<JObject>(Task.Run(() => this._readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK)).Result);
           // A response without a "trades" property throws a NullReferenceException here.
-          string         ts = o["trades"].ToString();
+          string         tradesJson = reply["trades"].ToString();
           // Each DTO is mapped first, then Localize receives both the DTO and the mapped trade so
           // it can pick the name for the locale.
-          List<Trade>    l  = JsonConvert.DeserializeObject<List<TradeDto>>(ts).Select(e => this._readDataFromMicroServices.Localize<Trade>(e, this._mapper.Map<Trade>(e), locale)).ToList();
-          trades.AddRange(l);
+          List<Trade>    moduleTrades  = JsonConvert.DeserializeObject<List<TradeDto>>(tradesJson).Select(e => this._readDataFromMicroServices.Localize<Trade>(e, this._mapper.Map<Trade>(e), locale)).ToList();
+          trades.AddRange(moduleTrades);
         }
       }
 
