@@ -220,13 +220,13 @@ namespace ZENVERO.BusinessLogic.Services
             }
             return await SendMediaChunk(projectId, bearer, filePath, fileSize, md5, fileName, mimeType);
         }
-        private async Task<MediaResource> SendMediaFull(string projectId, string bearer, byte[] fileStream, int fileSize, string md5, string fileName, string mimeType)
+        private async Task<MediaResource> SendMediaFull(string projectId, string bearer, byte[] fileBytes, int fileSize, string md5, string fileName, string mimeType)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic,$"MediaService/SendMediaFull for {fileName}", Array.Empty<string>());
             var url = string.Format(_pluginContextService.GetApiEndPoint("apiUploadMediaFullEndPoint"), projectId);
             using (var httpClient = _readDataFromMicroServices.CreateHttpClient(url, bearer))
             {
-                var form = CreateCreationForm( mimeType, fileStream,  fileSize, fileName, md5, Guid.NewGuid().ToString());
+                var form = CreateCreationForm( mimeType, fileBytes,  fileSize, fileName, md5, Guid.NewGuid().ToString());
                 const int maxRetries = 3;
                 var attempt = 0;
 
