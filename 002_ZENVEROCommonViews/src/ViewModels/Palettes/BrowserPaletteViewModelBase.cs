@@ -662,10 +662,9 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 				OnPropertyChanged("Waiting");
 				await _projectService.GetLocations(CurrentProject, true, noZip: false);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Exception exception = ex2;
-				ExceptionManager.HandleException(exception, withProjectInfos: true);
+				ExceptionManager.HandleException(ex, withProjectInfos: true);
 				// This resets the project, so later steps read the reset Project.Instance.
 				Project.Instance = null;
 			}
@@ -1034,13 +1033,13 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			int numberOfObservations = CurrentPlan.NumberOfObservations;
 			if (numberOfForms + numberOfObservations > 0)
 			{
-				var deleteViewModel2 = IoC.Get<AvertViewModel>();
-				deleteViewModel2.Title = _languagesService.GetString("plans.modal.delete_plan_with_items.modal_title");
-				deleteViewModel2.Message = _languagesService.GetString("plans.modal.delete_plan_with_items.title");
-				deleteViewModel2.Description = _languagesService.GetString("plans.modal.delete_plan_with_items.description");
+				var itemsWarningViewModel = IoC.Get<AvertViewModel>();
+				itemsWarningViewModel.Title = _languagesService.GetString("plans.modal.delete_plan_with_items.modal_title");
+				itemsWarningViewModel.Message = _languagesService.GetString("plans.modal.delete_plan_with_items.title");
+				itemsWarningViewModel.Description = _languagesService.GetString("plans.modal.delete_plan_with_items.description");
 				var windowManager2 = IoC.Get<IWindowManager>();
-				_ = windowManager2.ShowDialogAsync(deleteViewModel2);
-				if (deleteViewModel2.DialogResult != true)
+				_ = windowManager2.ShowDialogAsync(itemsWarningViewModel);
+				if (itemsWarningViewModel.DialogResult != true)
 				{
 					return;
 				}
@@ -1059,9 +1058,9 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 				ExceptionManager.HandleException(ex, withProjectInfos: true);
 			}
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			ExceptionManager.HandleException(ex2, withProjectInfos: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 		}
 	}
 
@@ -1072,16 +1071,16 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		// Builds the message as "<Error> name1 , name2 <Error2>". An empty list leaves only the
 		// two text fragments.
 		string text = _languagesService.GetString("Project.RefreshFolder.Warning.Publish.Error") + " ";
-		var empty = "";
+		var joinedFolderNames = "";
 		foreach (string folderName in folderNames)
 		{
-			if (empty != "")
+			if (joinedFolderNames != "")
 			{
-				empty += " , ";
+				joinedFolderNames += " , ";
 			}
-			empty += folderName;
+			joinedFolderNames += folderName;
 		}
-		text += empty;
+		text += joinedFolderNames;
 		text = text + " " + _languagesService.GetString("Project.RefreshFolder.Warning.Publish.Error2");
 		messageBoxViewModel.Error = text;
 		messageBoxViewModel.Init();
@@ -1271,10 +1270,9 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 			OnPropertyChanged("Waiting");
 			await _projectService.GetLocations(CurrentProject, false, noZip: false);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
-			Exception exception = ex2;
-			ExceptionManager.HandleException(exception, withProjectInfos: true);
+			ExceptionManager.HandleException(ex, withProjectInfos: true);
 			Project.Instance = null;
 		}
 		finally
