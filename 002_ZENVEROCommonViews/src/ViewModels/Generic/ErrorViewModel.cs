@@ -345,7 +345,7 @@ namespace ZENVERO.CommonViews.ViewModels.Generic
         /// </summary>
         private List<string> GetFilesToZip(string logPath, bool withCadFiles, Project project, Folder folder)
         {
-            var folderPath = new List<string> { logPath };
+            var filesToZip = new List<string> { logPath };
             if (withCadFiles)
             {
                 try
@@ -356,7 +356,7 @@ namespace ZENVERO.CommonViews.ViewModels.Generic
                     // also skipped.
                     var exts = new string[] { ".bak", ".dwl", ".dwl1", ".dwl2" };
                     var info = new DirectoryInfo(workingFolder);
-                    folderPath.AddRange(info.GetFiles("*.*", SearchOption.TopDirectoryOnly).Where(file=>!exts.Contains(file.Extension.ToLower())).Select(f => f.FullName).ToList());
+                    filesToZip.AddRange(info.GetFiles("*.*", SearchOption.TopDirectoryOnly).Where(file=>!exts.Contains(file.Extension.ToLower())).Select(f => f.FullName).ToList());
                     
 
                 }
@@ -366,7 +366,7 @@ namespace ZENVERO.CommonViews.ViewModels.Generic
                 }
             }
 
-            return folderPath;
+            return filesToZip;
         }
     }
 }
