@@ -670,7 +670,7 @@ namespace ZENVERO.CommonViews.ViewModels
             int top = (int)ClickPosition.Y + 60;
             int left = (int)ClickPosition.X - 75;
 
-            ChoiceWorkspacesViewModel Wview = IoC.Get<ChoiceWorkspacesViewModel>();
+            ChoiceWorkspacesViewModel choiceWorkspacesViewModel = IoC.Get<ChoiceWorkspacesViewModel>();
             // The placeholder is appended so the picker can offer "no workspace"; RemoveEmpty
             // later removes the last item, relying on it still being last.
             CurrentOrganization.Workspaces.Add(NoWorkSpace);
@@ -679,10 +679,10 @@ namespace ZENVERO.CommonViews.ViewModels
             // previous choices.
             SaveSelectedWorkspaces(true);
 
-            Wview.InitializeDatas(CurrentOrganization.Workspaces);
-            Wview.ShowDialog(top, left);
+            choiceWorkspacesViewModel.InitializeDatas(CurrentOrganization.Workspaces);
+            choiceWorkspacesViewModel.ShowDialog(top, left);
 
-            if (Wview.DialogResult == true)
+            if (choiceWorkspacesViewModel.DialogResult == true)
             {
                 SelectedWorkspaces.Clear();
                 foreach (var ws in CurrentOrganization.Workspaces)
@@ -876,7 +876,7 @@ namespace ZENVERO.CommonViews.ViewModels
             // Clearing the filter before setting it means a default view that is reused does not
             // keep the previous predicate.
             _projectCollectionView.Filter = null;
-            _projectCollectionView.Filter = (_objek => CustomFilter(_objek));
+            _projectCollectionView.Filter = (item => CustomFilter(item));
         }
 
         public void SetFilter()
