@@ -43,11 +43,11 @@ namespace ZENVERO.CommonViews.Views
             // Typed text changes return here; only Clear undo actions or direct null calls refresh
             // the filter.
             if (e != null &&  e.UndoAction != UndoAction.Clear) return; 
-            var tmpViewModel = ((ProjectManagerViewModel)this.DataContext);
+            var viewModel = ((ProjectManagerViewModel)this.DataContext);
 
             // On an organization error or when projects are not wanted, both the grid and the
             // empty panel are hidden.
-            if (tmpViewModel.OrganizationError || !tmpViewModel.WithProjects)
+            if (viewModel.OrganizationError || !viewModel.WithProjects)
             {
                 PanelNoProject.Visibility = Visibility.Collapsed;
                 ProjectDataGrid.Visibility = Visibility.Collapsed;
@@ -59,9 +59,9 @@ namespace ZENVERO.CommonViews.Views
             }
             else
             {
-                tmpViewModel.SetFilter();
+                viewModel.SetFilter();
                 // After filtering, an empty view shows the no-project panel instead of the grid.
-                if (tmpViewModel.ProjectCollectionView.IsEmpty)
+                if (viewModel.ProjectCollectionView.IsEmpty)
                 {
                     PanelNoProject.Visibility = Visibility.Visible;
                     ProjectDataGrid.Visibility = Visibility.Collapsed;
