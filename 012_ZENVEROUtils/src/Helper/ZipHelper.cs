@@ -39,8 +39,8 @@ namespace ZENVERO.Utils.Helper
                         {
                             // copy buffer from file to zip file
                             var fileBufferLength = Convert.ToInt32(file.Length);
-                            var bw = new byte[fileBufferLength];
-                            file.Read(bw, 0, fileBufferLength);
+                            var buffer = new byte[fileBufferLength];
+                            file.Read(buffer, 0, fileBufferLength);
                             // Each entry is named after the file name only, without its folder.
                             // Two inputs with the same name in different folders produce duplicate
                             // entries.
@@ -48,7 +48,7 @@ namespace ZENVERO.Utils.Helper
                             {
                                 using (var writer = new BinaryWriter(zipFileStream))
                                 {
-                                    writer.Write(bw);
+                                    writer.Write(buffer);
                                 }
                             }
                         }
