@@ -189,10 +189,10 @@ namespace ZENVERO.Utils.Adorners
                 // The start of the line is kept at 0 or more, so it never begins left of the
                 // adorned element.
                 var horizontalStartLine = r.X < 0 ? 0 : r.X;
-                var startPoint2 = new Point(horizontalStartLine, r.Y);
-                var endPoint2 = new Point(horizontalEndLine, r.Y);
+                var startPoint = new Point(horizontalStartLine, r.Y);
+                var endPoint = new Point(horizontalEndLine, r.Y);
 
-                drawingContext.DrawLine(_pen, startPoint2, endPoint2);
+                drawingContext.DrawLine(_pen, startPoint, endPoint);
             }
         }
 
