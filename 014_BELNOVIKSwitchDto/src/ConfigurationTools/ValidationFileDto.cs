@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace BELNOVIK.Switch.Dto.ConfiguraitonTools
+namespace BELNOVIK.Switch.Dto.ConfigurationTools
 {
     /// <summary>
     /// A validation job: input and output locations plus reference and language.
