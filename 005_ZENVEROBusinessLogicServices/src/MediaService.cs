@@ -187,8 +187,7 @@ namespace ZENVERO.BusinessLogic.Services
             using (var md5 = System.Security.Cryptography.MD5.Create())
             {
                 md5.TransformFinalBlock(fileBytes, 0, size);
-                var sb = BitConverter.ToString(md5.Hash).Replace("-", "").ToLowerInvariant();
-                return sb;
+                return BitConverter.ToString(md5.Hash).Replace("-", "").ToLowerInvariant();
             }
         }
         private byte[] readFile(string filePath)
