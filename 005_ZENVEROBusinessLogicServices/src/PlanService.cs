@@ -131,8 +131,7 @@ namespace ZENVERO.BusinessLogic.Services
             // A null name leaves the server's name unchanged and only Order is overwritten. The
             // caller gets back a new instance built from the server reply, not the plan it passed
             // in.
-            plan = ModifyPlanHeaderSave(project, plan, token, null, plan.Order);
-            return plan;
+            return ModifyPlanHeaderSave(project, plan, token, null, plan.Order);
         }
 
         private PlanUploadDto CreateDtoForRenameOrReorder(Project project, Plan plan, string token, bool forRename)
