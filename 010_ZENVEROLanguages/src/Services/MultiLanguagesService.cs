@@ -207,8 +207,7 @@ namespace ZENVERO.Languages.Services
         {
             // Returns the part before the first hyphen, so "zh-CN" gives "zh". A locale without a
             // hyphen is returned whole.
-            var locale = CurrentLocale.Split('-');
-            return locale.FirstOrDefault();
+            return CurrentLocale.Split('-').FirstOrDefault();
         }
     }
 }
