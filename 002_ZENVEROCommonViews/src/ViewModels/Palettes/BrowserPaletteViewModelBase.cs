@@ -1601,8 +1601,7 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 		var files = new System.Collections.ObjectModel.ObservableCollection<FileInfo>();
 		foreach (string path in droppedFilePaths)
 		{
-			var fileInfo = new FileInfo(path);
-			files.Add(fileInfo);
+			files.Add(new FileInfo(path));
 		}
 
 		if (files.Any())
