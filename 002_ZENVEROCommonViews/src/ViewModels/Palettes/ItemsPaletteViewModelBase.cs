@@ -270,8 +270,7 @@ namespace ZENVERO.CommonViews.ViewModels.Palettes
                 // The selected status is swapped for the project's own instance with the same id,
                 // so the observation keeps the project's status object and its transitions; it
                 // becomes null if no project status matches.
-                Status newStatus = CurrentProject.ObservationStatus.Where(s => s.Id == value.Id).FirstOrDefault();
-                value = newStatus;
+                value = CurrentProject.ObservationStatus.Where(s => s.Id == value.Id).FirstOrDefault();
                
                 this.CurrentObservation.Status = value;
           
