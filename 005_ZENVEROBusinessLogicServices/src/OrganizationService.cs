@@ -141,8 +141,7 @@ namespace ZENVERO.BusinessLogic.Services
         private string GetSavedIdsFileName()
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"OrganizationService/GetSavedIdsFileName");
-            string fileFullName = Path.Combine(_pluginContextService.GetTempPath(), "Orgas.txt");
-            return fileFullName;
+            return Path.Combine(_pluginContextService.GetTempPath(), "Orgas.txt");
         }
 
         /// <summary>
