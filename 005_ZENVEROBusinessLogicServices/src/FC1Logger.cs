@@ -159,8 +159,6 @@ namespace ZENVERO.BusinessLogic.Services
         {
             var logPath = Path.Combine(FcPath.GetTempPath(), "Logs");
             Directory.CreateDirectory(logPath);
-            var software = _settingsService.Software.ToString();
-            var version = _settingsService.Version.ToString(3);
             this.configuration = new LoggerConfiguration()
             .Enrich.FromLogContext()
            .Enrich.WithProperty("Host", appliVersion)
