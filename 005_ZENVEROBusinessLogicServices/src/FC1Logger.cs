@@ -159,8 +159,6 @@ namespace ZENVERO.BusinessLogic.Services
         {
             var logPath = Path.Combine(FcPath.GetTempPath(), "Logs");
             Directory.CreateDirectory(logPath);
-            var software = _settingsService.Software.ToString();
-            var version = _settingsService.Version.ToString(3);
             this.configuration = new LoggerConfiguration()
             .Enrich.FromLogContext()
            .Enrich.WithProperty("Host", appliVersion)
@@ -258,7 +256,7 @@ namespace ZENVERO.BusinessLogic.Services
                     {
                         if (lines.Any())
                         {
-                            var url = _pluginContextService.GetAPiEndPoint("apiSendLogs");
+                            var url = _pluginContextService.GetApiEndPoint("apiSendLogs");
                             string lastElem = lines.Last();
                             var copyAll = lines.AsEnumerable().Reverse().Skip(1).Reverse();
 

@@ -147,13 +147,13 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfVisibleIssues for {folder.Name}");
 
-            int number1 = folder.NumberOfVisibleForms;
-            int number2 = folder.NumberOfVisibleObservations;
-            ComputeNumberOfVisibleIssuesRecurs(folder, ref number1, ref number2);
+            int nbForms = folder.NumberOfVisibleForms;
+            int nbObservations = folder.NumberOfVisibleObservations;
+            ComputeNumberOfVisibleIssuesRecurs(folder, ref nbForms, ref nbObservations);
 
-            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfVisibleIssues found {number1} forms {number2} obs");
+            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfVisibleIssues found {nbForms} forms {nbObservations} obs");
 
-            return (number1, number2);
+            return (nbForms, nbObservations);
         }
 
         /// <summary>
@@ -182,13 +182,13 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfIssues");
 
-            int number1 = folder.NumberOfForms;
-            int number2 = folder.NumberOfObservations;
-            ComputeNumberOfIssuesRecurs(folder, ref number1, ref number2);
+            int nbForms = folder.NumberOfForms;
+            int nbObservations = folder.NumberOfObservations;
+            ComputeNumberOfIssuesRecurs(folder, ref nbForms, ref nbObservations);
 
-            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfIssues found {number1} forms {number2} obs");
+            _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/ComputeNumberOfIssues found {nbForms} forms {nbObservations} obs");
 
-            return (number1, number2);
+            return (nbForms, nbObservations);
         }
 
         private void ComputeNumberOfIssuesRecurs(Folder folder, ref int nbForms, ref int nbObserv)
@@ -214,7 +214,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/GetNewOrder for {toBeMoved.Id} in {folder.Id}");
 
-            Localisation locAfter2 = null;
+            Localisation nextLocation = null;
             // When locAfter is null or not in the list, IndexOf returns -1, the index becomes 0,
             // and the new Order falls between 0 and the first item's Order, which places the item
             // at the top.
@@ -222,7 +222,7 @@ namespace ZENVERO.BusinessLogic.Services
             indexOfL++;
             if (indexOfL < folder.Locations.Count)
             {
-                locAfter2 = folder.Locations[indexOfL];
+                nextLocation = folder.Locations[indexOfL];
             }
             decimal cur = 0;
             if (locAfter != null)
@@ -233,9 +233,9 @@ namespace ZENVERO.BusinessLogic.Services
             // This default upper bound applies only when there is no next item with an Order and
             // the last item has no Order either.
             decimal next = new decimal(1048576);
-            if (locAfter2 != null && locAfter2.Order.HasValue)
+            if (nextLocation != null && nextLocation.Order.HasValue)
             {
-                next = locAfter2.Order.Value;
+                next = nextLocation.Order.Value;
             }
             else
             {
@@ -319,7 +319,7 @@ namespace ZENVERO.BusinessLogic.Services
             string currentProjectId = project.Id;
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiGetFolderEndPoint"), currentProjectId, folderId);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiGetFolderEndPoint"), currentProjectId, folderId);
             HttpWebRequest webRequestEnv = _readDataFromMicroServices.CreateWebRequest(apiURL, "GET", token);
             try
             {
@@ -360,7 +360,7 @@ namespace ZENVERO.BusinessLogic.Services
 
             string currentProjectId = project.Id;
             // Put Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
 
             Folder folderChange = new Folder();
             folderChange.Name = folder.Name;
@@ -411,7 +411,7 @@ namespace ZENVERO.BusinessLogic.Services
 
             string currentProjectId = project.Id;
             // Put Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiChangeFolderEndPoint"), currentProjectId, folder.Id);
 
             Folder folderChange = new Folder();
             folderChange.Name = folder.Name;
@@ -462,7 +462,7 @@ namespace ZENVERO.BusinessLogic.Services
             MediaResource mr = await _mediaService.SendMedia(project.Id, zipPath, "application/zip", _loginService.CurrentUser.AccessToken);
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiAttachZoningMediaChunkToFolder"), project.Id, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiAttachZoningMediaChunkToFolder"), project.Id, folder.Id);
 
             FolderAttachDto folderAttachDto = new FolderAttachDto();
 
@@ -490,7 +490,7 @@ namespace ZENVERO.BusinessLogic.Services
             MediaResource mr = await _mediaService.SendMedia(projectId, filepath, imageMime, token);
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiAttachMediaChunkToFolder"), projectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiAttachMediaChunkToFolder"), projectId, folder.Id);
 
             MediaAttachFolderDto mediaAttachDto = new MediaAttachFolderDto();
 
@@ -517,7 +517,7 @@ namespace ZENVERO.BusinessLogic.Services
             MediaResource mr = await _mediaService.SendMedia(projectId, filepath, "application/json", token);
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiAttachZoningJsonChunkToFolder"), projectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiAttachZoningJsonChunkToFolder"), projectId, folder.Id);
 
             FolderAttachDto folderAttachDto = new FolderAttachDto();
 
@@ -569,7 +569,7 @@ namespace ZENVERO.BusinessLogic.Services
             }
 
             // Process Location api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiMoveFolderEndPoint"), project.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiMoveFolderEndPoint"), project.Id);
 
             HttpWebRequest webRequest = _readDataFromMicroServices.CreateWebRequest(apiURL, "POST", token, loc);
             try
@@ -580,8 +580,8 @@ namespace ZENVERO.BusinessLogic.Services
                     {
                         System.IO.StreamReader strReader = new System.IO.StreamReader(response.GetResponseStream());
                         string output = strReader.ReadToEnd();
-                        List<FolderDto> fconvenors = JsonConvert.DeserializeObject<List<FolderDto>>(output);
-                        newFolders.AddRange(fconvenors.Select(e => _mapper.Map<Folder>(e)));
+                        List<FolderDto> folderDtos = JsonConvert.DeserializeObject<List<FolderDto>>(output);
+                        newFolders.AddRange(folderDtos.Select(e => _mapper.Map<Folder>(e)));
                         response.Dispose();
                     }
                 }
@@ -602,7 +602,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/DeleteFolderSave for {folder.Id}");
 
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiDeleteFolderEndPoint"), projectId, folder.Id);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiDeleteFolderEndPoint"), projectId, folder.Id);
 
             HttpWebRequest webRequest = _readDataFromMicroServices.CreateWebRequest(apiURL, "DELETE", token);
             try
@@ -634,7 +634,7 @@ namespace ZENVERO.BusinessLogic.Services
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, $"FolderService/CreateFolderSave for {folder.Name}");
 
             // Process Folder api URL
-            var apiURL = string.Format(_pluginContextService.GetAPiEndPoint("apiCreateFolderEndPoint"), projectId);
+            var apiURL = string.Format(_pluginContextService.GetApiEndPoint("apiCreateFolderEndPoint"), projectId);
 
             FolderDto folderNew = _mapper.Map<FolderDto>(folder);
 

@@ -88,8 +88,8 @@ namespace ZENVERO.BusinessLogic.Services
             List<Project> returnList = new List<Project>();
 
             string uri = (organization == null ?
-                _pluginContextService.GetAPiEndPoint("apiBelnoVikProjectsEndPoint") ?? "" :
-                _pluginContextService.GetAPiEndPoint("apiBelnoVikProjectsEndPoint") +
+                _pluginContextService.GetApiEndPoint("apiBelnoVikProjectsEndPoint") ?? "" :
+                _pluginContextService.GetApiEndPoint("apiBelnoVikProjectsEndPoint") +
                                   "?business_organization_id=" + organization.Id);
 
             List<ProjectDto> projectDtos =
@@ -166,7 +166,7 @@ namespace ZENVERO.BusinessLogic.Services
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "ProjectService/GetCompanies");
             List<Company> companies = new List<Company>();
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectCompanies"), projectId);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectCompanies"), projectId);
             string datas = await _readDataFromMicroServices.GetDatas(uri, token, "companies");
 
             if (datas != null)
@@ -194,7 +194,7 @@ namespace ZENVERO.BusinessLogic.Services
         public Project GetProject(string projectId)
         {
             _fc1Logger.Information(FC1LoggerForWhat.Elastic, "ProjectService/GetProject for " + projectId);
-            string uri = _pluginContextService.GetAPiEndPoint("apiGetProjectEndPoint") + projectId;
+            string uri = _pluginContextService.GetApiEndPoint("apiGetProjectEndPoint") + projectId;
             string token = _loginService.CurrentUser.AccessToken;
             using var client = _readDataFromMicroServices.CreateHttpClient(uri, token);
             // The call runs on the thread pool and its Result is read while blocking, which
@@ -220,7 +220,7 @@ namespace ZENVERO.BusinessLogic.Services
             if (initialAcces)
                 ContinousTokenFolders = null;
             List<Folder> returnList = new List<Folder>();
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiCreateFolderEndPointDiff"), projectId);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiCreateFolderEndPointDiff"), projectId);
             uri += "?limit=500";
             string newUri = uri;
             bool needtoContinue = true;
@@ -239,8 +239,8 @@ namespace ZENVERO.BusinessLogic.Services
 
                 var request = _readDataFromMicroServices.CreateWebRequest(newUri, "GET", token);
                 Task<string> result = Task.Run(() => _readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK));
-                var projectDtos = JsonConvert.DeserializeObject<JObject>(result.Result);
-                var foldersDto = JsonConvert.DeserializeObject<List<FolderDto>>(projectDtos["folders"].ToString());
+                var reply = JsonConvert.DeserializeObject<JObject>(result.Result);
+                var foldersDto = JsonConvert.DeserializeObject<List<FolderDto>>(reply["folders"].ToString());
                 // Diff calls keep disabled entries so the merge can remove deleted folders. A full
                 // load keeps enabled folders only.
                 if (!initialAcces)
@@ -249,7 +249,7 @@ namespace ZENVERO.BusinessLogic.Services
                     returnList.AddRange(foldersDto.Select(e => _mapper.Map<Folder>(e)).Where(e => e.Enabled)
                                                .ToList());
 
-                var meta = JsonConvert.DeserializeObject<MetaDto>(projectDtos["meta"].ToString());
+                var meta = JsonConvert.DeserializeObject<MetaDto>(reply["meta"].ToString());
                 // Paging stops when the server reports no relaunch. The token is still stored
                 // afterwards, so the next diff call starts after the last page.
                 if (!meta.NeddRelaunch)
@@ -271,7 +271,7 @@ namespace ZENVERO.BusinessLogic.Services
             if (initialAcces)
                 ContinousTokenPlans = null;
             List<Plan> returnList = new List<Plan>();
-            string uri = string.Format(_pluginContextService.GetAPiEndPoint("apiGetProjectPlansEndPointdiff"), projectId);
+            string uri = string.Format(_pluginContextService.GetApiEndPoint("apiGetProjectPlansEndPointdiff"), projectId);
             uri += "?limit=500";
             string newUri = uri;
             bool needtoContinue = true;
@@ -288,8 +288,8 @@ namespace ZENVERO.BusinessLogic.Services
                 var request = _readDataFromMicroServices.CreateWebRequest(newUri, "GET", token);
                 Task<string> result = Task.Run(() => _readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK));
 
-                var projectDtos = JsonConvert.DeserializeObject<JObject>(result.Result);
-                var plansDto = JsonConvert.DeserializeObject<List<PlanDto>>(projectDtos["plans"].ToString());
+                var reply = JsonConvert.DeserializeObject<JObject>(result.Result);
+                var plansDto = JsonConvert.DeserializeObject<List<PlanDto>>(reply["plans"].ToString());
 
                 // Same paging and filtering as the folder list: diff calls keep disabled plans so
                 // they can be removed, and a full load keeps enabled plans only.
@@ -298,7 +298,7 @@ namespace ZENVERO.BusinessLogic.Services
                 else
                     returnList.AddRange(plansDto.Select(e => _mapper.Map<Plan>(e)).Where(e => e.Enabled)
                                                 .ToList());
-                var meta = JsonConvert.DeserializeObject<MetaDto>(projectDtos["meta"].ToString());
+                var meta = JsonConvert.DeserializeObject<MetaDto>(reply["meta"].ToString());
 
                 if (!meta.NeddRelaunch)
                     needtoContinue = false;

@@ -53,7 +53,7 @@ namespace ZENVERO.BusinessLogic.Services
       string projectId = project.Id;
       // The endpoint template takes the project id as its only placeholder; the module id goes in
       // the POST body instead.
-      string endPoint  = string.Format(this._pluginContextService.GetAPiEndPoint("apiGetProjectModuleTrades"), projectId);
+      string endPoint  = string.Format(this._pluginContextService.GetApiEndPoint("apiGetProjectModuleTrades"), projectId);
       foreach (Module module in project.Modules)
       {
         // Only modules typed exactly "Observations" carry trades; a project with none yields an
@@ -67,13 +67,13 @@ namespace ZENVERO.BusinessLogic.Services
           HttpWebRequest request = this._readDataFromMicroServices.CreateWebRequest(endPoint, "POST", token, tradeFilterDto);
           // The call is blocked on with Result, so the method runs synchronously despite being
           // async, and any failure surfaces wrapped in an AggregateException.
-          JObject        o  = JsonConvert.DeserializeObject<JObject>(Task.Run(() => this._readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK)).Result);
+          JObject        reply  = JsonConvert.DeserializeObject<JObject>(Task.Run(() => this._readDataFromMicroServices.UseWebResquest(request, HttpStatusCode.OK)).Result);
           // A response without a "trades" property throws a NullReferenceException here.
-          string         ts = o["trades"].ToString();
+          string         tradesJson = reply["trades"].ToString();
           // Each DTO is mapped first, then Localize receives both the DTO and the mapped trade so
           // it can pick the name for the locale.
-          List<Trade>    l  = JsonConvert.DeserializeObject<List<TradeDto>>(ts).Select(e => this._readDataFromMicroServices.Localize<Trade>(e, this._mapper.Map<Trade>(e), locale)).ToList();
-          trades.AddRange(l);
+          List<Trade>    moduleTrades  = JsonConvert.DeserializeObject<List<TradeDto>>(tradesJson).Select(e => this._readDataFromMicroServices.Localize<Trade>(e, this._mapper.Map<Trade>(e), locale)).ToList();
+          trades.AddRange(moduleTrades);
         }
       }
 

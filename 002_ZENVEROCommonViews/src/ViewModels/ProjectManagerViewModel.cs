@@ -253,7 +253,7 @@ namespace ZENVERO.CommonViews.ViewModels
             // A new collection is assigned, so the view must be told through the Projects
             // notification below; it stays empty when OrganizationError is true.
             Projects = new ObservableCollection<Project>();
-            SetCollecTionFilter();
+            SetCollectionFilter();
             Waiting = false;
 
             if (!OrganizationError)
@@ -318,10 +318,10 @@ namespace ZENVERO.CommonViews.ViewModels
                     ExceptionManager.HandleException(ex);
                 }
 
-                // SetCollecTionFilter must follow the new Projects collection, since the default
+                // SetCollectionFilter must follow the new Projects collection, since the default
                 // view is tied to that instance.
                 TextSearch = "";
-                SetCollecTionFilter();
+                SetCollectionFilter();
 
                 Waiting = false;
             }
@@ -670,7 +670,7 @@ namespace ZENVERO.CommonViews.ViewModels
             int top = (int)ClickPosition.Y + 60;
             int left = (int)ClickPosition.X - 75;
 
-            ChoiceWorkspacesViewModel Wview = IoC.Get<ChoiceWorkspacesViewModel>();
+            ChoiceWorkspacesViewModel choiceWorkspacesViewModel = IoC.Get<ChoiceWorkspacesViewModel>();
             // The placeholder is appended so the picker can offer "no workspace"; RemoveEmpty
             // later removes the last item, relying on it still being last.
             CurrentOrganization.Workspaces.Add(NoWorkSpace);
@@ -679,10 +679,10 @@ namespace ZENVERO.CommonViews.ViewModels
             // previous choices.
             SaveSelectedWorkspaces(true);
 
-            Wview.InitializeDatas(CurrentOrganization.Workspaces);
-            Wview.ShowDialog(top, left);
+            choiceWorkspacesViewModel.InitializeDatas(CurrentOrganization.Workspaces);
+            choiceWorkspacesViewModel.ShowDialog(top, left);
 
-            if (Wview.DialogResult == true)
+            if (choiceWorkspacesViewModel.DialogResult == true)
             {
                 SelectedWorkspaces.Clear();
                 foreach (var ws in CurrentOrganization.Workspaces)
@@ -863,12 +863,12 @@ namespace ZENVERO.CommonViews.ViewModels
         {
             if (_projectCollectionView == null)
             {
-                SetCollecTionFilter();
+                SetCollectionFilter();
             }
             return _projectCollectionView;
         }
 
-        public void SetCollecTionFilter()
+        public void SetCollectionFilter()
         {
             // The default view is tied to the current Projects instance, so this has to run again
             // whenever Projects is replaced.
@@ -876,7 +876,7 @@ namespace ZENVERO.CommonViews.ViewModels
             // Clearing the filter before setting it means a default view that is reused does not
             // keep the previous predicate.
             _projectCollectionView.Filter = null;
-            _projectCollectionView.Filter = (_objek => CustomFilter(_objek));
+            _projectCollectionView.Filter = (item => CustomFilter(item));
         }
 
         public void SetFilter()
