@@ -15,7 +15,7 @@ namespace ElneRio.Tests.BusinessLogic;
 
 /// <summary>
 /// The services registered as PluginBootstrapper registers them (the AutoCAD-side ones through
-/// register), with the mapper of 008's profile,
+/// register), with the mapper of ZENVERO.BusinessLogic.Utils' profile,
 /// and the settings and logger set up as Plugin.Initialize does.
 /// </summary>
 internal static class BusinessLogicProvider

@@ -7,7 +7,7 @@ using ZENVERO.Models.Models;
 namespace ElneRio.Tests.CommonViews;
 
 /// <summary>
-/// The browser palette on the services the plug-in registers, without its AutoCAD side: 003's
+/// The browser palette on the services the plug-in registers, without its AutoCAD side: ElneRio's
 /// subclass, which does that side, does not build here.
 /// </summary>
 internal sealed class BrowserPalette : BrowserPaletteViewModelBase

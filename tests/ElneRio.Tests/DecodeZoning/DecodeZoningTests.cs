@@ -5,7 +5,7 @@ using ZENVERO.Models.Models;
 namespace ElneRio.Tests.DecodeZoning;
 
 // Writes a legacy zoning blob under mono, as the older plug-in did, runs the built DecodeZoning.exe
-// on it under mono, and reads the JSON back the way 007 Serializer.LoadFromDwg_V1 does.
+// on it under mono, and reads the JSON back the way ZENVERO.Acad.Utils' Serializer.LoadFromDwg_V1 does.
 public class DecodeZoningTests
 {
     [Fact]
@@ -35,7 +35,7 @@ public class DecodeZoningTests
         var input = Path.Combine(dir, "Zoning.in");
         var output = Path.Combine(dir, "Zoning.out");
         Mono(Exe("tests/LegacyZoningWriter", "LegacyZoningWriter.exe"), new[] { input, drawing }.Concat(layerAndZones));
-        Mono(Exe("006_DecodeZoning", "DecodeZoning.exe"), new[] { input, output });
+        Mono(Exe("DecodeZoning", "DecodeZoning.exe"), new[] { input, output });
         var zoning = JsonConvert.DeserializeObject<Zoning>(File.ReadAllText(output));
         zoning.AfterImport();
         Assert.Equal(drawing, zoning.DrawingFile.FullName);

@@ -26,7 +26,7 @@ using ZENVERO.Languages.Services.Interfaces;
 namespace ElneRio.Tests.Plugin;
 
 /// <summary>
-/// The plug-in's container. `new PluginBootstrapper()` can't run here: its Configure calls 002's
+/// The plug-in's container. `new PluginBootstrapper()` can't run here: its Configure calls ZENVERO.CommonViews'
 /// AddBelnovikCommonViews, whose ProjectManagerViewModel holds a WPF type (ICollectionView) and does
 /// not load without the Windows Desktop runtime, so neither method compiles. Start registers what
 /// Configure registers, in its order, with AddBelnovikCommonViews's other dialogs registered as it
