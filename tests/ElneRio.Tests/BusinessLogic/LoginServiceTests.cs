@@ -25,10 +25,12 @@ public class LoginServiceTests
             {
                 var context = await tokenEndPoint.GetContextAsync();
                 var form = new StreamReader(context.Request.InputStream).ReadToEnd();
-                // Answers a refresh as the sign-in service does: a new access token, no refresh token.
-                var known = form.Contains("grant_type=refresh_token") && form.Contains("refresh_token=refresh-1");
+                // Answers a refresh as the sign-in service does: a new access token, no refresh token;
+                // refresh-2 is rotated to refresh-3, as a service that rotates refresh tokens does.
+                var rotated = form.Contains("grant_type=refresh_token") && form.Contains("refresh_token=refresh-2");
+                var known = rotated || form.Contains("grant_type=refresh_token") && form.Contains("refresh_token=refresh-1");
                 context.Response.StatusCode = known ? 200 : 403;
-                var body = Encoding.UTF8.GetBytes(known ? $"{{\"access_token\":\"{Jwt("{\"fcUserId\":\"user-7\",\"name\":\"Ada\"}")}\",\"token_type\":\"Bearer\"}}" : "{\"error\":\"invalid_grant\"}");
+                var body = Encoding.UTF8.GetBytes(known ? $"{{\"access_token\":\"{Jwt("{\"fcUserId\":\"user-7\",\"name\":\"Ada\"}")}\",\"token_type\":\"Bearer\"{(rotated ? ",\"refresh_token\":\"refresh-3\"" : "")}}}" : "{\"error\":\"invalid_grant\"}");
                 context.Response.OutputStream.Write(body);
                 context.Response.Close();
             }
@@ -50,6 +52,13 @@ public class LoginServiceTests
             Assert.Equal("refresh-1", loginService.CurrentUser.RefreshToken);
             Assert.Equal("user-7", loginService.CurrentUser.FcUserId);
             Assert.Equal(Jwt("{\"fcUserId\":\"user-7\",\"name\":\"Ada\"}"), loginService.CurrentUser.AccessToken);
+
+            loginService.CurrentUser.RefreshToken = "refresh-2";
+            loginService.Save();
+            await loginService.AutoLogin();
+
+            Assert.True(loginService.CurrentUser.IsActive);
+            Assert.Equal("refresh-3", loginService.CurrentUser.RefreshToken);
 
             loginService.CurrentUser.RefreshToken = "refresh-revoked";
             loginService.Save();
