@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;
@@ -27,11 +25,7 @@ public class StartTests
     [Fact]
     public async Task The_version_check_at_the_first_Idle_lets_the_start_go_on_when_the_server_cannot_be_reached()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        PluginStart.Start($"http://127.0.0.1:{closedPort}");
+        PluginStart.Start($"http://127.0.0.1:{BusinessLogic.LoginServiceTests.FreePort()}");
         var plugin = (ElneRio.Plugin)RuntimeHelpers.GetUninitializedObject(typeof(ElneRio.Plugin));
         foreach (var field in typeof(ElneRio.Plugin).GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static))
             if (field.Name is "_settingsService" or "_softwareVersionService" or "_fc1Logger")
