@@ -1,6 +1,9 @@
 using Backend;
+using Caliburn.Micro;
+using ElneRio.Tests.Plugin;
 using Microsoft.Extensions.DependencyInjection;
 using ZENVERO.BusinessLogic.Services.Interfaces;
+using ZENVERO.CommonViews.ViewModels.Authentication;
 
 namespace ElneRio.Tests.Backend;
 
@@ -40,5 +43,22 @@ public class SignInTests(BackendFixture backend)
 
         Assert.False(backend.Store.RefreshTokens.ContainsKey(refreshToken));
         Assert.False(login.CurrentUser.IsActive);
+    }
+
+    [Fact]
+    public void A_password_sign_in_that_cannot_reach_the_server_shows_the_sign_in_error_and_lets_the_user_try_again()
+    {
+        PluginStart.Start($"http://127.0.0.1:{BusinessLogic.LoginServiceTests.FreePort()}");
+        var dialog = IoC.Get<AuthenticateViewModel>();
+        dialog.Initialize();
+        dialog.Email = BackendStore.UserLogin;
+        dialog.DialogState = 2;
+        dialog.Password = BackendStore.UserPassword;
+
+        dialog.NextPanel();
+
+        Assert.Equal((9, "Sign-in error"), (dialog.DialogState, dialog.ErrorTitle));
+        dialog.AfterError();
+        Assert.Equal(1, dialog.DialogState);
     }
 }

@@ -457,15 +457,16 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                 }
                 catch (HttpRequestException e)
                 {
-                    DialogState9Error = 1;
                     if (e.Message == "401" || e.Message == "403")
                     {
+                        DialogState9Error = 1;
                         _fc1Logger.Error(FC1LoggerForWhat.SendToServer, e, "login - wrong password");
                         ErrorPasswordConnexion = _multiLanguagesService.GetString(@"authentication.sign_in_password.wrong_password");
                     }
                     else
                     {
                         _fc1Logger.Error(FC1LoggerForWhat.SendToServer, e, "login - error");
+                        DialogState9Error = 5;
                         ErrorPasswordConnexion = e.Message;
                         DialogState = 9;
                     }
@@ -474,7 +475,7 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                 catch (Exception e)
                 {
                     _fc1Logger.Error(FC1LoggerForWhat.SendToServer, e, "login - error");
-                    DialogState9Error = 1;
+                    DialogState9Error = 5;
                     ErrorPasswordConnexion = e.Message;
                     DialogState = 9;
                     return;
@@ -527,8 +528,8 @@ namespace ZENVERO.CommonViews.ViewModels.Authentication
                     DialogState9Error = 3;
                 }
             }
-            // Code 1 shows the deactivated-account texts even though it is set for any password
-            // failure. Codes 3 and 4 share the no-authorization texts.
+            // Code 1 shows the deactivated-account texts. Codes 3 and 4 share the no-authorization
+            // texts, and any other code (5 for a failed sign-in request) the sign-in error texts.
             switch (DialogState9Error)
             {
                 case 0:
