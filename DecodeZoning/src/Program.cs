@@ -2,6 +2,7 @@ using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using AutoMapper;
 using DecodeZoning.Models;
+using ZENVERO.Models;
 using ZENVERO.Models.Models;
 using Newtonsoft.Json;
 
@@ -56,7 +57,7 @@ namespace DecodeZoning
                 // Reset the memory stream position to the beginning
                 memoryStream.Position = 0;
 
-                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new ZoningBinder() };
                 deserializedObject = binaryFormatter.Deserialize(memoryStream);
             }
             return deserializedObject;

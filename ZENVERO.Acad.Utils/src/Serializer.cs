@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using System.Windows.Media.Animation;
+using ZENVERO.Models;
 using ZENVERO.Models.Models;
 using Newtonsoft.Json;
 using System;
@@ -63,7 +64,7 @@ namespace ZENVERO.Acad.Utils
 
                 try
                 {
-                    BinaryFormatter bw = new BinaryFormatter();
+                    BinaryFormatter bw = new BinaryFormatter { Binder = new ZoningBinder() };
                     obj = bw.Deserialize(ms);
                 }
                 catch (Exception)
