@@ -344,11 +344,11 @@ namespace ZENVERO.BusinessLogic.Services
                             if (newParent == null) newParent = project.Root;
                             var currentParent = _folderService.GetFolderById(project.Root, existingFolder.ParentId);
                             if (currentParent == null) currentParent = project.Root;
-                            // On a move, the folder is removed from its old parent and the
-                            // incoming object is added under the new parent. The existing object
-                            // and its children are not carried over.
+                            // On a move, the existing folder, with its subfolders and plans,
+                            // goes from its old parent to the new one.
                             _folderService.Remove(currentParent, existingFolder);
-                            _folderService.AddFolder(newParent, folder);
+                            existingFolder.ParentId = folder.ParentId;
+                            _folderService.AddFolder(newParent, existingFolder);
                         }
                     }
                 }

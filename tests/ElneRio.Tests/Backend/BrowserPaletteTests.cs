@@ -68,6 +68,27 @@ public sealed class BrowserPaletteTests(BackendFixture backend) : IDisposable
     }
 
     [Fact]
+    public async Task A_folder_moved_on_the_web_keeps_its_subfolders_when_the_project_is_refreshed()
+    {
+        using var provider = backend.SignedIn();
+        var folderService = provider.GetRequiredService<IFolderService>();
+        var projectService = provider.GetRequiredService<IProjectService>();
+        var project = BackendFixture.OpenProject(provider);
+        await projectService.GetLocations(project, false);
+        var blockB = folderService.CreateFolder(project, project.Root, "Block B");
+        var level = folderService.CreateFolder(project, blockB, "Level 1");
+        var blockC = folderService.CreateFolder(project, project.Root, "Block C");
+        // Block B dropped on Block C on the web.
+        folderService.MoveToFolderSave(project, [blockB], blockC, provider.GetRequiredService<ILoginService>().CurrentUser.AccessToken);
+
+        projectService.UpdateProjectLocations(project);
+
+        var moved = Assert.Single(blockC.Locations.OfType<Folder>());
+        Assert.Equal(blockB.Id, moved.Id);
+        Assert.Same(level, Assert.Single(moved.Locations));
+    }
+
+    [Fact]
     public async Task An_error_reply_reaches_the_caller_with_its_status_and_message()
     {
         using var provider = backend.SignedIn();
