@@ -2,17 +2,19 @@ using System.Data;
 using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
 using Caliburn.Micro;
+using Backend;
 using ElneRio.Tests.Backend;
 using ElneRio.ViewModels;
 using ElneRio.ViewModels.Palettes;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Services.Interfaces;
+using ZENVERO.CommonViews.ViewModels.Generic;
 using ZENVERO.Models.Models;
 
 namespace ElneRio.Tests.Plugin;
 
 [Collection(BackendCollection.Name)]
-public class PaletteTests
+public class PaletteTests(BackendFixture backend)
 {
     [Fact]
     public void FPublish_offers_the_layers_of_every_zoning_of_the_project_one_column_per_exported_name()
@@ -57,6 +59,47 @@ public class PaletteTests
         {
             Project.Instance = null;
             File.Delete(drawing);
+        }
+    }
+
+    [Fact]
+    public async Task Publishing_checks_the_zoning_of_a_folder_two_levels_down_while_the_tree_takes_in_the_webs_changes()
+    {
+        PluginStart.Start(backend.Url);
+        IoC.Get<ILoginService>().Login(BackendStore.UserLogin, BackendStore.UserPassword);
+        var project = IoC.Get<IProjectService>().GetProject(BackendStore.ProjectId);
+        await IoC.Get<IProjectService>().GetLocations(project, false);
+        // A folder added on the web since the load: the check's refresh brings it into the root.
+        IoC.Get<IFolderService>().CreateFolderSave(project.Id, new Folder { Name = "Added on the web" }, IoC.Get<ILoginService>().CurrentUser.AccessToken, true);
+        var drawing = new FileInfo(Path.Combine(Directory.CreateTempSubdirectory().FullName, "Level 1.dwg"));
+        var building = PluginStart.In(project.Root, new Folder { Name = "Building", Zoning = new Zoning { DrawingFile = new FileInfo(Path.GetTempFileName()) } });
+        // A published zoning (its zoning.zip beside it) whose zone plan is gone from the project.
+        File.WriteAllText(drawing.FullName, "");
+        File.WriteAllText(Path.Combine(drawing.DirectoryName, "zoning.zip"), "");
+        PluginStart.In(building, new Folder { Name = "Level 1", Zoning = new Zoning { DrawingFile = drawing, Zones = { new Zone { Name = "A1" } } } });
+        try
+        {
+            Project.Instance = project;
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+            palette.CurrentFolder = project.Root;
+            ErrorViewModel notice = null;
+            using (PluginStart.Answer(dialog =>
+            {
+                notice ??= dialog as ErrorViewModel;
+                return false;
+            }))
+            {
+                palette.PublishCurrentZones();
+            }
+
+            Assert.Contains("Level 1", notice.Error);
+        }
+        finally
+        {
+            Project.Instance = null;
+            drawing.Directory.Delete(true);
+            building.Zoning.DrawingFile.Delete();
         }
     }
 

@@ -95,14 +95,18 @@ internal static class PluginStart
     }
 
     /// <summary>
-    /// The user's side of the dialogs: each dialog the plug-in opens is answered by the given
-    /// function, in place of the window the user would answer.
+    /// The user's side of the dialogs: each dialog the plug-in opens, or that opens itself through
+    /// ViewModelBase.Show, is answered by the given function, in place of the window the user
+    /// would answer.
     /// </summary>
     public static IDisposable Answer(Func<object, bool?> user)
     {
         var getInstance = IoC.GetInstance;
         var windowManager = new UserWindowManager(user);
-        IoC.GetInstance = (type, key) => type == typeof(IWindowManager) ? windowManager : getInstance(type, key);
+        var services = (IServiceProvider)getInstance(typeof(IServiceProvider), null);
+        IoC.GetInstance = (type, key) => type == typeof(IWindowManager) ? windowManager
+            : typeof(ZENVERO.Utils.ViewModels.ViewModelBase).IsAssignableFrom(type) ? ActivatorUtilities.CreateInstance(services, type, windowManager)
+            : getInstance(type, key);
         return new Restore(() => IoC.GetInstance = getInstance);
     }
 

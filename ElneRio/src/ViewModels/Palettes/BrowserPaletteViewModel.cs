@@ -1443,7 +1443,8 @@ namespace ElneRio.ViewModels.Palettes
         /// </summary>
         private void VerifyZoningBeforePublish(bool onlySelected, Folder folderToExport, List<string> errorList)
         {
-            foreach (Localisation l in folderToExport.Locations)
+            // A copy: GetZonesModified merges the server's changes into the tree as it goes.
+            foreach (Localisation l in folderToExport.Locations.ToArray())
             {
                 if (!l.Selected && onlySelected)
                 {
@@ -1478,15 +1479,7 @@ namespace ElneRio.ViewModels.Palettes
                 }
 
                 // Go down into folders
-                foreach (Localisation l2 in folder.Locations)
-                {
-                    if (l2 is not Folder subFolder)
-                    {
-                        continue;
-                    }
-
-                    VerifyZoningBeforePublish(false, subFolder, errorList);
-                }
+                VerifyZoningBeforePublish(false, folder, errorList);
             }
         }
 
