@@ -9,6 +9,7 @@ using ElneRio.ViewModels.Palettes;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Services.Interfaces;
 using ZENVERO.CommonViews.ViewModels.Generic;
+using ZENVERO.CommonViews.ViewModels.PlansAndFolders;
 using ZENVERO.Models.Models;
 
 namespace ElneRio.Tests.Plugin;
@@ -62,13 +63,20 @@ public class PaletteTests(BackendFixture backend)
         }
     }
 
-    [Fact]
-    public async Task Publishing_checks_the_zoning_of_a_folder_two_levels_down_while_the_tree_takes_in_the_webs_changes()
+    // The stand-in's project as the palette shows it once the user has signed in.
+    private async Task<Project> SignInAndLoadProject()
     {
         PluginStart.Start(backend.Url);
         IoC.Get<ILoginService>().Login(BackendStore.UserLogin, BackendStore.UserPassword);
         var project = IoC.Get<IProjectService>().GetProject(BackendStore.ProjectId);
         await IoC.Get<IProjectService>().GetLocations(project, false);
+        return project;
+    }
+
+    [Fact]
+    public async Task Publishing_checks_the_zoning_of_a_folder_two_levels_down_while_the_tree_takes_in_the_webs_changes()
+    {
+        var project = await SignInAndLoadProject();
         // A folder added on the web since the load: the check's refresh brings it into the root.
         IoC.Get<IFolderService>().CreateFolderSave(project.Id, new Folder { Name = "Added on the web" }, IoC.Get<ILoginService>().CurrentUser.AccessToken, true);
         var drawing = new FileInfo(Path.Combine(Directory.CreateTempSubdirectory().FullName, "Level 1.dwg"));
@@ -100,6 +108,54 @@ public class PaletteTests(BackendFixture backend)
             Project.Instance = null;
             drawing.Directory.Delete(true);
             building.Zoning.DrawingFile.Delete();
+        }
+    }
+
+    [Fact]
+    public async Task A_master_plan_picked_from_the_project_replaces_that_project_plan_once_beside_a_plan_without_media()
+    {
+        var project = await SignInAndLoadProject();
+        var level = IoC.Get<IFolderService>().CreateFolder(project, project.Root, "Level M");
+        var files = Directory.CreateTempSubdirectory();
+        var png = Path.Combine(files.FullName, "plan.png");
+        File.WriteAllBytes(png, new byte[100]);
+        var picked = await IoC.Get<IPlanService>().CreatePlanAsync(project, level, new FileInfo(png), "image/png");
+        PluginStart.In(level, new Plan { Name = "Without media" });
+        // The project plan choice puts a plan's pages in a folder named after its media; two are picked.
+        var pages = Directory.CreateDirectory(Path.Combine(files.FullName, picked.MediaResource.Id));
+        FileInfo[] picks = [new FileInfo(Path.Combine(pages.FullName, "page 1.png")), new FileInfo(Path.Combine(pages.FullName, "page 2.png"))];
+        foreach (var page in picks)
+            File.Copy(png, page.FullName);
+        try
+        {
+            Project.Instance = project;
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+            palette.CurrentFolder = level;
+            ErrorViewModel error = null;
+            using (PluginStart.Answer(dialog =>
+            {
+                if (dialog is AddSourceFilesViewModel sources)
+                {
+                    foreach (var page in picks)
+                        sources.Plans.Add(page);
+                    return sources.DialogResult = true;
+                }
+                error ??= dialog as ErrorViewModel;
+                return false;
+            }))
+            {
+                palette.AddMasterPlan();
+            }
+
+            Assert.Null(error?.Description);
+            Assert.DoesNotContain(picked, level.Locations);
+            Assert.Equal(2, level.Zoning.MasterLayer.blueprints.Count);
+        }
+        finally
+        {
+            Project.Instance = null;
+            files.Delete(true);
         }
     }
 

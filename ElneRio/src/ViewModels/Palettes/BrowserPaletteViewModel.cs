@@ -1156,13 +1156,14 @@ namespace ElneRio.ViewModels.Palettes
                         {
                             // A project plan is removed when its media resource id equals the name
                             // of the directory holding a selected file, compared without regard to
-                            // case. Each match is removed once per matching file.
-                            if (!p.MediaResource.Id.Equals(Path.GetFileName(fileInfo.DirectoryName), StringComparison.InvariantCultureIgnoreCase))
+                            // case. Each match is removed once, whatever the number of matching files.
+                            if (p.MediaResource == null || !p.MediaResource.Id.Equals(Path.GetFileName(fileInfo.DirectoryName), StringComparison.InvariantCultureIgnoreCase))
                             {
                                 continue;
                             }
 
                             _planService.RemoveAll(CurrentProject, p);
+                            break;
                         }
                     }
 
