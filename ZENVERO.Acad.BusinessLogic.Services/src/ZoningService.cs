@@ -2235,7 +2235,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
 
         /// <summary>
         /// Copies folders, folder media, zoning zips and plans into the new project. All folders
-        /// land under the new root. Plan uploads are started but not awaited before the temp folder
+        /// land under the new root. Each upload ends before the next starts and before the temp folder
         /// is deleted.
         /// </summary>
         public void MigrateTo(string oldProjectId, string newProjectId)
@@ -2259,7 +2259,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 {
                     string folderMediaPath = Path.Combine(migratePath, Guid.NewGuid().ToString());
                     Task.Run(() => _mediaService.GetImage(oldFolder.MediaResource, token, fileName: folderMediaPath)).GetAwaiter().GetResult();
-                    _folderService.AttachImageFolderSave(newProjectId, newFolder, folderMediaPath, oldFolder.MediaResource.MimeType, token);
+                    Task.Run(() => _folderService.AttachImageFolderSave(newProjectId, newFolder, folderMediaPath, oldFolder.MediaResource.MimeType, token)).GetAwaiter().GetResult();
                 }
                 if (oldFolder.ZoningMedia != null)
                 {
@@ -2280,7 +2280,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                     FileInfo file = new FileInfo(planMediaPath);
                     // A plan whose parent folder was not migrated gets a null parent.
                     var newParent = oldPlan.ParentId.Equals(Guid.Empty) ? newProject.Root : migrateFolders.FirstOrDefault(x => x.Item1.Equals(oldPlan.ParentId))?.Item2;
-                    Task.Run(() => _planService.CreatePlanAsync(newProject, newParent, file, oldPlan.MediaResource.MimeType));
+                    Task.Run(() => _planService.CreatePlanAsync(newProject, newParent, file, oldPlan.MediaResource.MimeType)).GetAwaiter().GetResult();
                 }
             }
             Directory.Delete(migratePath, true);
