@@ -1526,8 +1526,10 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                                     string newFolder = Path.GetDirectoryName(blueprint.FileInfo.FullName);
                                     string originalFolder = Path.GetDirectoryName(blueprint.OriginalFileInfo.FullName);
                                     CopyAndChangeXref(dbTemp, newFolder, originalFolder);
-                                    // The existing file is deleted before SaveAs writes the
+                                    // The drawing is read in whole and its file released, so
+                                    // the existing file can be deleted before SaveAs writes the
                                     // updated drawing to the same path.
+                                    dbTemp.CloseInput(true);
                                     System.IO.File.Delete(blueprint.FileInfo.FullName);
                                     dbTemp.SaveAs(blueprint.FileInfo.FullName, DwgVersion.Current);
                                 }

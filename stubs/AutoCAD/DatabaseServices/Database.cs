@@ -216,6 +216,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) => Read(fileName);
         public void ReadDwgFile(string fileName, FileShare fileSharing, bool allowCPConversion, string password) => Read(fileName);
 
+        /// <summary>ReadDwgFile reads the whole file at once, so no input file is left open here.</summary>
+        public void CloseInput(bool closeFile) { }
+
         private void Read(string fileName)
         {
             var full = Path.GetFullPath(fileName);
