@@ -1646,8 +1646,8 @@ public abstract partial class BrowserPaletteViewModelBase : ViewModelBase, IDrop
 				localisation = _folderService.ReorderFolderSave(CurrentProject, folderData, _loginService.CurrentUser.AccessToken);
 			}
 		}
-		// Assumes the item is a plan or a folder. A zone leaves localisation null and this line
-		// throws.
+		// Assumes the item is a plan or a folder: the zone list is no drag source, since no save
+		// handles a zone here, and a zone would leave localisation null.
 		localisationData.Order = localisation.Order;
 		_folderService.SortByPosition(CurrentFolder, false);
 		InitFilters();
