@@ -601,24 +601,23 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                             o = o as RasterImageDef;
                         }
                         if (o != null) {
-
-                            string _cleanFolder = newFolder;
-                            string cleanSourceFileName = o.SourceFileName;
-                            if (!Path.IsPathRooted(cleanSourceFileName)) {
-                                cleanSourceFileName = Path.Combine(originalFolder, cleanSourceFileName);
-                            }
-                            string newSourceFileName = string.Format("{0} - {1}{2}",
-                                Path.GetFileNameWithoutExtension(o.SourceFileName),
-                                Guid.NewGuid(),
-                                Path.GetExtension(o.SourceFileName)
-                            );
-                            string fullNewFilePath = Path.Combine(_cleanFolder, newSourceFileName);
-                            // File.Copy throws if the target exists. Because the try surrounds the
-                            // whole loop, the first failure ends processing of the remaining
-                            // entries, while the changes made so far are still committed.
-                            System.IO.File.Copy(cleanSourceFileName, fullNewFilePath);
-                            o.SourceFileName = Path.GetFileName(fullNewFilePath);
-
+                            try {
+                                string _cleanFolder = newFolder;
+                                string cleanSourceFileName = o.SourceFileName;
+                                if (!Path.IsPathRooted(cleanSourceFileName)) {
+                                    cleanSourceFileName = Path.Combine(originalFolder, cleanSourceFileName);
+                                }
+                                string newSourceFileName = string.Format("{0} - {1}{2}",
+                                    Path.GetFileNameWithoutExtension(o.SourceFileName),
+                                    Guid.NewGuid(),
+                                    Path.GetExtension(o.SourceFileName)
+                                );
+                                string fullNewFilePath = Path.Combine(_cleanFolder, newSourceFileName);
+                                // A copy that fails (e.g. a missing source) leaves that definition as it
+                                // was; the remaining entries are still processed, as for DWG xrefs.
+                                System.IO.File.Copy(cleanSourceFileName, fullNewFilePath);
+                                o.SourceFileName = Path.GetFileName(fullNewFilePath);
+                            } catch { }
                         }
                     }
 
@@ -1196,9 +1195,6 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 width = rasterImage.Width;
                 height = rasterImage.Height;
                 origin = rasterImage.Position;
-                // For raster images, the origin is moved back by one width and one height from
-                // Position.
-                origin = new Point3d(origin.X - width, origin.Y - height, 0);
                 return true;
             } else if (dbObject is BlockReference blockReference && ((BlockTableRecord)transaction.GetObject(
                 blockReference.BlockTableRecord, OpenMode.ForRead)).IsFromExternalReference) {

@@ -1,5 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
 using ZENVERO.BusinessLogic.Utils.Helpers;
 using ZENVERO.Models.Models;
@@ -41,13 +42,16 @@ public class ShippedDrawingsTests : AcadDocumentTest
     /// <summary>
     /// The observation markers of a plan drawn as the browser palette asks IDrawingService to: the
     /// shipped BlocksItems.dwg has no block for the module's icon, so the generic marker is used,
-    /// on the status layer, numbered, with the state the selection switches.
+    /// on the status layer, numbered, with the state the selection switches, at its place on the plan.
     /// </summary>
     [Fact]
     public void An_observation_of_a_module_without_its_own_marker_gets_the_generic_one()
     {
         var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "plan.dwg");
-        new Database(true, true).SaveAs(path, DwgVersion.Current);
+        // The plan is an image whose lower-left corner is at (1000, 500): the marker goes in its middle.
+        var planDrawing = new Database(true, true);
+        Tools.ToolDrawing.Add(planDrawing, new RasterImage { Orientation = new CoordinateSystem3d(new Point3d(1000, 500, 0), new Vector3d(2000, 0, 0), new Vector3d(0, 1000, 0)) });
+        planDrawing.SaveAs(path, DwgVersion.Current);
         var status = new Status { Id = Guid.NewGuid(), LocalizedName = "Open", Color = "#D03020" };
         var module = new Module { Id = Guid.NewGuid(), Type = "Observations", Icon = "pin" };
         var project = new Project { ObservationStatus = { status }, Modules = { module }, ModulesActifs = { module.Id } };
@@ -61,6 +65,7 @@ public class ShippedDrawingsTests : AcadDocumentTest
         var marker = Assert.Single(modelSpace.Cast<ObjectId>().Select(id => transaction.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>());
         Assert.Equal("ZENVERO-Observ", marker.Name);
         Assert.Equal("ZENVERO-Obs-Open", marker.Layer);
+        Assert.Equal(new Point3d(2000, 1000, 0), marker.Position);
         var number = (AttributeReference)transaction.GetObject(Assert.Single(marker.AttributeCollection.Cast<ObjectId>()), OpenMode.ForRead);
         Assert.Equal(("NUM", "#42"), (number.Tag, number.TextString));
         Assert.Contains(marker.DynamicBlockReferencePropertyCollection, p => p.PropertyName == "Visibilité1");

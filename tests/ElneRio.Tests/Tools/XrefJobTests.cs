@@ -28,6 +28,9 @@ public class XrefJobTests : AcadDocumentTest, IDisposable
 
     private IExternalReferenceService Service => Service<IExternalReferenceService>();
 
+    /// <summary>The header of a 200 × 100 PNG image.</summary>
+    private static readonly byte[] Png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 200, 0, 0, 0, 100 };
+
     private Database Db => Document.Database;
 
     /// <summary>A plan drawing holding a 10 × 10 square, saved in the folder and attached at the position.</summary>
@@ -74,7 +77,7 @@ public class XrefJobTests : AcadDocumentTest, IDisposable
         var pdf = Path.Combine(_folder, "Floor plans.pdf");
         File.WriteAllText(pdf, "%PDF-1.4\n" + string.Concat(Enumerable.Repeat("<< /Type /Page >>\n", 12)) + "<< /Type /Pages /Count 12 >>\n", Encoding.Latin1);
         var png = Path.Combine(_folder, "photo.png");
-        File.WriteAllBytes(png, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 200, 0, 0, 0, 100 });
+        File.WriteAllBytes(png, Png);
 
         Service.EasyAttach(Db, new[] { pdf, png });
 
@@ -87,6 +90,30 @@ public class XrefJobTests : AcadDocumentTest, IDisposable
         var image = Assert.Single(All<RasterImage>(Db));
         Assert.Equal(pages[11].Position + new Vector3d(pages[11].Width, 0, 0), image.Position);
         Assert.Equal(png, Get<RasterImageDef>(image.ImageDefId).SourceFileName);
+    }
+
+    // A master plan's blueprint as the zoning copies it (IDrawingService.CopyAndChangeXrefs): each image
+    // goes along under a new name beside the copy, past one whose file is gone.
+    [Fact]
+    public void A_blueprint_copied_into_a_zoning_takes_its_images_along_past_one_that_is_missing()
+    {
+        var (gone, photo) = (Path.Combine(_folder, "gone.png"), Path.Combine(_folder, "photo.png"));
+        File.WriteAllBytes(gone, Png);
+        File.WriteAllBytes(photo, Png);
+        Service.EasyAttach(Db, new[] { gone, photo });
+        File.Delete(gone);
+        var blueprint = Path.Combine(_folder, "blueprint.dwg");
+        Db.SaveAs(blueprint, DwgVersion.Current);
+        var copy = Path.Combine(Directory.CreateDirectory(Path.Combine(_folder, "zoning")).FullName, "blueprint.dwg");
+
+        Service<IDrawingService>().CopyAndChangeXrefs(blueprint, copy);
+
+        using var copied = new Database(false, true);
+        copied.ReadDwgFile(copy, FileShare.Read, false, "");
+        var sources = All<RasterImage>(copied).Select(i => Get<RasterImageDef>(i.ImageDefId).SourceFileName).ToList();
+        Assert.Equal(gone, sources[0]);
+        Assert.StartsWith("photo - ", sources[1]);
+        Assert.True(File.Exists(Path.Combine(_folder, "zoning", sources[1])));
     }
 
     [Fact]
