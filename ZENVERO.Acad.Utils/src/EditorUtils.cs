@@ -361,7 +361,7 @@ namespace ZENVERO.Acad.Utils
         /// Try to save without ask user the file
         /// </summary>
         /// <param name="document">model document</param>
-        /// <returns>true</returns>
+        /// <returns>false when the save failed</returns>
         public static bool QuickSave(Document document = null)
         {
             try
@@ -392,6 +392,7 @@ namespace ZENVERO.Acad.Utils
             }
             catch
             {
+                return false;
             }
             return true;
         }
