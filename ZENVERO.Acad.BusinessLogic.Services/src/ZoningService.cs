@@ -965,6 +965,7 @@ namespace ZENVERO.Acad.BusinessLogic.Services
                 database.ReadDwgFile(path, FileShare.ReadWrite, false, "");
                 if (Serializer.LoadFromDwg(database, nameof(Zoning), _pluginContextService.GetTempPath()) is Zoning)
                 {
+                    database.CloseInput(true);
                     System.IO.File.Move(path, drawingPath);
                     return;
                 }
@@ -1917,6 +1918,9 @@ namespace ZENVERO.Acad.BusinessLogic.Services
             {
                 if (!_isEventsActive) return;
                 if (_contextService.CurrentFolder == null || _contextService.CurrentFolder.Zoning == null) return;
+                // Zones are found by handle alone, so a change in another open zoning drawing is
+                // not one of this folder's zones.
+                if (sender is DBObject changed && changed.Database.GetRealPath() != _contextService.CurrentFolder.Zoning.DrawingFile.FullName) return;
                 if (sender is MText text)
                 {
                     if (text.IsModified || text.IsErased)

@@ -431,7 +431,7 @@ namespace ZENVERO.BusinessLogic.Services
             Remove(plan.Parent, plan);
             // Removing the local file is best effort. A locked or missing file does not undo the
             // server delete.
-            if (plan.MediaResource.DownloadedPath != null && File.Exists(plan.MediaResource.DownloadedPath) == true)
+            if (plan.MediaResource?.DownloadedPath != null && File.Exists(plan.MediaResource.DownloadedPath) == true)
                 try
                 {
                     File.Delete(plan.MediaResource.DownloadedPath);

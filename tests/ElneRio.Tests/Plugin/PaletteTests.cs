@@ -1,9 +1,11 @@
 using System.Data;
 using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Caliburn.Micro;
 using Backend;
 using ElneRio.Tests.Backend;
+using ElneRio.Tests.ZoningJobs;
 using ElneRio.ViewModels;
 using ElneRio.ViewModels.Palettes;
 using ZENVERO.Acad.BusinessLogic.Services.Interfaces;
@@ -156,6 +158,119 @@ public class PaletteTests(BackendFixture backend)
         {
             Project.Instance = null;
             files.Delete(true);
+        }
+    }
+
+    [Fact]
+    public async Task Deleting_a_zone_with_a_plan_made_from_a_zone_of_another_zoning_saves_both_zonings()
+    {
+        var project = await SignInAndLoadProject();
+        var level = IoC.Get<IFolderService>().CreateFolder(project, project.Root, "Level A");
+        var other = IoC.Get<IFolderService>().CreateFolder(project, project.Root, "Level B");
+        var files = Directory.CreateTempSubdirectory();
+        var png = Path.Combine(files.FullName, "plan.png");
+        File.WriteAllBytes(png, new byte[100]);
+        var plan = await IoC.Get<IPlanService>().CreatePlanAsync(project, level, new FileInfo(png), "image/png");
+        var zoningService = IoC.Get<IZoningService>();
+        var documents = Application.DocumentManager.Cast<Document>().ToList();
+        using var zoning = new ZoningDrawing();
+        using var otherZoning = new ZoningDrawing();
+        try
+        {
+            Project.Instance = project;
+            ZoningJobsTests.AutoZoning(zoning);
+            zoning.Database.SaveAs(zoning.Path, DwgVersion.Current);
+            level.Zoning = zoning.Zoning;
+            // Level B's zoning in the project's cache: the plan was made from its corridor.
+            ZoningJobsTests.AutoZoning(otherZoning);
+            otherZoning.Zoning.Zones[0].Id = plan.Id;
+            zoningService.Save(otherZoning.Database, otherZoning.Zoning);
+            var otherPath = zoningService.GetDrawingFilePath(project, other);
+            Directory.CreateDirectory(Path.GetDirectoryName(otherPath)!);
+            otherZoning.Database.SaveAs(otherPath, DwgVersion.Current);
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+            palette.CurrentFolder = level;
+            using (PluginStart.Answer(dialog => dialog is DeleteViewModel delete ? delete.DialogResult = true : false))
+            {
+                palette.RefreshZoningDisplay();
+                level.Locations.OfType<Zone>().Single(z => z.Name == "Office 1").Selected = true;
+                plan.Selected = true;
+                palette.DeleteLocalisation();
+            }
+
+            using var saved = new Database(false, true);
+            saved.ReadDwgFile(zoning.Path, FileShare.ReadWrite, false, "");
+            Assert.Equal(["Corridor"], zoningService.Load(saved).Zones.Select(z => z.Name));
+            Assert.Equal(["Office 1"], zoningService.LoadWithoutOpen(project, other).Zones.Select(z => z.Name));
+        }
+        finally
+        {
+            Project.Instance = null;
+            foreach (var document in Application.DocumentManager.Cast<Document>().Except(documents).ToList())
+                document.CloseAndDiscard();
+            files.Delete(true);
+            Directory.Delete(IoC.Get<IProjectService>().GetCachePath(project), true);
+        }
+    }
+
+    [Fact]
+    public void Closing_the_project_drawings_passes_over_a_plan_without_media_and_closes_the_zoning_after_it()
+    {
+        PluginStart.Start();
+        var project = new Project { Id = Guid.NewGuid().ToString(), Organization = new Organization { Id = "organization" } };
+        var drawing = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Level 1.dwg");
+        new Database(true, true).SaveAs(drawing, DwgVersion.Current);
+        PluginStart.In(project.Root, new Plan { Name = "Without media" });
+        PluginStart.In(project.Root, new Folder { Name = "Level 1", Zoning = new Zoning { DrawingFile = new FileInfo(drawing) } });
+        var documents = Application.DocumentManager.Cast<Document>().ToList();
+        var opened = Application.DocumentManager.Open(drawing, false);
+        try
+        {
+            Project.Instance = project;
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+
+            palette.CloseAllProjectDwg(project.Root, true);
+
+            Assert.True(opened.IsDisposed);
+        }
+        finally
+        {
+            Project.Instance = null;
+            foreach (var document in Application.DocumentManager.Cast<Document>().Except(documents).ToList())
+                document.CloseAndDiscard();
+            Directory.Delete(Path.GetDirectoryName(drawing)!, true);
+        }
+    }
+
+    [Fact]
+    public void Exporting_the_zone_list_without_the_server_shows_the_error_and_ends_the_wait()
+    {
+        PluginStart.Start($"http://127.0.0.1:{BusinessLogic.LoginServiceTests.FreePort()}");
+        var project = new Project { Id = Guid.NewGuid().ToString(), Organization = new Organization { Id = "organization" } };
+        try
+        {
+            Project.Instance = project;
+            var palette = IoC.Get<BrowserPaletteViewModel>();
+            PluginStart.Detach(palette);
+            palette.CurrentFolder = project.Root;
+            ErrorViewModel error = null;
+            using (PluginStart.Answer(dialog =>
+            {
+                error ??= dialog as ErrorViewModel;
+                return false;
+            }))
+            {
+                palette.ExportZonesList();
+            }
+
+            Assert.NotNull(error);
+            Assert.False(palette.Waiting);
+        }
+        finally
+        {
+            Project.Instance = null;
         }
     }
 

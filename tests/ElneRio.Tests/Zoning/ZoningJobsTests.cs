@@ -33,7 +33,7 @@ public class ZoningJobsTests : AcadServices.AcadDocumentTest
     }
 
     // The zone colours below are those of the project's language, English.
-    private static void AutoZoning(ZoningDrawing drawing)
+    internal static void AutoZoning(ZoningDrawing drawing)
     {
         Project.Instance.Locale = "en";
         Assert.True(Run<ZoningCommands>("AutoZoning", drawing));

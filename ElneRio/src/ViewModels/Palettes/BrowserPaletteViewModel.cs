@@ -171,7 +171,7 @@ namespace ElneRio.ViewModels.Palettes
             {
                 if (location is Plan plan)
                 {
-                    string planDwg = plan.MediaResource.DownloadedPath;
+                    string planDwg = plan.MediaResource?.DownloadedPath;
                     _drawingService.CloseFileAndXRef(planDwg);
                 }
 
@@ -701,9 +701,9 @@ namespace ElneRio.ViewModels.Palettes
                             if (deleteZone != null)
                             {
                                 _zoningService.DeleteZone(CurrentFolder.Zoning, deleteZone);
-                                // A null entry asks for a quick save of the active drawing in the
-                                // save loop below.
-                                lstEraseHatchFile.Add(null);
+                                // The current folder's zoning drawing is saved in the save loop
+                                // below, by its path, as other zonings may be opened before it.
+                                lstEraseHatchFile.Add(CurrentFolder.Zoning.DrawingFile.FullName);
                             }
                         }
                     }
@@ -2421,13 +2421,15 @@ namespace ElneRio.ViewModels.Palettes
             _fc1Logger.Begin("BrowserPaletteViewModel/ExportZonesList", CurrentProject.Organization.Id, CurrentProject.Id, _loginService.CurrentUser.FcUserId);
             Waiting = true;
             NotifyOfPropertyChange("Waiting");
-            List<Plan> plans = _projectService.GetProjectPlans(CurrentProject.Id, _loginService.CurrentUser.AccessToken);
-            List<Folder> folders = _projectService.GetProjectFolders(CurrentProject.Id, _loginService.CurrentUser.AccessToken);
+            List<Plan> plans = null;
+            List<Folder> folders = null;
             Localisation[] locations = CurrentFolder.Locations.Where(l => l.Selected).ToArray();
             bool ok = true;
 
             try
             {
+                plans = _projectService.GetProjectPlans(CurrentProject.Id, _loginService.CurrentUser.AccessToken);
+                folders = _projectService.GetProjectFolders(CurrentProject.Id, _loginService.CurrentUser.AccessToken);
                 foreach (Localisation parlocalisation in locations)
                 {
                     if (parlocalisation is Folder folder)
@@ -2475,6 +2477,7 @@ namespace ElneRio.ViewModels.Palettes
             }
             catch (Exception ex)
             {
+                ok = false;
                 ExceptionManager.HandleException(ex, true);
             }
             finally
